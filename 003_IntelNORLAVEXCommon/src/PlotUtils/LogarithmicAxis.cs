@@ -1,0 +1,12 @@
+namespace Intel.NORLAVEX.Common.PlotUtils
+{
+    /// <summary>
+    /// Adds nothing to BasicAxis; the constructor sets no properties.
+    /// </summary>
+    public class LogarithmicAxis : OxyPlot.Axes.BasicAxis
+    {
+        public LogarithmicAxis()
+        {
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace Intel.NORLAVEX.TTC.Models.PowerEnvelope
+{
+    public class SustainableTemperatureNotFoundException : Exception
+    {
+        public SustainableTemperatureNotFoundException()
+            : base()
+        {
+
+        }
+    }
+}
