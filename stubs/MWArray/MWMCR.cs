@@ -1,0 +1,32 @@
+// Stand-in for the MATLAB Compiler Runtime instance (MathWorks.MATLAB.NET.Utility.MWMCR), which no registry serves.
+using System;
+using System.IO;
+using MathWorks.MATLAB.NET.Arrays;
+
+namespace MathWorks.MATLAB.NET.Utility
+{
+    public class MWMCR
+    {
+        public static bool MCRAppInitialized { get { return true; } }
+
+        public MWMCR(string componentId, string componentPath, Stream embeddedCtfStream, bool isLibrary) { }
+
+        public MWArray[] EvaluateFunction(int numArgsOut, string functionName, params MWArray[] argsIn)
+        {
+            throw new NotSupportedException("The MATLAB runtime stand-in does not evaluate " + functionName + ".");
+        }
+
+        public MWArray EvaluateFunction(string functionName, params MWArray[] argsIn)
+        {
+            MWArray[] result = EvaluateFunction(1, functionName, argsIn);
+            return result.Length > 0 ? result[0] : null;
+        }
+
+        public void EvaluateFunction(string functionName, int numArgsOut, ref MWArray[] argsOut, MWArray[] argsIn)
+        {
+            argsOut = EvaluateFunction(numArgsOut, functionName, argsIn);
+        }
+
+        public void WaitForFiguresToDie() { }
+    }
+}
