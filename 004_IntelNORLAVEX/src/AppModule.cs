@@ -305,7 +305,7 @@ namespace Intel.NORLAVEX
                 CommandParameter = parent,
             });
 
-            args.AddMenu(WorkspaceMenuRegions.WorkspaceToolbar, ItemMenu, 2000);
+            args.AddMenu(WorkspaceMenuRegions.COMMON_ACTIONS, ItemMenu, 2000);
         }
 
         private void OnExportLibrary(IProject Project)

@@ -37,7 +37,7 @@ namespace Intel.NORLAVEX
                 }
             }
             
-            WorkspaceMenu.BuildSubMenu(menu, WorkspaceMenuRegions.View | WorkspaceMenuRegions.PrimaryTasks, parents);
+            WorkspaceMenu.BuildSubMenu(menu, WorkspaceMenuRegions.ADD | WorkspaceMenuRegions.COMMON_ACTIONS, parents);
 
             (sender as ToggleButton).ContextMenu.IsOpen = true;
         }

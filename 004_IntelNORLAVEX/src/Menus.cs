@@ -22,6 +22,7 @@ namespace Intel.NORLAVEX
         /// </summary>
         public Intel.NORLAVEX.Common.Utilities.SortedCompositeCollection TOOLS { get { return mMenus[7]; } }
         public Intel.NORLAVEX.Common.Utilities.SortedCompositeCollection OPTIONS { get { return mMenus[6]; } }
+        public Intel.NORLAVEX.Common.Utilities.SortedCompositeCollection VIEW { get { return mMenus[8]; } }
 
         /// <summary>
         /// There is one collection for each MenuRegions value, so casting a region to int indexes

@@ -15,7 +15,8 @@ namespace Intel.NORLAVEX.Framework
         EDIT,
         CUSTOM,
         OPTIONS,
-        TOOLS
+        TOOLS,
+        VIEW
     }
 
     public interface IMenuComposer

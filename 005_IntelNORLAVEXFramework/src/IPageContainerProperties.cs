@@ -28,7 +28,7 @@ namespace Intel.NORLAVEX.Framework
             return (string)obj.GetValue(PageTitleProperty);
         }
 
-        public static void SetPageTitle(DependencyObject obj, string value)
+        public static void SetPageTitle(this DependencyObject obj, string value)
         {
             obj.SetValue(PageTitleProperty, value);
         }
@@ -37,7 +37,7 @@ namespace Intel.NORLAVEX.Framework
         /// Binds the title to the source_prop property of source, so the title follows that
         /// property as it changes.
         /// </summary>
-        public static void SetPageTitle(DependencyObject obj, object source, string source_prop)
+        public static void SetPageTitle(this DependencyObject obj, object source, string source_prop)
         {
             SetPageTitle(obj, new Binding()
             {
@@ -50,7 +50,7 @@ namespace Intel.NORLAVEX.Framework
         /// A binding replaces any local value; a later SetPageTitle with a string replaces a OneWay
         /// binding.
         /// </summary>
-        public static void SetPageTitle(DependencyObject obj, BindingBase binding)
+        public static void SetPageTitle(this DependencyObject obj, BindingBase binding)
         {
             BindingOperations.SetBinding(obj, PageTitleProperty, binding);
         }

@@ -12,14 +12,16 @@ namespace Intel.NORLAVEX.Framework
     public delegate void PrepareWorkspaceMenuHandler(PrepareWorkspaceMenuArgs args);
 
     /// <summary>
-    /// Sections of the workspace context menu.
+    /// Sections of the workspace context menu, laid out in this order. Flags, so one call can
+    /// build a menu of several sections.
     /// </summary>
+    [System.Flags]
     public enum WorkspaceMenuRegions
     {
-        SPECIAL_ACTIONS,
-        COMMON_ACTIONS,
-        PROPERTIES,
-        ADD
+        SPECIAL_ACTIONS = 0x1,
+        COMMON_ACTIONS = 0x2,
+        PROPERTIES = 0x4,
+        ADD = 0x8
     }
 
     public interface IWorkspaceMenu

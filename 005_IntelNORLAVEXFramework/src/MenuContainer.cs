@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using Intel.NORLAVEX.Common.Extensions;
-using Intel.NORLAVEX.Common.Persistance;
 using System.Windows;
 using System.Collections;
 

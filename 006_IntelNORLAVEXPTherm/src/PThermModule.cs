@@ -84,7 +84,7 @@ namespace Intel.NORLAVEX.PTherm
 
         public void RegisterMenus(IMenuComposer composer)
         {
-            composer.AddMenu(MenuRegions.File, new MenuItem[] 
+            composer.AddMenu(MenuRegions.FILE, new MenuItem[] 
             { 
                 new MenuItem()
                 {
@@ -190,7 +190,7 @@ namespace Intel.NORLAVEX.PTherm
                 CommandParameter = item,
             });
 
-            args.AddMenu(WorkspaceMenuRegions.Tools, controls, 1000);
+            args.AddMenu(WorkspaceMenuRegions.ADD, controls, 1000);
         }
 
 

@@ -35,7 +35,7 @@ namespace Intel.NORLAVEX.TTC.Views
 
             // MenuContainer is filled here in the constructor, so the menus exist as soon as the
             // view is built.
-            this.MenuContainer[Framework.MenuRegions.ViewMenu] = new[]
+            this.MenuContainer[Framework.MenuRegions.VIEW] = new[]
                 {
                 new MenuItem()
                     {
@@ -54,7 +54,7 @@ namespace Intel.NORLAVEX.TTC.Views
                                                             ToolTip = "Display Power Profile Traces",
                                                         };
 
-            this.MenuContainer[Framework.MenuRegions.SettingsMenu] = new[]
+            this.MenuContainer[Framework.MenuRegions.OPTIONS] = new[]
                                                                     {
                                                                         displayPowerProfileTracesMenuItem,
                                                                         new MenuItem
@@ -105,7 +105,7 @@ namespace Intel.NORLAVEX.TTC.Views
                 MenuItem.IsCheckedProperty,
                 new Binding("DisplayPowerProfileTraces") { Mode = BindingMode.TwoWay, Source = this.DataContext });
 
-            this.MenuContainer[Framework.MenuRegions.ToolbarCommandsRight] = new Control[]
+            this.MenuContainer[Framework.MenuRegions.TOOLS] = new Control[]
                 {
 
                     new MenuItem()

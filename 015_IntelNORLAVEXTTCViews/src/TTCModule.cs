@@ -605,7 +605,7 @@ public class TTCModule : IModule
                 IsEnabled = proj.Characterization != null,
             });
 
-        args.AddMenu(WorkspaceMenuRegions.Folder, controls, 1000);
+        args.AddMenu(WorkspaceMenuRegions.ADD, controls, 1000);
     }
 
     private void PrepareCharacterizationItemMenu(IWorkspaceItem item, PrepareWorkspaceMenuArgs args)
@@ -643,7 +643,7 @@ public class TTCModule : IModule
             });
         }
 
-        args.AddMenu(WorkspaceMenuRegions.WorkspaceItem, controls);
+        args.AddMenu(WorkspaceMenuRegions.SPECIAL_ACTIONS, controls);
     }
 
     private void OnOpenThermalPolicyCommand()

@@ -264,13 +264,13 @@ namespace Intel.NORLAVEX.TTC.Views
                 // Only the workspace root and folders are descended into. Any other item ends its
                 // branch, so only top-level projects under folders are examined.
                 if (item == Workspace || item.ItemType == PredefinedTypes.FOLDER)
-                    return VisitStatus.Continue;
+                    return VisitStatus.CONTINUE;
                                 
                 if (item is IThermalProject)
                 {
                     var project = item as IThermalProject;
                     if (project.Characterization == null)
-                        return VisitStatus.StopVisitInThisBranch;
+                        return VisitStatus.SKIP;
                     
                     // Only characterizations stored under the project's own base directory are
                     // offered. They are labelled "Project" and named after the project.
@@ -286,7 +286,7 @@ namespace Intel.NORLAVEX.TTC.Views
                     }
                 }
                 
-                return VisitStatus.StopVisitInThisBranch;
+                return VisitStatus.SKIP;
             });
 
             // Sort the combo list

@@ -215,8 +215,8 @@ namespace Intel.NORLAVEX.PowerBoss
                 CommandParameter = item,
             });
 
-            // The entry goes into the Simulation region with order 1000.
-            args.AddMenu(WorkspaceMenuRegions.Simulation, list, 1000);
+            // The entry goes into the ADD region with order 1000.
+            args.AddMenu(WorkspaceMenuRegions.ADD, list, 1000);
         }
 
         private FrameworkElement OnEditPowerBoss(IWorkspaceItem item)

@@ -408,7 +408,7 @@ namespace Intel.NORLAVEX.PowerBoss
                 if (item == Workspace || item.ItemType == PredefinedTypes.FOLDER)
                 {
                     // The root and folders are walked only to reach the projects inside them.
-                    return VisitStatus.VISIT_CHILDREN;
+                    return VisitStatus.CONTINUE;
                 }
                 if (item is IPowerBossProject)
                 {
@@ -417,7 +417,7 @@ namespace Intel.NORLAVEX.PowerBoss
                     if (proj.Characterization == null)
                     {
                         // A project with no characterization is left out of the list.
-                        return VisitStatus.SKIP_ITEM;
+                        return VisitStatus.SKIP;
                     }
                     // indicate that this only work if characterization is inside the project folder
                     if (proj.Characterization.CharacterizationFile.Source.FullPath
@@ -445,7 +445,7 @@ namespace Intel.NORLAVEX.PowerBoss
                     }
                 }
                 // Nothing inside a project or any other item is visited.
-                return VisitStatus.SKIP_ITEM;
+                return VisitStatus.SKIP;
             });
             // The catalog is re-sorted only when project entries were mixed in.
             if (do_sort)

@@ -13,7 +13,7 @@ namespace Intel.NORLAVEX.Framework.DocumentModel
         public Folder(ItemType type)
             : base(type)
         {
-            SetAttributes(IWorkspaceItemAttributes.CAN_REMOVE | IWorkspaceItemAttributes.CAN_RENAME | IWorkspaceItemAttributes.CAN_COPY | IWorkspaceItemAttributes.FILESYSTEM_MAPPED);
+            this.SetAttributes(IWorkspaceItemAttributes.CAN_REMOVE | IWorkspaceItemAttributes.CAN_RENAME | IWorkspaceItemAttributes.CAN_COPY | IWorkspaceItemAttributes.FILESYSTEM_MAPPED);
         }
 
         /// <summary>
@@ -38,7 +38,7 @@ namespace Intel.NORLAVEX.Framework.DocumentModel
             }
             this.FullPath = path;
             this.Name = Path.GetFileName(path);
-            SetAttributes(IWorkspaceItemAttributes.FILESYSTEM_MAPPED);
+            this.SetAttributes(IWorkspaceItemAttributes.FILESYSTEM_MAPPED);
         }
         
         public override bool Rename(string newname)

@@ -9,7 +9,7 @@ namespace Intel.NORLAVEX.Framework.DocumentModel
             : base(type)
         {
             // Files map one-to-one onto disk, so they can be removed, renamed and copied.
-            SetAttributes(IWorkspaceItemAttributes.CAN_REMOVE | IWorkspaceItemAttributes.CAN_RENAME | IWorkspaceItemAttributes.CAN_COPY | IWorkspaceItemAttributes.FILESYSTEM_MAPPED);
+            this.SetAttributes(IWorkspaceItemAttributes.CAN_REMOVE | IWorkspaceItemAttributes.CAN_RENAME | IWorkspaceItemAttributes.CAN_COPY | IWorkspaceItemAttributes.FILESYSTEM_MAPPED);
         }
 
         public override bool Rename(string newname)

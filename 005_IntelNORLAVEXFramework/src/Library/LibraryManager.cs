@@ -1,5 +1,4 @@
 using Intel.NORLAVEX.Common;
-using Microsoft.Practices.Prism.Mvvm;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;

@@ -1,6 +1,6 @@
 using Intel.NORLAVEX.Common.Models;
 using Intel.NORLAVEX.Common.Utilities;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -12,8 +12,6 @@ namespace Intel.NORLAVEX.Framework.Library
     /// </summary>
     public static class LibraryPathResolver
     {
-        private static IEnumerable<ILibrary> _libraries = null;
-
         /// <summary>
         /// Picks the library giving the shortest relative path. GetRelativePath returning the input
         /// unchanged is taken to mean the path is not under that library. With no libraries or no
@@ -98,16 +96,11 @@ namespace Intel.NORLAVEX.Framework.Library
         {
             get
             {
-                // The first result is cached for the process lifetime, so libraries added or
-                // removed afterwards are not seen here.
-                if (_libraries != null) 
-                    return _libraries;
-
                 // ServiceLocator is used since may not be able to count on
                 // Importing the library path resolver because this may be called early
                 // on when we don't have access to the importing.
-                _libraries = ServiceLocator.Current.GetAllInstances<ILibrary>();
-                return _libraries;
+                // Asked on every use, so libraries restored or added after start are seen.
+                return CommonServiceLocator.ServiceLocator.Current.GetAllInstances<ILibrary>();
             }
         }
     }

@@ -9,8 +9,8 @@ namespace Intel.NORLAVEX.Framework.Library
     public partial class LibraryTree : TreeView
     {
         /// <summary>
-        /// Tree items bind Children and Name, so the data context must expose Children and each
-        /// item a Name.
+        /// The tree binds Libraries and its items Children, Name, IsSelected and IsExpanded, so the
+        /// data context must expose Libraries and each item those members.
         /// </summary>
         public LibraryTree()
         {

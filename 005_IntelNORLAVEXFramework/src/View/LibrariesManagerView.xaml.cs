@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using Intel.NORLAVEX.Framework.Library;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using System.ComponentModel.Composition;
 using Intel.NORLAVEX.Framework.ViewModel;
 
@@ -21,6 +21,11 @@ namespace Intel.NORLAVEX.Framework.View
             InitializeComponent();
             LibraryTree.DataContext = ManagerViewModel.LibrariesTreeViewModel;            
             this.DataContext = ManagerViewModel;
+        }
+
+        private void OnOK(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
         }
     }
 }

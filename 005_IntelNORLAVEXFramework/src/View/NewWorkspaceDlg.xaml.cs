@@ -64,6 +64,10 @@ namespace Intel.NORLAVEX.Framework.View
             MinHeight = ActualHeight;
             MaxHeight = ActualHeight;
         }
+        private void OnOK(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
         /// <summary>
         /// Validation runs only when closing with DialogResult true; cancelling closes without
         /// checks. Any failure shows its message and sets Cancel, keeping the dialog open.

@@ -24,7 +24,7 @@ namespace Intel.NORLAVEX.TTC.Models.DocumentModel
         {
             // The item is enabled, and it can be deleted and renamed.
             Attributes &= ~IWorkspaceItemAttributes.Disabled;
-            Attributes |= IWorkspaceItemAttributes.Deletable | IWorkspaceItemAttributes.Renamable;
+            Attributes |= IWorkspaceItemAttributes.CAN_REMOVE | IWorkspaceItemAttributes.CAN_RENAME;
             Name = "Characterization";
         }
 

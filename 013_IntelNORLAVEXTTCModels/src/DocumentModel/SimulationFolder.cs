@@ -58,7 +58,7 @@ namespace Intel.NORLAVEX.TTC.Models.DocumentModel
             : base(SimulationFolder.ITEM_TYPE)
         {
             this.Simulation = new ThermalSimulation();
-            this.SetAttributes(IWorkspaceItemAttributes.Editable | IWorkspaceItemAttributes.Deletable);
+            this.SetAttributes(IWorkspaceItemAttributes.IS_EDITABLE_ITEM | IWorkspaceItemAttributes.CAN_REMOVE);
         }
 
         public static SimulationFolder Create(IFolder parent, string name)

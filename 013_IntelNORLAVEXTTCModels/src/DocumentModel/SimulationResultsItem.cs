@@ -15,7 +15,7 @@ namespace Intel.NORLAVEX.TTC.Models.DocumentModel
         public SimulationResultsItem() :
             base(ITEM_TYPE)
         {
-            this.SetAttributes(IWorkspaceItemAttributes.Editable | IWorkspaceItemAttributes.Deletable);
+            this.SetAttributes(IWorkspaceItemAttributes.IS_EDITABLE_ITEM | IWorkspaceItemAttributes.CAN_REMOVE);
             // Marked not readable or writable, so the framework does not treat this as an ordinary
             // editable document.
             this.ClearAttributes(IWorkspaceItemAttributes.Readable | IWorkspaceItemAttributes.Writable);

@@ -46,7 +46,7 @@ namespace Intel.NORLAVEX.TTC.Models.DocumentModel
         {
             // Projects are not Copyable, so copies come only through the framework paths that
             // reach CopyAssociatedData.
-            this.ClearAttributes( IWorkspaceItemAttributes.Copyable );
+            this.ClearAttributes( IWorkspaceItemAttributes.CAN_COPY );
         }
 
         public static ThermalProject Create(IFolder parent, string name)
@@ -71,16 +71,16 @@ namespace Intel.NORLAVEX.TTC.Models.DocumentModel
                 workspace.VisitSubtreeExt( item => 
                 {
                     if ( item == workspace )
-                        return VisitStatus.SkipSubtree;
+                        return VisitStatus.SKIP;
 
 
                     if ( item.ItemType == PredefinedTypes.FOLDER || item.ItemType == PredefinedTypes.FOLDER_BASE )
-                        return VisitStatus.SkipSubtree;
+                        return VisitStatus.SKIP;
                     
                     if ( item is IProject )
                         count++;
                     
-                    return VisitStatus.Continue;
+                    return VisitStatus.CONTINUE;
                 });
 
                 // A white tag is set only when this new project is the only one found.

@@ -90,7 +90,7 @@ namespace Intel.NORLAVEX.TTC.Views.PowerEnvelope
             var menuContainer = new MenuContainer();
 
             // Built per view model so the export command points at the current data.
-            menuContainer[MenuRegions.ToolsMenu] = new Control[]
+            menuContainer[MenuRegions.TOOLS] = new Control[]
             {
                 new MenuItem()
                 {
@@ -136,7 +136,7 @@ namespace Intel.NORLAVEX.TTC.Views.PowerEnvelope
                 Source = PowerEnvelopeResultsViewModel,
                 Mode = BindingMode.TwoWay
             });
-            menuContainer[MenuRegions.ChartMenu] = chartMenu;
+            menuContainer[MenuRegions.OPTIONS] = chartMenu;
 
             MenuContainer = menuContainer;
         }

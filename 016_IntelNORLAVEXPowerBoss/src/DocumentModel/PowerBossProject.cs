@@ -104,11 +104,11 @@ namespace Intel.NORLAVEX.PowerBoss.DocumentModel
                 {
                     if (item == workspace)
                     {
-                        return VisitStatus.VS_VISIT_CHILDREN;
+                        return VisitStatus.CONTINUE;
                     }
                     if (item.ItemType == PredefinedTypes.FOLDER || item.ItemType == PredefinedTypes.FOLDER_BASE)
                     {
-                        return VisitStatus.VS_VISIT_CHILDREN;
+                        return VisitStatus.CONTINUE;
                     }
 
                     if (item is IProject)
@@ -116,7 +116,7 @@ namespace Intel.NORLAVEX.PowerBoss.DocumentModel
                         count++;
                     }
 
-                    return VisitStatus.VS_VISIT_SKIP;
+                    return VisitStatus.SKIP;
                 });
 
                 // A lone project in the workspace is tagged white.
