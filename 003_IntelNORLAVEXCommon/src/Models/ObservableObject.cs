@@ -340,7 +340,7 @@ namespace Intel.NORLAVEX.Common.Models
             HasChanges = false;
 
             TrackingEnabled = false;
-            PropertyChanged -= PropertyChanged;
+            PropertyChanged -= ItemPropertyChanged;
             // Children are disabled recursively and then unsubscribed from this parent.
             Children.Apply(item => item.DisableTracking());
             ClearChildTracking();

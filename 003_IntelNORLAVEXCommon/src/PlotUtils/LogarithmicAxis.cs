@@ -3,7 +3,7 @@ namespace Intel.NORLAVEX.Common.PlotUtils
     /// <summary>
     /// Adds nothing to BasicAxis; the constructor sets no properties.
     /// </summary>
-    public class LogarithmicAxis : OxyPlot.Axes.BasicAxis
+    public class LogarithmicAxis : BasicAxis
     {
         public LogarithmicAxis()
         {

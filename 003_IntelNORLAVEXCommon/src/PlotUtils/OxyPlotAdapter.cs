@@ -237,12 +237,12 @@ namespace Intel.NORLAVEX.Common.PlotUtils
         /// </summary>
         private ScatterPoint NewScatterPoint(DataPoint SourceItem)
         {
-            return new ScatterPoint { X = SourceItem.X, Y = SourceItem.Y };
+            return new ScatterPoint(SourceItem.X, SourceItem.Y);
         }
 
         private OxyPlot.DataPoint NewDataPoint(DataPoint SourceItem)
         {
-            return new OxyPlot.DataPoint { X = SourceItem.X, Y = SourceItem.Y};
+            return new OxyPlot.DataPoint(SourceItem.X, SourceItem.Y);
         }
 
         #endregion

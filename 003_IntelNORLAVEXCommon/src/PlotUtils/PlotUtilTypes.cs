@@ -136,6 +136,13 @@ namespace Intel.NORLAVEX.Common.PlotUtils
     }
 
     /// <summary>
+    /// Chart annotation; the adapter listens to its changes to redraw.
+    /// </summary>
+    public interface IAnnotation : INotifyPropertyChanged
+    {
+    }
+
+    /// <summary>
     /// Interface for web chart series
     /// </summary>
     public interface ISeries : INotifyPropertyChanged

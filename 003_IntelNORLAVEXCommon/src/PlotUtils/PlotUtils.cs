@@ -4,7 +4,6 @@ namespace Intel.NORLAVEX.Common.PlotUtils
     using OxyPlot;
     using OxyPlot.Wpf;
     using Intel.NORLAVEX.Common.Extensions;
-    using Intel.NORLAVEX.Common.Exceptions;
 
     /// <summary>
     /// Utils that help us managing plot data.

@@ -209,13 +209,13 @@ namespace Intel.NORLAVEX.Common.PlotUtils
                 return;
             }
             //Header bold
-            YValuesToolTipText.Inlines.Add(new Run("X: ") { FontWeight = FontWeights.Bold });
+            YValuesToolTipText.Inlines.Add(new Run("X: ") { FontWeight = System.Windows.FontWeights.Bold });
             Point xPoint = Adapter.ScreenPointToChartPoint(p);
             // Values are shown to two decimals, e.g. 3.14159 is shown as 3.14.
             YValuesToolTipText.Inlines.Add(Math.Round(xPoint.X, 2).ToString() + "\n");
             foreach (KeyValuePair<string, double> kvp in seriesPositions)
             {
-                YValuesToolTipText.Inlines.Add(new Run("\n" + kvp.Key) { FontWeight = FontWeights.Bold });
+                YValuesToolTipText.Inlines.Add(new Run("\n" + kvp.Key) { FontWeight = System.Windows.FontWeights.Bold });
                 YValuesToolTipText.Inlines.Add(": " + Math.Round(kvp.Value, 2));
             }
         }

@@ -24,8 +24,8 @@ namespace Intel.NORLAVEX.Common.PlotUtils
             }
         }
 
-        private OxyPlot.DataPoint _TextPosition;
-        public OxyPlot.DataPoint TextPosition
+        private DataPoint _TextPosition;
+        public DataPoint TextPosition
         {
             get { return _TextPosition; }
             set

@@ -11,9 +11,10 @@ using System.Deployment.Application;
 using System.Reflection;
 using System.Windows;
 using Intel.NORLAVEX.Common.Extensions;
-using Resources = Intel.NORLAVEX.Common.Resources.MainResources;
 
 namespace Intel.NORLAVEX.Common.Utilities {
+    using Resources = Intel.NORLAVEX.Common.Resources.MainResources;
+
     /// <summary>
     /// Common Utilities for handling files
     /// </summary>

@@ -116,7 +116,7 @@ namespace Intel.NORLAVEX.Common.Utilities
                 throw new ArgumentNullException("props");
             }
 
-            if (mode == PartialSerializationMode.Include)
+            if (mode == PartialSerializationMode.INCLUDE)
             {
                 var propNames = type.GetProperties()
                     .Select(x => x.Name)

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
+using Intel.NORLAVEX.Common.Extensions;
 using Intel.NORLAVEX.Common.Interfaces;
 using Intel.NORLAVEX.Common.Models;
 using Intel.NORLAVEX.Common.Resources;

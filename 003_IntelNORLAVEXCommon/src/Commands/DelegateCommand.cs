@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Input;
 
-namespace Intel.NORLAVEX.TTC.CurveFitWizard.CurveFitModel
+namespace Intel.NORLAVEX.Common.Commands
 {
     /// <summary>
     /// CanExecuteChanged is raised only from inside CanExecute, when the result differs from the
