@@ -18,7 +18,7 @@ namespace Intel.NORLAVEX.Common.Models
         public ConfigFile(FileSource source)
         {
             Source = source;
-            Location = source.FullPath;
+            Location = source != null ? source.FullPath : null;
         }
 
         /// <summary>
