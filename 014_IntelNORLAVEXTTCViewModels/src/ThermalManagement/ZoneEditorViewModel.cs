@@ -84,7 +84,7 @@ namespace Intel.NORLAVEX.TTC.ViewModels.ThermalManagement
                 if (ZoneModel != null && value != ZoneModel.SensorLogic)
                 {
                     ZoneModel.SensorLogic = value;
-                    NotifyPropertyChanged("ZoneLogic");
+                    NotifyPropertyChanged("SensorLogic");
                     HasChanges = true;
                 }
             }

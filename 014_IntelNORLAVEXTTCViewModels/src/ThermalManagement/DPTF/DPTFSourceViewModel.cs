@@ -7,7 +7,7 @@ namespace Intel.NORLAVEX.TTC.ViewModels.ThermalManagement.DPTF
     /// <summary>
     /// ViewModel for the source handler
     /// </summary>
-    public class DPTFSourceViewModel
+    public class DPTFSourceViewModel : INotifyPropertyChanged
     {
         /// <summary>
         /// PropertyChanged event
