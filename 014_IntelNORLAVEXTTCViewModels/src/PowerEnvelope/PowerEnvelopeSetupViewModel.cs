@@ -145,7 +145,7 @@ namespace Intel.NORLAVEX.TTC.ViewModels.PowerEnvelope
             {
                 if (value != _Settings.BaselineUseCase.SelectedUseCase)
                 {
-                    SelectUseCase(_Settings.BaselineUseCase, value);
+                    _Settings.BaselineUseCase.ApplyUseCase(value);
                     NotifyPropertyChanged("BaselineUseCase");
                 }
             }
@@ -161,7 +161,7 @@ namespace Intel.NORLAVEX.TTC.ViewModels.PowerEnvelope
             {
                 if (value != _Settings.WorkloadUseCase.SelectedUseCase)
                 {
-                    SelectUseCase(_Settings.WorkloadUseCase, value);
+                    _Settings.WorkloadUseCase.ApplyUseCase(value);
                     var range = value == null ? null : value.GetUseCaseSources().FirstOrDefault(x => x.GetEditMode(true) == PowerProfileSourceEditMode.ValueRange);
                     if (range != null)
                     {
@@ -445,34 +445,6 @@ namespace Intel.NORLAVEX.TTC.ViewModels.PowerEnvelope
         #endregion
 
         #region Private Methods
-
-        /// <summary>
-        /// Fills the segment's sources from the use case: a value or the lower end of a range is
-        /// taken as is, options offer their list with the first chosen, every other source is 0.
-        /// </summary>
-        private void SelectUseCase(PowerProfileSegment segment, IPowerProfileUseCase useCase)
-        {
-            segment.UpdateUseCase(useCase);
-            if (segment.PowerProfileSources == null)
-                return;
-
-            foreach (var source in segment.PowerProfileSources)
-            {
-                var ucs = useCase == null ? null : useCase.GetUseCaseSources().FirstOrDefault(x => x.Name == source.Name);
-                source.EditMode = ucs == null ? PowerProfileSourceEditMode.Disabled : ucs.GetEditMode(true);
-                source.LowerLimit = ucs == null ? null : ucs.LowerLimit;
-                source.UpperLimit = ucs == null ? null : ucs.UpperLimit;
-                if (source.EditMode == PowerProfileSourceEditMode.UserOptions)
-                {
-                    source.UserOptions = ucs.GetOptions();
-                    source.SelectedUserOption = source.UserOptions.FirstOrDefault();
-                }
-                else
-                {
-                    source.SelectedValue = ucs == null ? 0 : ucs.Value ?? ucs.LowerLimit ?? 0;
-                }
-            }
-        }
 
         /// <summary>
         /// The calculator's threshold for a row: the trace type comes from the characterization,
