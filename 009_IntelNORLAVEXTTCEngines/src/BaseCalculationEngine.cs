@@ -113,19 +113,19 @@ namespace Intel.NORLAVEX.TTC.Engines
         /// <returns></returns>
         public virtual double CalculateSteadyStateTemperatureForTrace(ITransientCharacterization characterization, TransientTraceType traceType, string traceName, IPowerProfileRow row, Dictionary<string, double[]> outSourceTemps = null)
         {
-            var thermalResistances = characterization.GetConstantPath(traceType, TransientConstantsType.THERMAL_RESISTANCE, traceName);
+            var thermalResistances = characterization.GetConstantPath(traceType, TransientConstantsType.ThermalResistances, traceName);
             double temperatureRise = 0;
             row.Sources.Apply(source =>
             {
                 // A missing power value counts as 0 W here instead of throwing.
                 double power = row.GetSourceValue(source) ?? 0;
-                var thermalResistance = GetNode(thermalResistances, source, traceType, TransientConstantsType.THERMAL_RESISTANCE);
+                var thermalResistance = GetNode(thermalResistances, source, traceType, TransientConstantsType.ThermalResistances);
                 double deltaTemp = 0;
 
                 // Steady state is power times the sum of the resistance coefficients, since every
                 // exponential term reaches 1. Model types other than the three listed add no rise
                 // and write no per-source entry.
-                if (thermalResistance.Type == NumericalModelType.OneRc)
+                if (thermalResistance.Type == NumericalModelType.FirstOrder)
                 {
                     deltaTemp += power * thermalResistance.CoefA;
 
@@ -134,7 +134,7 @@ namespace Intel.NORLAVEX.TTC.Engines
                         outSourceTemps[source] = GenerateTemperatureArray(deltaTemp);
                     }
                 }
-                else if (thermalResistance.Type == NumericalModelType.TwoRc)
+                else if (thermalResistance.Type == NumericalModelType.ThirdOrder)
                 {
                     var tempA = power * thermalResistance.CoefA;
                     var tempB = power * thermalResistance.CoefB;
@@ -146,7 +146,7 @@ namespace Intel.NORLAVEX.TTC.Engines
                         outSourceTemps[source] = GenerateTemperatureArray(tempA, tempB, tempC);
                     }
                 }
-                else if (thermalResistance.Type == NumericalModelType.ThreeRc)
+                else if (thermalResistance.Type == NumericalModelType.SixthOrder)
                 {
                     var tempA = power * thermalResistance.CoefA;
                     var tempB = power * thermalResistance.CoefB;
@@ -255,10 +255,10 @@ namespace Intel.NORLAVEX.TTC.Engines
                     // missing value as zero.
                     var sourceValue = GetSourceValue(row, source);
                     totalPower += sourceValue;
-                    traceTargets.SetTraceValue(TransientTraceType.Power, row.Time, sourceValue, source);
+                    traceTargets.SetTraceValue(TransientTraceType.Sources, row.Time, sourceValue, source);
                 });
 
-                traceTargets.SetTraceValue(TransientTraceType.Power, row.Time, totalPower, TRACE_LABEL_TOTAL_POWER);
+                traceTargets.SetTraceValue(TransientTraceType.Sources, row.Time, totalPower, TRACE_LABEL_TOTAL_POWER);
                 traceTargets.SetTraceValue(TransientTraceType.Ambient, row.Time, row.AmbientTemperature, null);
                 preTime = row.Time;
             }
@@ -283,8 +283,8 @@ namespace Intel.NORLAVEX.TTC.Engines
         /// </summary>
         private static Tuple<double, double> CalcStepResponseAndDeriv(ITransientCharacterization platform, TransientTraceType traceType, string traceName, IPowerProfileRow row, double time)
         {
-            var thermalCapacities = platform.GetConstantPath(traceType, TransientConstantsType.THERMAL_CAPACITY, traceName);
-            var thermalResistances = platform.GetConstantPath(traceType, TransientConstantsType.THERMAL_RESISTANCE, traceName);
+            var thermalCapacities = platform.GetConstantPath(traceType, TransientConstantsType.TimeConstants, traceName);
+            var thermalResistances = platform.GetConstantPath(traceType, TransientConstantsType.ThermalResistances, traceName);
             var temp = 0.0;
             var dtemp = 0.0;
 
@@ -295,12 +295,12 @@ namespace Intel.NORLAVEX.TTC.Engines
                 // even looked up and may be missing for them.
                 if (power != 0.0)
                 {
-                    var resistanceNode = GetNode(thermalResistances, source, traceType, TransientConstantsType.THERMAL_RESISTANCE);
-                    var capacityNode = GetNode(thermalCapacities, source, traceType, TransientConstantsType.THERMAL_CAPACITY);
+                    var resistanceNode = GetNode(thermalResistances, source, traceType, TransientConstantsType.ThermalResistances);
+                    var capacityNode = GetNode(thermalCapacities, source, traceType, TransientConstantsType.TimeConstants);
                     for (var i = 0; i < capacityNode.Count; i++)
                     {
-                        // Each capacity entry is used here as the time constant of its RC term,
-                        // and resistance and capacity nodes must have the same count. With power
+                        // Each entry is the time constant of its RC term, and resistance and
+                        // time-constant nodes must have the same count. With power
                         // 10, R 0.5, tau 20 and t 20: e is about 0.368, the rise is 10*0.5*0.632 =
                         // 3.16 and the slope is 10*0.5*0.368/20 = 0.092 per second.
                         var e = Math.Exp(-time / capacityNode[i]);
@@ -448,7 +448,11 @@ namespace Intel.NORLAVEX.TTC.Engines
                 locationNames.Apply(locationName => SetInitialTemperature(locationType, firstTime, row, locationName));
             });
 
-            row.Sources.Apply(source => CalculatedResults.SetTraceValue(TransientTraceType.Power, row.Time, GetSourceValue(row, source), source));
+            // The first row gets the same power traces as the loop writes, dependent sources and
+            // total included, so every power series has one point per time.
+            _DependentSourceManager.AddDependentSourcesToRow(row, TransientCharacterization);
+            row.Sources.Apply(source => CalculatedResults.SetTraceValue(TransientTraceType.Sources, row.Time, GetSourceValue(row, source), source));
+            CalculatedResults.SetTraceValue(TransientTraceType.Sources, row.Time, row.Sources.Sum(source => GetSourceValue(row, source)), TRACE_LABEL_TOTAL_POWER);
             CalculatedResults.SetTraceValue(TransientTraceType.Ambient, row.Time, row.AmbientTemperature, null);
             
             return firstTime;
@@ -470,7 +474,7 @@ namespace Intel.NORLAVEX.TTC.Engines
         {
             // Only one-RC nodes give a coefficient and every other model gives 0. The time
             // argument is ignored.
-            return node.Type != NumericalModelType.OneRc ? 0 : node.CoefA;
+            return node.Type != NumericalModelType.FirstOrder ? 0 : node.CoefA;
         }
 
         protected static ITransientConstantNode GetNode(ITransientConstantPath path, string source, TransientTraceType locationType, TransientConstantsType constantsType)
@@ -510,7 +514,7 @@ namespace Intel.NORLAVEX.TTC.Engines
             // value is calculated.
             var locationTypes = EnumExtensions.EnumToList<TransientTraceType>();
             locationTypes.Remove(TransientTraceType.Ambient);
-            locationTypes.Remove(TransientTraceType.Power);
+            locationTypes.Remove(TransientTraceType.Sources);
             locationTypes.Remove(TransientTraceType.Total);
             locationTypes.Remove(TransientTraceType.Processing);
             return locationTypes;

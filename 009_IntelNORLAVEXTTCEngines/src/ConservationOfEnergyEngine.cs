@@ -1,16 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Intel.NORLAVEX.Common.Csv;
 using Intel.NORLAVEX.Common.Interfaces;
 using Intel.NORLAVEX.Common.Extensions;
 using Intel.NORLAVEX.Common.Utilities;
-using Intel.NORLAVEX.Common.Utilities.ComponentInterfaces;
 using Intel.NORLAVEX.TTC.Enums;
 using Intel.NORLAVEX.TTC.Models.Characterization;
 using Intel.NORLAVEX.TTC.Interfaces.PowerProfile;
 using Intel.NORLAVEX.TTC.Interfaces.Characterization;
-using Intel.NORLAVEX.TTC.Interfaces.Simulation;
 
 
 namespace Intel.NORLAVEX.TTC.Engines
@@ -48,14 +45,14 @@ namespace Intel.NORLAVEX.TTC.Engines
 
         /// <summary>
         /// Skips the initial temperature point for a temperature trace whose name is some source's
-        /// ConstantPathLocation, since that location is reported through its HeatSource trace
+        /// ConstantPathLocation, since that location is reported through its ThermalSources trace
         /// instead.
         /// </summary>
         protected override void SetInitialTemperature(TransientTraceType locationType, double time, IPowerProfileRow row, String locationName)
         {
             // The power profile editor will create a trace for any sources in the thermal solution.
             // We don't want a temperature trace, though.
-            if (locationType == TransientTraceType.Temperature && HasEquivalentThermalSource(locationName))
+            if (locationType == TransientTraceType.ThermalSensors && HasEquivalentThermalSource(locationName))
             {
                 return;
             }
@@ -75,9 +72,9 @@ namespace Intel.NORLAVEX.TTC.Engines
                     IThermalSource thermalSource = GetThermalSource(sourceName);
                     // Uses the heat source temperature from the previous step, so output power
                     // lags the temperature by one step.
-                    double temperature = (double)CalculatedResults.GetTraceSeries(TransientTraceType.HeatSource, sourceName).Last().YValue;
-                    ITransientConstantPath constantPath = TransientCharacterization.GetConstantPath(TransientTraceType.Temperature, TransientConstantsType.Resistances, thermalSource.ConstantPathLocation ?? thermalSource.Name);
-                    ITransientConstantNode constantNode = GetNode(constantPath, thermalSource.Name, TransientTraceType.Temperature, TransientConstantsType.Resistances);
+                    double temperature = (double)CalculatedResults.GetTraceSeries(TransientTraceType.ThermalSources, sourceName).Last().YValue;
+                    ITransientConstantPath constantPath = TransientCharacterization.GetConstantPath(TransientTraceType.ThermalSources, TransientConstantsType.ThermalResistances, thermalSource.ConstantPathLocation ?? thermalSource.Name);
+                    ITransientConstantNode constantNode = GetNode(constantPath, thermalSource.Name, TransientTraceType.ThermalSources, TransientConstantsType.ThermalResistances);
                     // The source's own resistance to its location acts as the resistance to
                     // ambient, e.g. 60 degrees over 25 ambient with 5 K/W gives 7 W out.
                     double coef = GetCoef(constantNode, row.Time);
@@ -100,34 +97,23 @@ namespace Intel.NORLAVEX.TTC.Engines
         }
         #endregion
         /// <summary>
-        /// Add TransientTraceType.HeatSource to the list.
-        /// </summary>
-        protected override List<TransientTraceType> GetLocationTypes()
-        {
-            List<TransientTraceType> result = base.GetLocationTypes();
-            result.Add(TransientTraceType.HeatSource);
-
-            return result;
-        }
-
-        /// <summary>
         /// Returns null for temperature traces that stand for a source, so they get no separate
         /// point.
         /// </summary>
         protected override double? DoPathCalculations(TransientTraceType locationType, String traceName, IPowerProfileRow row, double deltaTime)
         {
-            if (locationType == TransientTraceType.Temperature && HasEquivalentThermalSource(traceName))
+            if (locationType == TransientTraceType.ThermalSensors && HasEquivalentThermalSource(traceName))
             {
                 return null;
             }
 
             double temperatureRise = 0;
 
-            if (locationType == TransientTraceType.HeatSource)
+            if (locationType == TransientTraceType.ThermalSources)
             {
                 string sourceName = traceName;
                 IThermalSource source = GetThermalSource(sourceName);
-                ITransientConstantPath thermalResistances = TransientCharacterization.GetConstantPath(TransientTraceType.Temperature, TransientConstantsType.Resistances, source.ConstantPathLocation ?? source.Name);
+                ITransientConstantPath thermalResistances = TransientCharacterization.GetConstantPath(locationType, TransientConstantsType.ThermalResistances, source.ConstantPathLocation ?? source.Name);
                 // Energy in is input power minus last computed output power over the step, and it
                 // may be negative when the source releases more than it receives.
                 double energyIn = (GetSourceValue(row, sourceName, null, null) - source.PowerOut) * deltaTime;
@@ -139,7 +125,7 @@ namespace Intel.NORLAVEX.TTC.Engines
                     .Apply(otherSource =>
                     {
                         IThermalSource thermalOtherSource = GetThermalSource(otherSource);
-                        ITransientConstantNode thermalResistanceNode = GetNode(thermalResistances, thermalOtherSource.Name, TransientTraceType.Temperature, TransientConstantsType.Resistances);
+                        ITransientConstantNode thermalResistanceNode = GetNode(thermalResistances, thermalOtherSource.Name, locationType, TransientConstantsType.ThermalResistances);
                         double thermalResistance = GetCoef(thermalResistanceNode, row.Time);
                         // Every source's output, the source itself included, heats this source
                         // through its resistance path.
@@ -156,12 +142,12 @@ namespace Intel.NORLAVEX.TTC.Engines
             }
             else
             {
-                ITransientConstantPath thermalResistances = TransientCharacterization.GetConstantPath(locationType, TransientConstantsType.Resistances, traceName);
+                ITransientConstantPath thermalResistances = TransientCharacterization.GetConstantPath(locationType, TransientConstantsType.ThermalResistances, traceName);
                 row.Sources
                     .Apply(sourceName =>
                     {
                         IThermalSource source = GetThermalSource(sourceName);
-                        ITransientConstantNode thermalResistanceNode = GetNode(thermalResistances, sourceName, locationType, TransientConstantsType.Resistances);
+                        ITransientConstantNode thermalResistanceNode = GetNode(thermalResistances, sourceName, locationType, TransientConstantsType.ThermalResistances);
                         double thermalResistance = GetCoef(thermalResistanceNode, row.Time);
                         temperatureRise += source.PowerOut * thermalResistance;
                     });

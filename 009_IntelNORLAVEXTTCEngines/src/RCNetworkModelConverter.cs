@@ -54,14 +54,14 @@ namespace Intel.NORLAVEX.TTC.Engines
             target.ThermalSources = circuit.VoltSources.Select(x => x.Name).Concat(circuit.CurrSources.Select(x => x.Name)).Select(name => new ThermalSource { Name = name }).ToList();
             TransientConstants transientPowerConstants = new TransientConstants
             {
-                Type = Enums.TransientConstantsType.Coefficients,
-                Name = Enums.TransientTraceTypeName.Get(Enums.TransientTraceType.Temperature),
+                Type = Enums.TransientConstantsType.TimeConstants,
+                Name = Enums.TransientTraceTypeName.Get(Enums.TransientTraceType.ThermalSensors),
                 Paths = new List<TransientConstantPath>()
             };
             TransientConstants transientTemperatureConstants = new TransientConstants
             {
-                Type = Enums.TransientConstantsType.Resistances,
-                Name = Enums.TransientTraceTypeName.Get(Enums.TransientTraceType.Temperature),
+                Type = Enums.TransientConstantsType.ThermalResistances,
+                Name = Enums.TransientTraceTypeName.Get(Enums.TransientTraceType.ThermalSensors),
                 Paths = new List<TransientConstantPath>()
             };
             target.TransientConstantList = new List<TransientConstants> { transientPowerConstants, transientTemperatureConstants };
@@ -86,7 +86,7 @@ namespace Intel.NORLAVEX.TTC.Engines
                     transientPowerPath.Nodes.Add(new TransientConstantNode
                     {
                         Source = source,
-                        Type = Enums.NumericalModelType.PolyRatio_1th,
+                        Type = Enums.NumericalModelType.ThirdOrder,
                         CoefA = power[0, iLoc, iSrc],
                         CoefB = power[1, iLoc, iSrc],
                         CoefC = power[2, iLoc, iSrc]
@@ -94,7 +94,7 @@ namespace Intel.NORLAVEX.TTC.Engines
                     transientTemperaturePath.Nodes.Add(new TransientConstantNode
                     {
                         Source = source,
-                        Type = Enums.NumericalModelType.PolyRatio_1th,
+                        Type = Enums.NumericalModelType.ThirdOrder,
                         CoefA = temperature[0, iLoc, iSrc],
                         CoefB = temperature[1, iLoc, iSrc],
                         CoefC = temperature[2, iLoc, iSrc]
@@ -112,8 +112,8 @@ namespace Intel.NORLAVEX.TTC.Engines
                 target.BackSkinPoints = new List<TemperaturePoint> { new TemperaturePoint { Name = "Tskin_back", XValue = 0, YValue = 0 } };
                 TransientConstants transientPowerConstants2 = new TransientConstants
                 {
-                    Type = Enums.TransientConstantsType.Coefficients,
-                    Name = Enums.TransientTraceTypeName.Get(Enums.TransientTraceType.SkinFront),
+                    Type = Enums.TransientConstantsType.TimeConstants,
+                    Name = Enums.TransientTraceTypeName.Get(Enums.TransientTraceType.FrontSkinPoints),
                     Paths = new List<TransientConstantPath>()
                 };
                 transientPowerConstants2.Paths.Add(new TransientConstantPath
@@ -124,8 +124,8 @@ namespace Intel.NORLAVEX.TTC.Engines
                 target.TransientConstantList.Add(transientPowerConstants2);
                 TransientConstants transientTemperatureConstants2 = new TransientConstants
                 {
-                    Type = Enums.TransientConstantsType.Resistances,
-                    Name = Enums.TransientTraceTypeName.Get(Enums.TransientTraceType.SkinFront),
+                    Type = Enums.TransientConstantsType.ThermalResistances,
+                    Name = Enums.TransientTraceTypeName.Get(Enums.TransientTraceType.FrontSkinPoints),
                     Paths = new List<TransientConstantPath>()
                 };
                 transientTemperatureConstants2.Paths.Add(new TransientConstantPath
@@ -136,8 +136,8 @@ namespace Intel.NORLAVEX.TTC.Engines
                 target.TransientConstantList.Add(transientTemperatureConstants2);
                 TransientConstants transientPowerConstants3 = new TransientConstants
                 {
-                    Type = Enums.TransientConstantsType.Coefficients,
-                    Name = Enums.TransientTraceTypeName.Get(Enums.TransientTraceType.SkinBack),
+                    Type = Enums.TransientConstantsType.TimeConstants,
+                    Name = Enums.TransientTraceTypeName.Get(Enums.TransientTraceType.BackSkinPoints),
                     Paths = new List<TransientConstantPath>()
                 };
                 transientPowerConstants3.Paths.Add(new TransientConstantPath
@@ -148,8 +148,8 @@ namespace Intel.NORLAVEX.TTC.Engines
                 target.TransientConstantList.Add(transientPowerConstants3);
                 TransientConstants transientTemperatureConstants3 = new TransientConstants
                 {
-                    Type = Enums.TransientConstantsType.Resistances,
-                    Name = Enums.TransientTraceTypeName.Get(Enums.TransientTraceType.SkinBack),
+                    Type = Enums.TransientConstantsType.ThermalResistances,
+                    Name = Enums.TransientTraceTypeName.Get(Enums.TransientTraceType.BackSkinPoints),
                     Paths = new List<TransientConstantPath>()
                 };
                 transientTemperatureConstants3.Paths.Add(new TransientConstantPath

@@ -5,10 +5,8 @@ using System.Diagnostics.CodeAnalysis;
 using Intel.NORLAVEX.Common.Extensions;
 using Intel.NORLAVEX.Common.Interfaces;
 using Intel.NORLAVEX.TTC.Enums;
-using Intel.NORLAVEX.TTC.Interfaces.Analysis;
 using Intel.NORLAVEX.TTC.Interfaces.Characterization;
 using Intel.NORLAVEX.TTC.Interfaces.Engine;
-using Intel.NORLAVEX.TTC.Models.Analysis;
 
 namespace Intel.NORLAVEX.TTC.Engines
 {
@@ -29,8 +27,8 @@ namespace Intel.NORLAVEX.TTC.Engines
             // Last() throws on an empty series, so the series must already hold at least one point
             // before the first row is calculated.
             var temperatureLast = CalculatedResults.GetTraceSeries(locationType, traceName).Last().YValue;
-            var timeConstants = TransientCharacterization.GetConstantPath(locationType, TransientConstantsType.TimeConstant, traceName);
-            var thermalResistances = TransientCharacterization.GetConstantPath(locationType, TransientConstantsType.ThermalResistance, traceName);
+            var timeConstants = TransientCharacterization.GetConstantPath(locationType, TransientConstantsType.TimeConstants, traceName);
+            var thermalResistances = TransientCharacterization.GetConstantPath(locationType, TransientConstantsType.ThermalResistances, traceName);
 
             var temperatureRise = 0.0;
 
@@ -41,7 +39,7 @@ namespace Intel.NORLAVEX.TTC.Engines
                     //* (irrespective of whether the Package has any power or not)
 
                     //* Get the "thermalResistance" node for this particular power source
-                    var thermalResistanceNode = GetNode(thermalResistances, source, locationType, TransientConstantsType.ThermalResistance);
+                    var thermalResistanceNode = GetNode(thermalResistances, source, locationType, TransientConstantsType.ThermalResistances);
 
                     //* Calculate the Temperature at the destination for the current power consumption
                     var coef = GetCoef(thermalResistanceNode, row.Time);
@@ -61,7 +59,7 @@ namespace Intel.NORLAVEX.TTC.Engines
             timeConstants.GetNodes().Apply(node =>
                 {
                     //* GetSourceValue returns only the OBSERVED instantaneous power consumption from the PowerProfile
-                    var sourceValue = GetSourceValue(row, node.Source, locationType, TransientConstantsType.TimeConstant);
+                    var sourceValue = GetSourceValue(row, node.Source, locationType, TransientConstantsType.TimeConstants);
 
                     //* Determine whether the power source is consuming power currently...
                     if (sourceValue > 0)

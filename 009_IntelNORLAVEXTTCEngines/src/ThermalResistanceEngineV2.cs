@@ -4,10 +4,8 @@ using System.Diagnostics.CodeAnalysis;
 using Intel.NORLAVEX.Common.Extensions;
 using Intel.NORLAVEX.Common.Interfaces;
 using Intel.NORLAVEX.TTC.Enums;
-using Intel.NORLAVEX.TTC.Interfaces.Analysis;
 using Intel.NORLAVEX.TTC.Interfaces.Characterization;
 using Intel.NORLAVEX.TTC.Interfaces.Engine;
-using Intel.NORLAVEX.TTC.Models.Analysis;
 using System.Collections.Generic;
 
 namespace Intel.NORLAVEX.TTC.Engines
@@ -87,9 +85,9 @@ namespace Intel.NORLAVEX.TTC.Engines
                         // Storing only the change lets traces superpose: 10 W then 6 W yields +10
                         // and -4 steps, totalling 6 W.
                         pwr.Power = delta;  // Remenber this is the "delta" (difference) between the irregular power consumption trace
-                        // The step is dated one time unit before this row, so it already has a
-                        // full unit of elapsed time when first evaluated.
-                        pwr.TimeStarted = row.Time - 1;
+                        // The step is dated at the previous row, since a row's power applies
+                        // over the time step that ends at that row.
+                        pwr.TimeStarted = row.Time - deltaTime;
 
                         PowerTraces.Add(pwr);
                     }
@@ -97,8 +95,8 @@ namespace Intel.NORLAVEX.TTC.Engines
 
             //*** At this point, we now have all the power traces ready for use...
 
-            var timeConstants = TransientCharacterization.GetConstantPath(locationType, TransientConstantsType.TimeConstant, traceName);
-            var thermalResistances = TransientCharacterization.GetConstantPath(locationType, TransientConstantsType.ThermalResistance, traceName);
+            var timeConstants = TransientCharacterization.GetConstantPath(locationType, TransientConstantsType.TimeConstants, traceName);
+            var thermalResistances = TransientCharacterization.GetConstantPath(locationType, TransientConstantsType.ThermalResistances, traceName);
 
             // Compute the change in temperature for each power trace
             var temperatureRise = 0.0;
@@ -106,8 +104,8 @@ namespace Intel.NORLAVEX.TTC.Engines
             // used in this sum.
             PowerTraces.Apply(trace => {
                 //* Get the "thermalResistance" value corresponding to this power source
-                var thermalResistanceNode = GetNode(thermalResistances, trace.SourceName, locationType, TransientConstantsType.ThermalResistance);
-                var timeConstantNode = GetNode(timeConstants, trace.SourceName, locationType, TransientConstantsType.TimeConstant);
+                var thermalResistanceNode = GetNode(thermalResistances, trace.SourceName, locationType, TransientConstantsType.ThermalResistances);
+                var timeConstantNode = GetNode(timeConstants, trace.SourceName, locationType, TransientConstantsType.TimeConstants);
 
                 // Elapsed time is measured from the step start, not from the previous row.
                 double elapsedTime = row.Time - trace.TimeStarted;

@@ -2,9 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using Intel.NORLAVEX.Common.Extensions;
 using Intel.NORLAVEX.TTC.Enums;
-using Intel.NORLAVEX.TTC.Interfaces.Analysis;
 using Intel.NORLAVEX.TTC.Interfaces.Characterization;
-using Intel.NORLAVEX.TTC.Models.Analysis;
 
 namespace Intel.NORLAVEX.TTC.Engines
 {
@@ -70,8 +68,8 @@ namespace Intel.NORLAVEX.TTC.Engines
         protected override double? DoPathCalculations(TransientTraceType locationType, string traceName,
                                               Interfaces.PowerProfile.IPowerProfileRow row, double deltaTime)
         {
-            var timeConstants = TransientCharacterization.GetConstantPath(locationType, TransientConstantsType.TimeConstant, traceName);
-            var thermalResistances = TransientCharacterization.GetConstantPath(locationType, TransientConstantsType.ThermalResistance, traceName);
+            var timeConstants = TransientCharacterization.GetConstantPath(locationType, TransientConstantsType.TimeConstants, traceName);
+            var thermalResistances = TransientCharacterization.GetConstantPath(locationType, TransientConstantsType.ThermalResistances, traceName);
 
             var temperatureRise = 0.0;
 
@@ -86,8 +84,8 @@ namespace Intel.NORLAVEX.TTC.Engines
                     var power = (val.HasValue ? val.Value : 0);
 
                     //* Get the "thermalResistance" and "timeConstant" nodes for this particular power source
-                    var thermalResistanceNode = GetNode(thermalResistances, source, locationType, TransientConstantsType.ThermalResistance);
-                    var timeConstNode = GetNode(timeConstants, source, locationType, TransientConstantsType.TimeConstant);
+                    var thermalResistanceNode = GetNode(thermalResistances, source, locationType, TransientConstantsType.ThermalResistances);
+                    var timeConstNode = GetNode(timeConstants, source, locationType, TransientConstantsType.TimeConstants);
 
                     // The fourth argument true is passed to GetValues; the returned array is
                     // written back below.
@@ -99,7 +97,7 @@ namespace Intel.NORLAVEX.TTC.Engines
                     {
                         temperatureRise += CalculateNextTempForTrace(deltaTime, prevTemps, 0, power, thermalResistanceNode.CoefA, timeConstNode.CoefA);
                     }
-                    else if (thermalResistanceNode.Type == NumericalModelType.SecondOrder)
+                    else if (thermalResistanceNode.Type == NumericalModelType.ThirdOrder)
                     {
                         var first = CalculateNextTempForTrace(deltaTime, prevTemps, 0, power, thermalResistanceNode.CoefA, timeConstNode.CoefA);
                         var second = CalculateNextTempForTrace(deltaTime, prevTemps, 1, power, thermalResistanceNode.CoefB, timeConstNode.CoefB);

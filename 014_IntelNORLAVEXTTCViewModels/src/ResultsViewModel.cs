@@ -336,7 +336,7 @@ namespace Intel.NORLAVEX.TTC.ViewModels
             selectableTraceTypes.Apply(traceType => selectableLists.Add(traceType, new ObservableCollection<TransientTraceItem>()));
             // GetSelectableTraceTypes leaves out Threshold. Its list is added here because
             // AddThresholdListEntry, RemoveSeries and the selection handler all index it directly.
-            selectableLists[TransientTraceType.Threshold] = new ObservableCollection<TransientTraceItem>();
+            selectableLists[TransientTraceType.ThresholdEvents] = new ObservableCollection<TransientTraceItem>();
 
             // Must be added before CreateResultsSelectableTraceLists, which indexes
             // SelectableTraceLists by these results. Adding the same results twice throws from
@@ -424,7 +424,7 @@ namespace Intel.NORLAVEX.TTC.ViewModels
             // other lists, so it is only cleared.
             selectableTraces.Keys.Apply(key =>
                 {
-                    if (key != TransientTraceType.Threshold)
+                    if (key != TransientTraceType.ThresholdEvents)
                     {
                         selectableTraces[key].Apply(item =>
                             {
@@ -666,7 +666,7 @@ namespace Intel.NORLAVEX.TTC.ViewModels
                 {
                     SelectableTraceLists[results].Keys.Apply(type =>
                         {
-                            if (type != TransientTraceType.Threshold)
+                            if (type != TransientTraceType.ThresholdEvents)
                             {
                                 SelectableTraceLists[results][type].Apply(trace => trace.IsSelected = false);
                             }
@@ -709,9 +709,9 @@ namespace Intel.NORLAVEX.TTC.ViewModels
             {
                 AddThresholdListEntry(traceItem);
             }
-            else if (SelectableTraceLists[traceItem.CalculatedResults][TransientTraceType.Threshold].Contains(traceItem))
+            else if (SelectableTraceLists[traceItem.CalculatedResults][TransientTraceType.ThresholdEvents].Contains(traceItem))
             {
-                SelectableTraceLists[traceItem.CalculatedResults][TransientTraceType.Threshold].Remove(traceItem);
+                SelectableTraceLists[traceItem.CalculatedResults][TransientTraceType.ThresholdEvents].Remove(traceItem);
             }
 
             // Prefs follow only user changes to the main results. Changes made while results are
@@ -742,7 +742,7 @@ namespace Intel.NORLAVEX.TTC.ViewModels
                 {
                     foreach (TransientTraceType type in SelectableTraceLists[results].Keys)
                     {
-                        if (type != TransientTraceType.Threshold)
+                        if (type != TransientTraceType.ThresholdEvents)
                         {
                             SelectableTraceLists[results][type].Apply(trace => TracePrefs.AddRemoveTrace(trace));
                         }
@@ -821,11 +821,11 @@ namespace Intel.NORLAVEX.TTC.ViewModels
         /// <returns>True if the given transient trace type can return threshold information, or false if not</returns>
         private bool IsThresholdableTraceType(TransientTraceType tp)
         {
-            return tp == TransientTraceType.FrontSkinPoint
-                || tp == TransientTraceType.BackSkinPoint
-                || tp == TransientTraceType.AmbientTemperature
-                || tp == TransientTraceType.ThermalSensor
-                || tp == TransientTraceType.ThermalSource;
+            return tp == TransientTraceType.FrontSkinPoints
+                || tp == TransientTraceType.BackSkinPoints
+                || tp == TransientTraceType.Ambient
+                || tp == TransientTraceType.ThermalSensors
+                || tp == TransientTraceType.ThermalSources;
         }
 
         private bool CheckAndSetNamedThreshold(TransientTraceItem item, Dictionary<string, string> infoDict, string thresholdName)
@@ -862,10 +862,10 @@ namespace Intel.NORLAVEX.TTC.ViewModels
             // trace name, then fall back to "Soc Tj Max".
             switch (item.TraceType)
             {
-                case TransientTraceType.BackSkinPoint:
+                case TransientTraceType.BackSkinPoints:
                     CheckAndSetNamedThreshold(item, infoDict, "Back T Max");
                     break;
-                case TransientTraceType.FrontSkinPoint:
+                case TransientTraceType.FrontSkinPoints:
                     CheckAndSetNamedThreshold(item, infoDict, "Display T Max");
                     break;
                 default:
@@ -887,9 +887,9 @@ namespace Intel.NORLAVEX.TTC.ViewModels
             // The characterization threshold is read only when the item enters the list.
             // Reselecting an item after deselection reads it again and overwrites any value set
             // meanwhile.
-            if (!SelectableTraceLists[item.CalculatedResults][TransientTraceType.Threshold].Contains(item))
+            if (!SelectableTraceLists[item.CalculatedResults][TransientTraceType.ThresholdEvents].Contains(item))
             {
-                SelectableTraceLists[item.CalculatedResults][TransientTraceType.Threshold].Add(item);
+                SelectableTraceLists[item.CalculatedResults][TransientTraceType.ThresholdEvents].Add(item);
 
                 GetThresholdValueFromCharacterization(item);
             }
@@ -924,7 +924,7 @@ namespace Intel.NORLAVEX.TTC.ViewModels
             {
                 Name = "Thermal Events",
                 SeriesTitle = GetThermalEventsSeriesTitle(results, IsMultiResultMode),
-                TraceType = TransientTraceType.ThermalEvent,
+                TraceType = TransientTraceType.ThermalEvents,
                 ScatterStyle = (ScatterStyle)(order + 1),
                 CalculatedResults = results,
                 IsSelected = true
@@ -1108,14 +1108,14 @@ namespace Intel.NORLAVEX.TTC.ViewModels
             TransientTraceItem traceItem = new TransientTraceItem
             {
                 Name = "Ambient",
-                SeriesTitle = GetSeriesTitle(results.MultiIdentifier, "Ambient", TransientTraceType.AmbientTemperature),
-                TraceType = TransientTraceType.AmbientTemperature,
+                SeriesTitle = GetSeriesTitle(results.MultiIdentifier, "Ambient", TransientTraceType.Ambient),
+                TraceType = TransientTraceType.Ambient,
                 LineStyle = (LineStyle)results.MultiIdentifier,
                 CalculatedResults = results,
                 IsSelected = true
             };
 
-            AddSeries(traceItem, results.GetTraceSeries(TransientTraceType.AmbientTemperature));
+            AddSeries(traceItem, results.GetTraceSeries(TransientTraceType.Ambient));
         }
 
         private void CreateAllSelectableTraceLists()
@@ -1130,11 +1130,11 @@ namespace Intel.NORLAVEX.TTC.ViewModels
             LineStyle lineStyle = (LineStyle)(IsMultiResultMode ? results.MultiIdentifier : 1);
 
             // Populate all of the transient trace lists
-            CreateSelectableTraces(results, results.ThermalSensorsNames, TransientTraceType.ThermalSensor, lineStyle);
-            CreateSelectableTraces(results, results.ThermalSourceNames, TransientTraceType.ThermalSource, lineStyle);
-            CreateSelectableTraces(results, results.FrontSkinPointNames, TransientTraceType.FrontSkinPoint, lineStyle);
-            CreateSelectableTraces(results, results.BackSkinPointNames, TransientTraceType.BackSkinPoint, lineStyle);
-            CreateSelectableTraces(results, results.SourceNames, TransientTraceType.Source, lineStyle);
+            CreateSelectableTraces(results, results.ThermalSensorsNames, TransientTraceType.ThermalSensors, lineStyle);
+            CreateSelectableTraces(results, results.ThermalSourceNames, TransientTraceType.ThermalSources, lineStyle);
+            CreateSelectableTraces(results, results.FrontSkinPointNames, TransientTraceType.FrontSkinPoints, lineStyle);
+            CreateSelectableTraces(results, results.BackSkinPointNames, TransientTraceType.BackSkinPoints, lineStyle);
+            CreateSelectableTraces(results, results.SourceNames, TransientTraceType.Sources, lineStyle);
         }
 
         /// <summary>
@@ -1192,19 +1192,19 @@ namespace Intel.NORLAVEX.TTC.ViewModels
         {
             // Trace types with no names are harmless, because SelectHighestTrace does nothing when
             // no trace matches. Power profile traces are selected only while they are displayed.
-            SelectHighestTrace(results, TransientTraceType.ThermalSensor);
+            SelectHighestTrace(results, TransientTraceType.ThermalSensors);
 
             if (results.ThermalSourceNames.Count > 0)
             {
-                SelectHighestTrace(results, TransientTraceType.ThermalSource);
+                SelectHighestTrace(results, TransientTraceType.ThermalSources);
             }
 
-            SelectHighestTrace(results, TransientTraceType.FrontSkinPoint);
-            SelectHighestTrace(results, TransientTraceType.BackSkinPoint);
+            SelectHighestTrace(results, TransientTraceType.FrontSkinPoints);
+            SelectHighestTrace(results, TransientTraceType.BackSkinPoints);
 
             if (DisplayPowerProfileTraces)
             {
-                SelectHighestTrace(results, TransientTraceType.Source);
+                SelectHighestTrace(results, TransientTraceType.Sources);
             }
         }
 
@@ -1267,8 +1267,8 @@ namespace Intel.NORLAVEX.TTC.ViewModels
 
             // Power profile (Source) traces go on the right-hand power axis. Every other type,
             // including thermal events, goes on the temperature axis.
-            YAxis yAxis = traceItem.TraceType == TransientTraceType.Source ? YAxis.SecondaryYAxis :
-                (traceItem.TraceType == TransientTraceType.ThermalEvent ? YAxis.PrimaryYAxis : YAxis.PrimaryYAxis);
+            YAxis yAxis = traceItem.TraceType == TransientTraceType.Sources ? YAxis.SecondaryYAxis :
+                (traceItem.TraceType == TransientTraceType.ThermalEvents ? YAxis.PrimaryYAxis : YAxis.PrimaryYAxis);
 
             // Runs later through InvokeDelayedAction. The axis choice and data are captured now,
             // while styles are read when it runs. LineStyle and ScatterStyle are cast to int and
@@ -1285,12 +1285,12 @@ namespace Intel.NORLAVEX.TTC.ViewModels
                 {
                     Name = traceItem.Name,
                     Title = traceItem.SeriesTitle,
-                    Type = traceItem.TraceType == TransientTraceType.ThermalEvent ? ObservableSeriesType.Scatter : ObservableSeriesType.Line,
+                    Type = traceItem.TraceType == TransientTraceType.ThermalEvents ? ObservableSeriesType.Scatter : ObservableSeriesType.Line,
                     DataSeries = seriesData,
                     AxisName = yAxis.ToString(),
                     PolylineStyle = lineStyle,
                     ScatterDataPointStyle = scatterStyle,
-                    LegendItemStyle = traceItem.TraceType == TransientTraceType.ThermalEvent ? scatterLegendStyle : lineLegendStyle,
+                    LegendItemStyle = traceItem.TraceType == TransientTraceType.ThermalEvents ? scatterLegendStyle : lineLegendStyle,
                     Tag = traceItem.CalculatedResults
                 };
 
@@ -1298,7 +1298,7 @@ namespace Intel.NORLAVEX.TTC.ViewModels
 
                 // Ambient and other thermalesque traces enter the threshold list when charted,
                 // even though ambient items are never in the selectable lists.
-                if (!SelectableTraceLists[traceItem.CalculatedResults][TransientTraceType.Threshold].Contains(traceItem) &&
+                if (!SelectableTraceLists[traceItem.CalculatedResults][TransientTraceType.ThresholdEvents].Contains(traceItem) &&
                     IsThresholdableTraceType(traceItem.TraceType))
                 {
                     AddThresholdListEntry(traceItem);
@@ -1309,19 +1309,19 @@ namespace Intel.NORLAVEX.TTC.ViewModels
                     SetYAxisMaximumAndMinimums();
                 }
 
-                if (traceItem.TraceType == TransientTraceType.ThermalEvent)
+                if (traceItem.TraceType == TransientTraceType.ThermalEvents)
                 {
                     // Dictionary.Add throws if these results already have an entry. Each results
                     // set may have only one charted thermal-events item and one ambient item at a
                     // time until RemoveSeries drops it.
                     ChartedThermalEventSeries.Add(traceItem.CalculatedResults, traceItem);
                 }
-                else if (traceItem.TraceType == TransientTraceType.AmbientTemperature)
+                else if (traceItem.TraceType == TransientTraceType.Ambient)
                 {
                     ChartedAmbientSeries.Add(traceItem.CalculatedResults, traceItem);
                 }
 
-                if (ResultsTraceDisplayActivated != null && traceItem.TraceType != TransientTraceType.Threshold)
+                if (ResultsTraceDisplayActivated != null && traceItem.TraceType != TransientTraceType.ThresholdEvents)
                 {
                     // The sender passed is the trace item, not this view model.
                     ResultsTraceDisplayActivated(traceItem, new ResultsTraceDisplayActivatedEventArgs());
@@ -1350,19 +1350,19 @@ namespace Intel.NORLAVEX.TTC.ViewModels
             {
                 ChartedSeriesCollection.Remove(targetSeries);
 
-                if (SelectableTraceLists[traceItem.CalculatedResults][TransientTraceType.Threshold].Contains(traceItem))
+                if (SelectableTraceLists[traceItem.CalculatedResults][TransientTraceType.ThresholdEvents].Contains(traceItem))
                 {
-                    SelectableTraceLists[traceItem.CalculatedResults][TransientTraceType.Threshold].Remove(traceItem);
+                    SelectableTraceLists[traceItem.CalculatedResults][TransientTraceType.ThresholdEvents].Remove(traceItem);
                 }
 
                 SetYAxisMaximumAndMinimums();
 
-                if (traceItem.TraceType == TransientTraceType.ThermalEvent)
+                if (traceItem.TraceType == TransientTraceType.ThermalEvents)
                 {
                     ChartedThermalEventSeries.Remove(traceItem.CalculatedResults);
                 }
 
-                if (traceItem.TraceType == TransientTraceType.AmbientTemperature)
+                if (traceItem.TraceType == TransientTraceType.Ambient)
                 {
                     ChartedAmbientSeries.Remove(traceItem.CalculatedResults);
                 }
@@ -1378,7 +1378,7 @@ namespace Intel.NORLAVEX.TTC.ViewModels
             // the flag back on charts them again.
             CalculatedResultsList.Apply(results =>
                 {
-                    var item = SelectableTraceLists[results][TransientTraceType.Source];
+                    var item = SelectableTraceLists[results][TransientTraceType.Sources];
                     if (item == null) return;
 
                     item.Apply(traceItem =>
@@ -1387,7 +1387,7 @@ namespace Intel.NORLAVEX.TTC.ViewModels
 
                             if (DisplayPowerProfileTraces)
                             {
-                                AddSeries(traceItem, results.GetTraceSeries(TransientTraceType.Source, traceItem.Name));
+                                AddSeries(traceItem, results.GetTraceSeries(TransientTraceType.Sources, traceItem.Name));
                             }
                             else
                             {
@@ -1452,7 +1452,7 @@ namespace Intel.NORLAVEX.TTC.ViewModels
                     }
                     else if (observableSeries.Name == "Ambient")
                     {
-                        observableSeries.Title = GetSeriesTitle(results.MultiIdentifier, "Ambient", TransientTraceType.AmbientTemperature);
+                        observableSeries.Title = GetSeriesTitle(results.MultiIdentifier, "Ambient", TransientTraceType.Ambient);
                         ChartedAmbientSeries[results].SeriesTitle = observableSeries.Title;
                     }
                     else
@@ -1489,9 +1489,9 @@ namespace Intel.NORLAVEX.TTC.ViewModels
             // Ambient, thermal-event and threshold traces are charted by this view model rather
             // than chosen from lists, so they have no selectable list.
             List<TransientTraceType> selectableTraceTypes = EnumExtensions.EnumToList<TransientTraceType>();
-            selectableTraceTypes.Remove(TransientTraceType.AmbientTemperature);
-            selectableTraceTypes.Remove(TransientTraceType.ThermalEvent);
-            selectableTraceTypes.Remove(TransientTraceType.Threshold);
+            selectableTraceTypes.Remove(TransientTraceType.Ambient);
+            selectableTraceTypes.Remove(TransientTraceType.ThermalEvents);
+            selectableTraceTypes.Remove(TransientTraceType.ThresholdEvents);
             return selectableTraceTypes;
         }
 
@@ -1518,16 +1518,16 @@ namespace Intel.NORLAVEX.TTC.ViewModels
         {
             switch (traceType)
             {
-                case TransientTraceType.ThermalSensor:
-                case TransientTraceType.FrontSkinPoint:
-                case TransientTraceType.BackSkinPoint:
-                case TransientTraceType.AmbientTemperature:
-                case TransientTraceType.ThermalEvent:
-                case TransientTraceType.Threshold:
+                case TransientTraceType.ThermalSensors:
+                case TransientTraceType.FrontSkinPoints:
+                case TransientTraceType.BackSkinPoints:
+                case TransientTraceType.Ambient:
+                case TransientTraceType.ThermalEvents:
+                case TransientTraceType.ThresholdEvents:
                     return string.Empty;
-                case TransientTraceType.ThermalSource:
+                case TransientTraceType.ThermalSources:
                     return " (TS)";
-                case TransientTraceType.Source:
+                case TransientTraceType.Sources:
                     return " (PP)";
                 default:
                     return string.Empty;
@@ -1543,7 +1543,7 @@ namespace Intel.NORLAVEX.TTC.ViewModels
         private string GetThermalEventsSeriesTitle(ICalculatedResults results, bool isMultiResultMode)
         {
             // Single mode always shows "Thermal Events". Multi mode adds the "n) " prefix.
-            return !isMultiResultMode ? "Thermal Events" : GetSeriesTitle(results.MultiIdentifier, "Thermal Events", TransientTraceType.ThermalEvent);
+            return !isMultiResultMode ? "Thermal Events" : GetSeriesTitle(results.MultiIdentifier, "Thermal Events", TransientTraceType.ThermalEvents);
         }
 
         /// <summary>

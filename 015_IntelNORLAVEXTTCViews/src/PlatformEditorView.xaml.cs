@@ -363,11 +363,11 @@ namespace Intel.NORLAVEX.TTC.Views
             {
                 if (Object.Equals(sender, RBPortrait))
                 {
-                    viewModel.SkinMapOrientation = MapOrientation.PORTRAIT;
+                    viewModel.SkinMapOrientation = MapOrientation.Portrait;
                 }
                 else if (Object.Equals(sender, RBLandscape))
                 {
-                    viewModel.SkinMapOrientation = MapOrientation.LANDSCAPE;
+                    viewModel.SkinMapOrientation = MapOrientation.Landscape;
                 }
                 else
                 {
@@ -492,12 +492,12 @@ namespace Intel.NORLAVEX.TTC.Views
             if (viewModel != null)
             {
 
-                RBPortrait.IsChecked = viewModel.SkinMapOrientation == MapOrientation.PORTRAIT;
-                RBLandscape.IsChecked = viewModel.SkinMapOrientation == MapOrientation.LANDSCAPE;
+                RBPortrait.IsChecked = viewModel.SkinMapOrientation == MapOrientation.Portrait;
+                RBLandscape.IsChecked = viewModel.SkinMapOrientation == MapOrientation.Landscape;
 
                 if (viewModel.SelectedSource != null)
                 {
-                    this.DependentSourceInfoPanel.IsEnabled = viewModel.SelectedSource.Type == Enums.EditableSourceType.DEPENDENT;
+                    this.DependentSourceInfoPanel.IsEnabled = viewModel.SelectedSource.Type == Enums.EditableSourceType.Dependent;
                 }
                 RefreshUseCaseValueListItems();
             }

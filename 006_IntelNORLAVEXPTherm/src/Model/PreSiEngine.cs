@@ -133,7 +133,7 @@ namespace Intel.NORLAVEX.PTherm.Model
 
             // Find the signal that stabilizes first
             string name = "";
-            TransientTraceType type = TransientTraceType.Unknown;
+            TransientTraceType type = TransientTraceType.NoneSkinPoints;
             double min_ratio = double.PositiveInfinity;
             double max_time = 0;
 
@@ -218,11 +218,11 @@ namespace Intel.NORLAVEX.PTherm.Model
                 // Source value precedence: an explicit value first, then the last option, then the
                 // upper limit, and otherwise 0.
                 if (source.Value != null) row.AddSourceValue(source.Name, source.Value.Value);
-                else if (source.GetEditMode(true) == PowerProfileSourceEditMode.Options)
+                else if (source.GetEditMode(true) == PowerProfileSourceEditMode.UserOptions)
                 {
                     row.AddSourceValue(source.Name, source.GetOptions().Last().Value);
                 }
-                else if (source.GetEditMode(true) == PowerProfileSourceEditMode.Simple && source.UpperLimit != null)
+                else if (source.GetEditMode(true) == PowerProfileSourceEditMode.ValueRange && source.UpperLimit != null)
                 {
                     row.AddSourceValue(source.Name, source.UpperLimit.Value);
                 }
@@ -454,7 +454,7 @@ namespace Intel.NORLAVEX.PTherm.Model
             int num_src = tsources.Count;
 
             // Get path for hotspot
-            var hotspot_path = platform.GetConstantPath(TransientTraceType.FrontSkin, TransientConstantsType.Cooling, skin_point);
+            var hotspot_path = platform.GetConstantPath(TransientTraceType.FrontSkinPoints, TransientConstantsType.Cooling, skin_point);
             var hotspot_path0 = platform.GetConstantPath(TransientTraceType.Ambient, TransientConstantsType.Heating, skin_point);
             if (hotspot_path.GetNodes().Count != num_src || hotspot_path0.GetNodes().Count != num_src) throw new Exception("Inconsistent characterization for skin point " + skin_point);
 
@@ -502,8 +502,8 @@ namespace Intel.NORLAVEX.PTherm.Model
             // The checks run in this order, so a name found in more than one list resolves to the
             // first match.
             if (platform.ThermalSensorNames.Contains(traceName)) return TransientTraceType.Ambient;
-            if (platform.FrontSkinPointNames.Contains(traceName)) return TransientTraceType.FrontSkin;
-            if (platform.BackSkinPointNames.Contains(traceName)) return TransientTraceType.BackSkin;
+            if (platform.FrontSkinPointNames.Contains(traceName)) return TransientTraceType.FrontSkinPoints;
+            if (platform.BackSkinPointNames.Contains(traceName)) return TransientTraceType.BackSkinPoints;
 
             throw new Exception("Unknown signal type: " + traceName);
         }

@@ -36,7 +36,7 @@ namespace Intel.NORLAVEX.TTC.CurveFitWizard.CurveFitModel
             // ThermalRBGroup_1, so checking a button in one row never unchecks buttons in another
             // row.
             int thisGroupID = ++_nextGroupID;
-            _editMode = TransientTraceType.None;
+            _editMode = TransientTraceType.NoneSkinPoints;
             SensorSkinRadioButtonGroup = string.Format("ThermalRBGroup_{0}", thisGroupID);
         }
 
@@ -59,26 +59,26 @@ namespace Intel.NORLAVEX.TTC.CurveFitWizard.CurveFitModel
         /// </summary>
         public bool IsThermalSensor
         {
-            get { return _editMode == TransientTraceType.ThermalSensor; }
-            set { if (value) EditMode = TransientTraceType.ThermalSensor; }
+            get { return _editMode == TransientTraceType.ThermalSensors; }
+            set { if (value) EditMode = TransientTraceType.ThermalSensors; }
         }
 
         public bool IsFrontSkinPoint
         {
-            get { return _editMode == TransientTraceType.FrontSkinPoint; }
-            set { if (value) EditMode = TransientTraceType.FrontSkinPoint; }
+            get { return _editMode == TransientTraceType.FrontSkinPoints; }
+            set { if (value) EditMode = TransientTraceType.FrontSkinPoints; }
         }
 
         public bool IsBackSkinPoint
         {
-            get { return _editMode == TransientTraceType.BackSkinPoint; }
-            set { if (value) EditMode = TransientTraceType.BackSkinPoint; }
+            get { return _editMode == TransientTraceType.BackSkinPoints; }
+            set { if (value) EditMode = TransientTraceType.BackSkinPoints; }
         }
 
         public bool IsNoneSkinPoint
         {
-            get { return _editMode == TransientTraceType.None; }
-            set { if (value) EditMode = TransientTraceType.None; }
+            get { return _editMode == TransientTraceType.NoneSkinPoints; }
+            set { if (value) EditMode = TransientTraceType.NoneSkinPoints; }
         }
 
         protected void OnPropertyChanged(string name)

@@ -455,15 +455,15 @@ namespace Intel.NORLAVEX.TTC.Interfaces.Results
             // across every point of that skin side, not one series. With no points of that side,
             // Max throws on the empty sequence.
             if (sensor == "BackSkin")
-                return results.BackSkinPointNames.Select(name => results.GetTraceSeries(TransientTraceType.BackSkin, name).Last().YValue).Max();
+                return results.BackSkinPointNames.Select(name => results.GetTraceSeries(TransientTraceType.BackSkinPoints, name).Last().YValue).Max();
             if (sensor == "FrontSkin")
-                return results.FrontSkinPointNames.Select(name => results.GetTraceSeries(TransientTraceType.FrontSkin, name).Last().YValue).Max();
+                return results.FrontSkinPointNames.Select(name => results.GetTraceSeries(TransientTraceType.FrontSkinPoints, name).Last().YValue).Max();
 
             // Other names are looked up as Thermal, then FrontSkin, then BackSkin, and the first
             // type that returns a series wins. A sensor name shared between types therefore always
             // resolves to the Thermal series.
             List<Common.Interfaces.IDataPoint> res = null;
-            foreach (var type in new[] { TransientTraceType.Thermal, TransientTraceType.FrontSkin, TransientTraceType.BackSkin })
+            foreach (var type in new[] { TransientTraceType.ThermalSensors, TransientTraceType.FrontSkinPoints, TransientTraceType.BackSkinPoints })
             {
                 res = results.GetTraceSeries(type, sensor);
                 // This relies on GetTraceSeries returning null for an unknown name; an empty list

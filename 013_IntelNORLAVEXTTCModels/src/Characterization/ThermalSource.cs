@@ -26,13 +26,11 @@ namespace Intel.NORLAVEX.TTC.Models.Characterization
         /// <summary>
         /// The default thermal capacitor value (C/W), measured in J/C.
         /// </summary>
-        [XmlIgnore]
         public double DefaultThermalCapacitance { get; set; }
 
         /// <summary>
         /// The list of known thermal maps.
         /// </summary>
-        [XmlIgnore]
         public List<ThermalCapacitanceMap> ThermalCapacitanceMaps { get; set; }
 
         /// <summary>

@@ -88,16 +88,16 @@ namespace Intel.NORLAVEX.TTC.Models.Characterization
         public TransientTraceType? FindTraceType(string traceName)
         {
             if (ThermalSensorNames.Contains(traceName))
-                return TransientTraceType.ThermalSensor;
+                return TransientTraceType.ThermalSensors;
 
             if (ThermalSourceNames.Contains(traceName))
-                return TransientTraceType.ThermalSource;
+                return TransientTraceType.ThermalSources;
 
             if (FrontSkinPointNames.Contains(traceName))
-                return TransientTraceType.FrontSkinPoint;
+                return TransientTraceType.FrontSkinPoints;
 
             if (BackSkinPointNames.Contains(traceName))
-                return TransientTraceType.BackSkinPoint;
+                return TransientTraceType.BackSkinPoints;
 
             return null;
         }
@@ -106,15 +106,13 @@ namespace Intel.NORLAVEX.TTC.Models.Characterization
         {
             switch (locationType)
             {
-                case TransientTraceType.ThermalSensor:
+                case TransientTraceType.ThermalSensors:
                     return ThermalSensorNames;
-                // Resistance traces are keyed by the same names as thermal sources.
-                case TransientTraceType.ThermalSourceResistances:
-                case TransientTraceType.ThermalSource:
+                case TransientTraceType.ThermalSources:
                     return ThermalSourceNames;
-                case TransientTraceType.FrontSkinPoint:
+                case TransientTraceType.FrontSkinPoints:
                     return FrontSkinPointNames;
-                case TransientTraceType.BackSkinPoint:
+                case TransientTraceType.BackSkinPoints:
                     return BackSkinPointNames;
             }
 

@@ -79,15 +79,15 @@ namespace Intel.NORLAVEX.TTC.Models.Characterization
         {
             get
             {
-                if (Type == NumericalModelType.Quadratic)
+                if (Type == NumericalModelType.SixthOrder)
                 {
                     return 6;
                 }
-                else if (Type == NumericalModelType.Linear)
+                else if (Type == NumericalModelType.ThirdOrder)
                 {
                     return 3;
                 }
-                else if (Type == NumericalModelType.Constant)
+                else if (Type == NumericalModelType.FirstOrder)
                 {
                     return 1;
                 }

@@ -151,25 +151,25 @@ namespace Intel.NORLAVEX.TTC.Models.Characterization
             // gives Constant.
             if (isUseCaseSource == false)
             {
-                return PowerProfileSourceEditMode.ThermalUseCase;
+                return PowerProfileSourceEditMode.PresetValue;
             }
 
             if (IsDutyCycle)
             {
-                return PowerProfileSourceEditMode.FluffyParameter;
+                return PowerProfileSourceEditMode.DutyCycle;
             }
 
             if (Value != null)
             {
-                return PowerProfileSourceEditMode.Constant;
+                return PowerProfileSourceEditMode.PresetValue;
             }
 
             if (GetOptions().Count > 0)
             {
-                return PowerProfileSourceEditMode.Options;
+                return PowerProfileSourceEditMode.UserOptions;
             }
 
-            return PowerProfileSourceEditMode.Range;
+            return PowerProfileSourceEditMode.ValueRange;
         }
 
         /// <summary>
@@ -183,17 +183,17 @@ namespace Intel.NORLAVEX.TTC.Models.Characterization
             PowerProfileSourceEditMode mode = GetEditMode(true);
             switch (mode)
             {
-                case PowerProfileSourceEditMode.Constant:
+                case PowerProfileSourceEditMode.PresetValue:
                     clipboardData.Add(String.Format("{0:F4}", Value));
                     break;
 
-                case PowerProfileSourceEditMode.Range:
+                case PowerProfileSourceEditMode.ValueRange:
                     // A null limit formats as empty text. For example, a lower limit of 1.5 and no
                     // upper limit gives "1.5000-".
                     clipboardData.Add(String.Format("{0:F4}-{1:F4}", LowerLimit, UpperLimit));
                     break;
 
-                case PowerProfileSourceEditMode.Options:
+                case PowerProfileSourceEditMode.UserOptions:
                     // Writes one line per option as "name;value". For example, an option named Low
                     // with value 2 gives "Low;2.0000".
                     clipboardData.AddRange(Options.Select(o => String.Format("{0};{1:F4}", o.Name, o.Value)));

@@ -2,7 +2,6 @@ using System.IO;
 using System.Xml;
 using Intel.NORLAVEX.Common.Models;
 using Intel.NORLAVEX.Common.Extensions;
-using Intel.NORLAVEX.Common.Models.Serializers;
 using Intel.NORLAVEX.Common.Utilities;
 using Intel.NORLAVEX.Framework.DocumentModel;
 using Intel.NORLAVEX.TTC.Interfaces.Characterization;

@@ -136,7 +136,7 @@ namespace Intel.NORLAVEX.TTC.Models.DocumentModel
 
             if (powerProfileElement != null)
             {
-				this.Simulation.PowerProfile = new Common.Models.ConfigFile(this.ParseRelativePath<IProject>(powerProfileElement.GetAttribute("Path")));
+				this.Simulation.PowerProfile = new Intel.NORLAVEX.Common.Models.ConfigFile(this.ParseRelativePath<IProject>(powerProfileElement.GetAttribute("Path")));
             }
 
             var thermalPolicyElement = Serialization.GetChildElement(elem, "ThermalPolicy");
@@ -148,9 +148,9 @@ namespace Intel.NORLAVEX.TTC.Models.DocumentModel
                 // This must match the literal written by SaveState; any other value is resolved as
                 // a path relative to the project.
                 if (path != "None")
-                    this.Simulation.ThermalManagementPolicy = new Common.Models.ConfigFile(this.ParseRelativePath<IProject>(path));
+                    this.Simulation.ThermalManagementPolicy = new Intel.NORLAVEX.Common.Models.ConfigFile(this.ParseRelativePath<IProject>(path));
                 else
-                    this.Simulation.ThermalManagementPolicy = new Common.Models.ConfigFile(new Common.Models.FileSource("None"));                    
+                    this.Simulation.ThermalManagementPolicy = new Intel.NORLAVEX.Common.Models.ConfigFile(new Intel.NORLAVEX.Common.Models.FileSource("None"));                    
             }
 
             base.RestoreState(elem);

@@ -145,7 +145,7 @@ namespace Intel.NORLAVEX.TTC.Models.DocumentModel
 
 				var source = LibraryPathResolver.Parse(path, this.BaseDirectory );
 
-				var platfrom = new Common.Models.ConfigFile(source);
+				var platfrom = new Intel.NORLAVEX.Common.Models.ConfigFile(source);
 
                 // Assigning Platform creates and inserts the characterization item if the project
                 // has none.

@@ -13,7 +13,7 @@ namespace Intel.NORLAVEX.TTC.Models.LibrarySources
         public PowerBossCharacterizations()
             : base("PowerBossCharacterizations", "*.xml")
         {
-            ItemType = "document/PowerBossCharacterization";
+            ItemType = "document/powerbosscharacterization";
         }
     }
 }

@@ -162,20 +162,20 @@ namespace Intel.NORLAVEX.TTC.Models.PlatformEditor
 
         public bool EditModeIsValue
         {
-            get { return EditMode == PowerProfileSourceEditMode.Value; }
+            get { return EditMode == PowerProfileSourceEditMode.PresetValue; }
             // Ignores false, so unchecking a radio button never changes the mode; only checking
             // one does.
-            set { if (value) EditMode = PowerProfileSourceEditMode.Value; }
+            set { if (value) EditMode = PowerProfileSourceEditMode.PresetValue; }
         }
         public bool EditModeIsRange
         {
-            get { return EditMode == PowerProfileSourceEditMode.Range; }
-            set { if (value) EditMode = PowerProfileSourceEditMode.Range; }
+            get { return EditMode == PowerProfileSourceEditMode.ValueRange; }
+            set { if (value) EditMode = PowerProfileSourceEditMode.ValueRange; }
         }
         public bool EditModeIsOptions
         {
-            get { return EditMode == PowerProfileSourceEditMode.Options; }
-            set { if (value) EditMode = PowerProfileSourceEditMode.Options; }
+            get { return EditMode == PowerProfileSourceEditMode.UserOptions; }
+            set { if (value) EditMode = PowerProfileSourceEditMode.UserOptions; }
         }
 
         public PowerProfileSourceEditMode EditMode
@@ -191,13 +191,13 @@ namespace Intel.NORLAVEX.TTC.Models.PlatformEditor
                     // non-null.
                     switch (value)
                     {
-                        case PowerProfileSourceEditMode.Unknown:
+                        case PowerProfileSourceEditMode.Disabled:
                             Value = null;
                             UpperLimit = null;
                             LowerLimit = null;
                             Options = null;
                             break;
-                        case PowerProfileSourceEditMode.Value:
+                        case PowerProfileSourceEditMode.PresetValue:
                             if (Source.Value == null)
                                 Value = 0;
 
@@ -205,7 +205,7 @@ namespace Intel.NORLAVEX.TTC.Models.PlatformEditor
                             LowerLimit = null;
                             Options = null;
                             break;
-                        case PowerProfileSourceEditMode.Range:
+                        case PowerProfileSourceEditMode.ValueRange:
                             Value = null;
 
                             if (Source.LowerLimit == null)
@@ -216,7 +216,7 @@ namespace Intel.NORLAVEX.TTC.Models.PlatformEditor
 
                             Options = null;
                             break;
-                        case PowerProfileSourceEditMode.Options:
+                        case PowerProfileSourceEditMode.UserOptions:
                             Value = null;
                             UpperLimit = null;
                             LowerLimit = null;

@@ -171,7 +171,7 @@ namespace Intel.NORLAVEX.TTC.Models.PlatformEditor
                 };
 
                 //create sources for the new use case
-                foreach (var s in sources.Where(s => s.Type == EditableSourceType.ThermalSensor))
+                foreach (var s in sources.Where(s => s.Type == EditableSourceType.Thermal))
                 {
                     // Only thermal sensor sources get a zero-valued entry in a new use case; other
                     // source types have none, so their clip text is skipped when parsing.

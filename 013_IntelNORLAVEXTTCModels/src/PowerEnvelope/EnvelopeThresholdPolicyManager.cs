@@ -118,7 +118,7 @@ namespace Intel.NORLAVEX.TTC.Models.PowerEnvelope
             _previousInternalTemps = new Dictionary<PowerEnvelopeThreshold, Dictionary<string, double>>();
             _currentInternalTemps = new Dictionary<PowerEnvelopeThreshold, Dictionary<string, double>>();
             _internalTempsAtFirstThreshold = new Dictionary<string, double>();
-            OperationZone = PowerEnvelopeOperationZone.Inactive;
+            OperationZone = PowerEnvelopeOperationZone.Sustained;
             // Requires Profile to be set here, since ResetTime reads its times and final row.
             ResetTime();
         }
@@ -167,6 +167,7 @@ namespace Intel.NORLAVEX.TTC.Models.PowerEnvelope
         {
             // Throws if the profile had no times, since the list is then empty.
             double initialTime = _iteratingTimes[0];
+            _iteratingTimeIndex++;
             return initialTime;
         }
 
@@ -193,7 +194,7 @@ namespace Intel.NORLAVEX.TTC.Models.PowerEnvelope
             // temperatures being reported.
             RecordSteadyStateTraces();
             RollThresholdTemps();
-            // Returns the index before incrementing, so the first call yields 0.
+            // Returns the index before incrementing, so the first call after PopInitialTime yields 1.
             return _iteratingTimeIndex++;
         }
 
@@ -239,18 +240,18 @@ namespace Intel.NORLAVEX.TTC.Models.PowerEnvelope
                 if (_passedThresholds.Any(t => t.TraceType == TransientTraceType.TimeToTPeak || 
                                                t.TraceType == TransientTraceType.PeakPower))
                 {
-                    OperationZone = PowerEnvelopeOperationZone.Constrained;
+                    OperationZone = PowerEnvelopeOperationZone.SocLimited;
                 }
                 else
                 {
-                    OperationZone = PowerEnvelopeOperationZone.Unconstrained;
+                    OperationZone = PowerEnvelopeOperationZone.SkinLimited;
                 }
 
 
                 foreach (var kvp in _previousInternalTemps)
                 {
                     _envelopeResults.SetTraceValue(
-                        EnvelopeTraceType.SteadyState, 
+                        EnvelopeTraceType.ThresholdOperationTemperature, 
                         kvp.Key.TraceType,
                         _sweepPowerLevel,
                         kvp.Value.Values.Max(),

@@ -414,7 +414,7 @@ namespace Intel.NORLAVEX.TTC.Models.PowerEnvelope
 
             #endregion
 
-            return profileConfig.GetPowerProfile(suppressMessages:  false);
+            return profileConfig.GetPowerProfile(reload: false);
         }
 
         /// <summary>
@@ -455,7 +455,7 @@ namespace Intel.NORLAVEX.TTC.Models.PowerEnvelope
 
             #endregion
 
-            return profileConfig.GetPowerProfile(suppressMessages: false);
+            return profileConfig.GetPowerProfile(reload: false);
         }
 
         /// <summary>
@@ -536,7 +536,7 @@ namespace Intel.NORLAVEX.TTC.Models.PowerEnvelope
                                                             && t.TraceType != TransientTraceType.MSPausePulse))
             {
                 PendingEnvelopeResults.SetTraceValue(
-                    EnvelopeTraceType.Sustained,
+                    EnvelopeTraceType.SustainedOperationTemperature,
                     threshold.TraceType,
                     powerLevel,
                     threshold.ProjectedSteadyState.FindMaximumTemperature(sweepStepIndex),
@@ -560,13 +560,13 @@ namespace Intel.NORLAVEX.TTC.Models.PowerEnvelope
                                                             && t.TraceType != TransientTraceType.MSPausePulse))
             {
                 var maxTemp = PendingEnvelopeResults.GetFirstTraceValue(
-                    EnvelopeTraceType.Limited,
+                    EnvelopeTraceType.ThresholdOperationTemperature,
                     threshold.TraceType,
                     threshold.LimitedTraceName);
 
                 if (maxTemp != null)
                     PendingEnvelopeResults.SetTraceValue(
-                        EnvelopeTraceType.Sustained,
+                        EnvelopeTraceType.SustainedOperationTemperature,
                         threshold.TraceType,
                         powerLevel,
                         maxTemp.Value,
@@ -614,7 +614,7 @@ namespace Intel.NORLAVEX.TTC.Models.PowerEnvelope
 
             CalculationEngine.TimeChanged += CalculationEngineTimeChanged;
 
-            Characterization = CharacterizationFile.GetCharacterization(suppressMessages: false);
+            Characterization = CharacterizationFile.GetCharacterization(reload: false);
             
             // Set on the worker thread, so bound listeners are notified from there.
             CalculationsInProgress = true;
@@ -653,7 +653,7 @@ namespace Intel.NORLAVEX.TTC.Models.PowerEnvelope
             #endregion
 
             // Reload the characterization for an untainted run
-            Characterization = CharacterizationFile.GetCharacterization(suppressMessages: false);
+            Characterization = CharacterizationFile.GetCharacterization(reload: true);
 
             #region Calculate "projected" steady-state temps
 
@@ -879,7 +879,7 @@ namespace Intel.NORLAVEX.TTC.Models.PowerEnvelope
                 Location = CurrentProfilePath
             };
 
-            CurrentProfile = CurrentProfileConfigFile.GetPowerProfile(suppressMessages: false);
+            CurrentProfile = CurrentProfileConfigFile.GetPowerProfile(reload: false);
 
             #endregion
         }

@@ -195,7 +195,7 @@ namespace Intel.NORLAVEX.TTC.Models.PowerEnvelope
             PowerEnvelopeDataSet point_data = new PowerEnvelopeDataSet();
             
             point_data.TraceName = threshold.ThresholdName;
-            point_data.EnvelopeType = EnvelopeTraceType.PowerEnvelope;
+            point_data.EnvelopeType = EnvelopeTraceType.TimeToThreshold;
             point_data.TraceData = new List<DataPoint>();
             point_data.TransientType = threshold.TraceType;
             point_data.TimeToResultsType = TimeToResultsType.ResultsBelowThreshold;
@@ -272,7 +272,7 @@ namespace Intel.NORLAVEX.TTC.Models.PowerEnvelope
             PowerEnvelopeDataSet cvx_hull = new PowerEnvelopeDataSet();
 
             cvx_hull.TraceName = trace_name;
-            cvx_hull.EnvelopeType = EnvelopeTraceType.PowerEnvelope;
+            cvx_hull.EnvelopeType = EnvelopeTraceType.TimeToThreshold;
             cvx_hull.TraceData = new List<DataPoint>();
 
             if (results.DataSets.All(x => x.TimeToResultsType == TimeToResultsType.AllZeroTimeTo))
@@ -363,7 +363,7 @@ namespace Intel.NORLAVEX.TTC.Models.PowerEnvelope
 
         void SetSustainedTemperature(PowerEnvelopeResults results, PowerEnvelopeThreshold threshold, double power, double temperture)
         {
-            results.SetTraceValue(EnvelopeTraceType.TemperatureVsPower, threshold.TraceType, power, temperture, threshold.SustainedTraceName);
+            results.SetTraceValue(EnvelopeTraceType.SustainedOperationTemperature, threshold.TraceType, power, temperture, threshold.SustainedTraceName);
         }
 
         private IPowerProfileRow GetSlopePowerProfileRow(double sweep_src_pwr)

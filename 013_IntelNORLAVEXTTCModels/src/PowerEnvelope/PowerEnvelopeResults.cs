@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Intel.NORLAVEX.TTC.Interfaces.Characterization;
-using Intel.NORLAVEX.TTC.Interfaces.PowerEnvelope;
 using Intel.NORLAVEX.Common.Models;
 using System.IO;
 using System.Xml.Serialization;
@@ -141,7 +140,7 @@ namespace Intel.NORLAVEX.TTC.Models.PowerEnvelope
         /// </summary>
         public void VerifyData()
         {
-            var steadyBad = DataSets.All(ds => ds.EnvelopeType != EnvelopeTraceType.SteadyStateTemp);
+            var steadyBad = DataSets.All(ds => ds.EnvelopeType != EnvelopeTraceType.SustainedOperationTemperature);
             if (steadyBad)
                 throw new InvalidDataException("Could not find steady state trace data.");
         }
@@ -236,13 +235,13 @@ namespace Intel.NORLAVEX.TTC.Models.PowerEnvelope
                 }
                 else switch (source.EditMode)
                 {
-                    case PowerProfileSourceEditMode.FloatRange:
+                    case PowerProfileSourceEditMode.UserOptions:
                         tempParameter.UserParameter = source.SelectedUserOption.Name;
                         tempParameter.RawValueParameter = string.Format("{0:0.####}", source.SelectedUserOption.Value);
                         break;
                     // Compressible sources get a parameter with the name only, leaving both value
                     // fields null.
-                    case PowerProfileSourceEditMode.CompressibleThermalSource:
+                    case PowerProfileSourceEditMode.DutyCycle:
                         break;
                     default:
                         tempParameter.UserParameter = tempParameter.RawValueParameter =
@@ -578,12 +577,12 @@ namespace Intel.NORLAVEX.TTC.Models.PowerEnvelope
         /// </summary>
         private void SaveName(EnvelopeTraceType traceType, string traceName)
         {
-            if (traceType == EnvelopeTraceType.SteadyStateTemp)
+            if (traceType == EnvelopeTraceType.SustainedOperationTemperature)
             {
                 if (!SteadyStateNames.Contains(traceName))
                     SteadyStateNames.Add(traceName);
             }
-            if (traceType == EnvelopeTraceType.TimeToTemp)
+            if (traceType == EnvelopeTraceType.TimeToThreshold)
             {
                 if (!TimeToThresholdNames.Contains(traceName))
                     TimeToThresholdNames.Add(traceName);

@@ -226,7 +226,7 @@ namespace Intel.NORLAVEX.TTC.Models.PowerProfile
                 {
                     foreach (var source in PowerProfileSources)
                     {
-                        source.EditMode = Enums.PowerProfileSourceEditMode.NotInUse;
+                        source.EditMode = Enums.PowerProfileSourceEditMode.Disabled;
                         source.SelectedValue = 0;
                     }
                 }
@@ -251,9 +251,9 @@ namespace Intel.NORLAVEX.TTC.Models.PowerProfile
                     // skipped.
                     switch (existing.EditMode)
                     {
-                        case Enums.PowerProfileSourceEditMode.NotInUse:
+                        case Enums.PowerProfileSourceEditMode.Disabled:
                             continue;
-                        case Enums.PowerProfileSourceEditMode.Drop:
+                        case Enums.PowerProfileSourceEditMode.UserOptions:
                             break;
                         default:
                             continue;

@@ -162,7 +162,7 @@ namespace Intel.NORLAVEX.TTC.Models.PowerProfile
         /// </summary>
         public PowerProfileSource()
         {
-            EditMode = PowerProfileSourceEditMode.NotInUse;
+            EditMode = PowerProfileSourceEditMode.Disabled;
         }
         /// <summary>
         /// This constructor sets nothing, so EditMode keeps the enum default instead of NotInUse.
@@ -178,7 +178,7 @@ namespace Intel.NORLAVEX.TTC.Models.PowerProfile
 		public static ValidationResult ValidateSelectedUserOption(ISourceOption selectedUserOption, ValidationContext context)
 		{
 			var source = (PowerProfileSource)context.ObjectInstance;
-			if((source.EditMode == PowerProfileSourceEditMode.Drop)
+			if((source.EditMode == PowerProfileSourceEditMode.UserOptions)
 				&& selectedUserOption == null)
 			{
 				return new ValidationResult("Selection is required");

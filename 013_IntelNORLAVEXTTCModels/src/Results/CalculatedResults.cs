@@ -40,11 +40,11 @@ namespace Intel.NORLAVEX.TTC.Models.Results
             FrontSkinPointNames = new List<string>();
 
             _data[TransientTraceType.Sources] = new Dictionary<string, List<IDataPoint>>();
-            _data[TransientTraceType.ThermalSensor] = new Dictionary<string, List<IDataPoint>>();
-            _data[TransientTraceType.ThermalSource] = new Dictionary<string, List<IDataPoint>>();
-            _data[TransientTraceType.FSC] = new Dictionary<string, List<IDataPoint>>();
-            _data[TransientTraceType.BSC] = new Dictionary<string, List<IDataPoint>>();
-            _data[TransientTraceType.AmbientTemperature] = new Dictionary<string, List<IDataPoint>>();
+            _data[TransientTraceType.ThermalSensors] = new Dictionary<string, List<IDataPoint>>();
+            _data[TransientTraceType.ThermalSources] = new Dictionary<string, List<IDataPoint>>();
+            _data[TransientTraceType.FrontSkinPoints] = new Dictionary<string, List<IDataPoint>>();
+            _data[TransientTraceType.BackSkinPoints] = new Dictionary<string, List<IDataPoint>>();
+            _data[TransientTraceType.Ambient] = new Dictionary<string, List<IDataPoint>>();
         }
 
         public string Name { get; private set; }
@@ -181,13 +181,13 @@ namespace Intel.NORLAVEX.TTC.Models.Results
 
         #region Derived Properties
 
-        public string HottestThermalSensor { get { return GetHighestSeriesName(TransientTraceType.ThermalSensor); } }
+        public string HottestThermalSensor { get { return GetHighestSeriesName(TransientTraceType.ThermalSensors); } }
 
-        public string HottestThermalSource { get { return GetHighestSeriesName(TransientTraceType.ThermalSource); } }
+        public string HottestThermalSource { get { return GetHighestSeriesName(TransientTraceType.ThermalSources); } }
 
-        public string HottestFrontSkinPoint { get { return GetHighestSeriesName(TransientTraceType.FSC); } }
+        public string HottestFrontSkinPoint { get { return GetHighestSeriesName(TransientTraceType.FrontSkinPoints); } }
 
-        public string HottestBackSkinPoint { get { return GetHighestSeriesName(TransientTraceType.BSC); } }
+        public string HottestBackSkinPoint { get { return GetHighestSeriesName(TransientTraceType.BackSkinPoints); } }
 
         public string HighestSource { get { return GetHighestSeriesName(TransientTraceType.Sources); } }
 
@@ -200,9 +200,9 @@ namespace Intel.NORLAVEX.TTC.Models.Results
         {
             // Ambient temperature always has a single series named after the enum value, so any
             // passed name is ignored.
-            if (traceType == TransientTraceType.AmbientTemperature)
+            if (traceType == TransientTraceType.Ambient)
             {
-                traceName = TransientTraceType.AmbientTemperature.ToString();
+                traceName = TransientTraceType.Ambient.ToString();
             }
 
             // A non-ambient value with no name is dropped silently.
@@ -230,9 +230,9 @@ namespace Intel.NORLAVEX.TTC.Models.Results
 
         public List<IDataPoint> GetTraceSeries(TransientTraceType traceType, string traceName = null)
         {
-            if (traceType == TransientTraceType.AmbientTemperature)
+            if (traceType == TransientTraceType.Ambient)
             {
-                traceName = TransientTraceType.AmbientTemperature.ToString();
+                traceName = TransientTraceType.Ambient.ToString();
             }
 
             if (traceName == null)
@@ -402,7 +402,7 @@ namespace Intel.NORLAVEX.TTC.Models.Results
 
                 var ambientTemperature = ambientValue.ToDouble();
 
-                SetTraceValue(TransientTraceType.AmbientTemperature, time, ambientTemperature);
+                SetTraceValue(TransientTraceType.Ambient, time, ambientTemperature);
 
                 // Values map to names by position; a row with more values than header names throws
                 // ArgumentOutOfRangeException, and fewer values leaves later series shorter than
@@ -412,7 +412,7 @@ namespace Intel.NORLAVEX.TTC.Models.Results
                                          {
                                              var traceName = thermalSensorNames[index++];
                                              var temperature = valueText.ToDouble();
-                                             SetTraceValue(TransientTraceType.ThermalSensor, time, temperature, traceName);
+                                             SetTraceValue(TransientTraceType.ThermalSensors, time, temperature, traceName);
                                          });
 
                 index = 0;
@@ -420,7 +420,7 @@ namespace Intel.NORLAVEX.TTC.Models.Results
                 {
                     var traceName = thermalSourceNames[index++];
                     var temperature = valueText.ToDouble();
-                    SetTraceValue(TransientTraceType.ThermalSource, time, temperature, traceName);
+                    SetTraceValue(TransientTraceType.ThermalSources, time, temperature, traceName);
                 });
 
                 index = 0;
@@ -428,7 +428,7 @@ namespace Intel.NORLAVEX.TTC.Models.Results
                 {
                     var traceName = frontSkinPointNames[index++];
                     var temperature = valueText.ToDouble();
-                    SetTraceValue(TransientTraceType.FSC, time, temperature, traceName);
+                    SetTraceValue(TransientTraceType.FrontSkinPoints, time, temperature, traceName);
                 });
 
                 index = 0;
@@ -436,7 +436,7 @@ namespace Intel.NORLAVEX.TTC.Models.Results
                 {
                     var traceName = backSkinPointNames[index++];
                     var temperature = valueText.ToDouble();
-                    SetTraceValue(TransientTraceType.BSC, time, temperature, traceName);
+                    SetTraceValue(TransientTraceType.BackSkinPoints, time, temperature, traceName);
                 });
 
                 index = 0;
@@ -541,11 +541,11 @@ namespace Intel.NORLAVEX.TTC.Models.Results
 
             // add series data (this must be done last)
             CopySeries(TransientTraceType.Sources, copy);
-            CopySeries(TransientTraceType.FSC, copy);
-            CopySeries(TransientTraceType.BSC, copy);
-            CopySeries(TransientTraceType.ThermalSensor, copy);
-            CopySeries(TransientTraceType.ThermalSource, copy);
-            CopySeries(TransientTraceType.AmbientTemperature, copy);
+            CopySeries(TransientTraceType.FrontSkinPoints, copy);
+            CopySeries(TransientTraceType.BackSkinPoints, copy);
+            CopySeries(TransientTraceType.ThermalSensors, copy);
+            CopySeries(TransientTraceType.ThermalSources, copy);
+            CopySeries(TransientTraceType.Ambient, copy);
             return copy;
 
         }
@@ -591,25 +591,25 @@ namespace Intel.NORLAVEX.TTC.Models.Results
         {
             switch (traceType)
             {
-                case TransientTraceType.ThermalSensor:
+                case TransientTraceType.ThermalSensors:
                     if (!ThermalSensorsNames.Contains(traceName))
                     {
                         ThermalSensorsNames.Add(traceName);
                     }
                     break;
-                case TransientTraceType.ThermalSource:
+                case TransientTraceType.ThermalSources:
                     if (!ThermalSourceNames.Contains(traceName))
                     {
                         ThermalSourceNames.Add(traceName);
                     }
                     break;
-                case TransientTraceType.FSC:
+                case TransientTraceType.FrontSkinPoints:
                     if (!FrontSkinPointNames.Contains(traceName))
                     {
                         FrontSkinPointNames.Add(traceName);
                     }
                     break;
-                case TransientTraceType.BSC:
+                case TransientTraceType.BackSkinPoints:
                     if (!BackSkinPointNames.Contains(traceName))
                     {
                         BackSkinPointNames.Add(traceName);
@@ -683,15 +683,15 @@ namespace Intel.NORLAVEX.TTC.Models.Results
                 // Values are written with the invariant culture so that a comma decimal separator
                 // in the user culture cannot collide with the ", " cell delimiter.
                 List<string> resultChunks = new List<string> { time.ToString(CultureInfo.InvariantCulture), SERIES_SEPARATOR };
-                resultChunks.Add(GetTimeValue(TransientTraceType.AmbientTemperature, timeIndex).ToString(CultureInfo.InvariantCulture));
+                resultChunks.Add(GetTimeValue(TransientTraceType.Ambient, timeIndex).ToString(CultureInfo.InvariantCulture));
                 resultChunks.Add(SERIES_SEPARATOR);
-                resultChunks.AddRange(GetTimeValues(TransientTraceType.ThermalSensor, timeIndex));
+                resultChunks.AddRange(GetTimeValues(TransientTraceType.ThermalSensors, timeIndex));
                 resultChunks.Add(SERIES_SEPARATOR);
-                resultChunks.AddRange(GetTimeValues(TransientTraceType.ThermalSource, timeIndex));
+                resultChunks.AddRange(GetTimeValues(TransientTraceType.ThermalSources, timeIndex));
                 resultChunks.Add(SERIES_SEPARATOR);
-                resultChunks.AddRange(GetTimeValues(TransientTraceType.FSC, timeIndex));
+                resultChunks.AddRange(GetTimeValues(TransientTraceType.FrontSkinPoints, timeIndex));
                 resultChunks.Add(SERIES_SEPARATOR);
-                resultChunks.AddRange(GetTimeValues(TransientTraceType.BSC, timeIndex));
+                resultChunks.AddRange(GetTimeValues(TransientTraceType.BackSkinPoints, timeIndex));
                 resultChunks.Add(SERIES_SEPARATOR);
                 resultChunks.AddRange(GetTimeValues(TransientTraceType.Sources, timeIndex));
                 resultChunks.Add(SERIES_SEPARATOR);
@@ -712,9 +712,9 @@ namespace Intel.NORLAVEX.TTC.Models.Results
 
         private double GetTimeValue(TransientTraceType traceType, int timeIndex, string traceName = null)
         {
-            if (traceType == TransientTraceType.AmbientTemperature)
+            if (traceType == TransientTraceType.Ambient)
             {
-                traceName = TransientTraceType.AmbientTemperature.ToString();
+                traceName = TransientTraceType.Ambient.ToString();
             }
 
             if (traceName == null)

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Xml.Linq;
 using Intel.NORLAVEX.TTC.Interfaces.ThermalManagement;
-using Intel.NORLAVEX.TTC.Models.Plugins.Wizard.ViewModel;
 using Intel.NORLAVEX.Common.Utilities;
 
 namespace Intel.NORLAVEX.TTC.Models.ThermalManagement
@@ -432,11 +431,8 @@ namespace Intel.NORLAVEX.TTC.Models.ThermalManagement
                                     if (policyZone.ZoneStates != null)
                                         foreach (ZoneState state in policyZone.ZoneStates)
                                         {
-                                            // The device list of every state in the zone is
-                                            // replaced here, so after the loop each state holds
-                                            // only the pair for the last matching cooling device.
-                                            state.DevicesStates = new List<DeviceStatePair>();
-                                            // The device state is left as an empty string.
+                                            // Each state gets a pair for every matching cooling
+                                            // device. The device state is left as an empty string.
                                             state.DevicesStates.Add(new DeviceStatePair(devName, ""));
                                         }
                                 }

@@ -1,10 +1,8 @@
 using Intel.NORLAVEX.Common.Extensions;
 using Intel.NORLAVEX.TTC.Interfaces.Characterization;
-using Intel.NORLAVEX.TTC.Interfaces.Exceptions;
 using Intel.NORLAVEX.TTC.Interfaces.PowerProfile;
 using Intel.NORLAVEX.TTC.Interfaces.Results;
 using Intel.NORLAVEX.TTC.Interfaces.ThermalManagement;
-using Intel.NORLAVEX.TTC.Interfaces.Traces;
 using Intel.NORLAVEX.TTC.Models.Results;
 using static Intel.NORLAVEX.Common.Extensions.DictionaryExtensions;
 using Intel.NORLAVEX.TTC.Enums;
@@ -130,12 +128,13 @@ namespace Intel.NORLAVEX.TTC.Models.ThermalManagement
         }
 
         /// <summary>
-        /// Removes the first time, so HasMoreData counts one step fewer. With no times this throws.
+        /// Steps past the first time, so the next index served is that of the second row. With no
+        /// times this throws.
         /// </summary>
         public double PopInitialTime()
         {
             var time = _iteratingTimes[0];
-            _iteratingTimes.RemoveAt(0);
+            _iteratingTimeIndex++;
             return time;
         }
         public bool HasMoreData()
@@ -311,7 +310,7 @@ namespace Intel.NORLAVEX.TTC.Models.ThermalManagement
                 var violations = GetViolations(zone, state, sensorValues);
                 if (violations.Count > 0)
                 {
-                    if(zone.SensorLogic != SensorLogic.AND || violations.Count == zone.SensorsNames.Count)
+                    if(zone.SensorLogic != (int)SensorLogic.All || violations.Count == zone.SensorsNames.Count)
                     {
                         resultState = state;
                         break;

@@ -115,11 +115,11 @@ namespace Intel.NORLAVEX.TTC.Views.PowerEnvelope
 
             PowerProfileSourceEditMode mode = src.GetEditMode(true);
 
-            if (mode == PowerProfileSourceEditMode.PowerProfileSourceEditModeValue)
+            if (mode == PowerProfileSourceEditMode.PresetValue)
                 caption = string.Format("({0:F4})",src.Value);
-            else if (mode == PowerProfileSourceEditMode.PowerProfileSourceEditModeSweep)
+            else if (mode == PowerProfileSourceEditMode.ValueRange)
                 caption = string.Format("({0:F4}-{1:F4})", src.LowerLimit, src.UpperLimit);
-            else if (mode != PowerProfileSourceEditMode.PowerProfileSourceEditModeUserSelection)
+            else if (mode != PowerProfileSourceEditMode.UserOptions)
                 caption = "(0.0)";
 
             return caption;
@@ -239,13 +239,13 @@ namespace Intel.NORLAVEX.TTC.Views.PowerEnvelope
             {
                 switch (uc.GetEditMode(true))
                 {
-                    case PowerProfileSourceEditMode.PowerProfileSourceEditModeValue:
-                    case PowerProfileSourceEditMode.PowerProfileSourceEditModeSweep:
+                    case PowerProfileSourceEditMode.PresetValue:
+                    case PowerProfileSourceEditMode.ValueRange:
                         last_row = AddUseCaseDoubleUpDown(uiGrid, segment, uc);
                         break;
 
 
-                    case PowerProfileSourceEditMode.PowerProfileSourceEditModeUserSelection:
+                    case PowerProfileSourceEditMode.UserOptions:
                         last_row = AddUseCaseOptionMenu(uiGrid, segment, uc.Name);
                         break;
                 }

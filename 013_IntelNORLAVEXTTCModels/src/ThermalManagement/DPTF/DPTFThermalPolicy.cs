@@ -1,6 +1,5 @@
 using Intel.NORLAVEX.TTC.Interfaces;
 using Intel.NORLAVEX.TTC.Interfaces.Characterization;
-using Intel.NORLAVEX.TTC.Interfaces.Configurations;
 using Intel.NORLAVEX.TTC.Interfaces.ThermalManagement.DPTF;
 using System;
 using System.Collections.Generic;

@@ -132,7 +132,9 @@ namespace Intel.NORLAVEX.TTC.Models.ThermalManagement.DPTF
         public double PopInitialTime()
         {
             // Throws if the profile has no times.
-            return Profile.Times.First();
+            var time = Profile.Times.First();
+            _CurrentTimeIndex++;
+            return time;
         }
 
         public bool HasMoreData()

@@ -7,6 +7,8 @@ namespace Intel.NORLAVEX.TTC.Enums
     {
         ThermalResistances,
         TimeConstants,
-        ThermalCapacitance
+        ThermalCapacitance,
+        Cooling,
+        Heating
     }
 }

@@ -14,6 +14,13 @@ namespace Intel.NORLAVEX.TTC.Enums
         Sources,
         Ambient,
         ThermalEvents,
-        ThresholdEvents
+        ThresholdEvents,
+        Total,
+        Processing,
+        PeakPower,
+        TimeToTPeak,
+        SlowVarying,
+        MSPausePulse,
+        SteadyState
     }
 }

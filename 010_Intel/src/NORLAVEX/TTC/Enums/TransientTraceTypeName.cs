@@ -9,7 +9,7 @@ namespace Intel.NORLAVEX.TTC.Enums
         /// Entries are matched to TransientTraceType by position, so this array must list names in
         /// the same order and count as the enum.
         /// </summary>
-        private static string[] names = { "ThermalSensors", "FrontSkinPoints", "BackSkinPoints", "NoneSkinPoints", "ThermalSources", "Sources", "Ambient", "ThermalEvents", "ThresholdEvents" };
+        private static string[] names = { "ThermalSensors", "FrontSkinPoints", "BackSkinPoints", "NoneSkinPoints", "ThermalSources", "Sources", "Ambient", "ThermalEvents", "ThresholdEvents", "Total", "Processing", "PeakPower", "TimeToTPeak", "SlowVarying", "MSPausePulse", "SteadyState" };
 
         public static string Get(TransientTraceType type)
         {
