@@ -965,4 +965,12 @@ namespace Intel.NORLAVEX.TTC.Interfaces.ThermalManagement.DPTF
         IEnumerable<IThermalRelationship> ThermalRelationships { get; }
         IEnumerable<IDevice> Devices { get; }
     }
+
+    /// <summary>
+    /// A policy manager that runs a DPTF policy; its Policy is the DPTF policy itself.
+    /// </summary>
+    public interface IDPTFThermalPolicyManager : IThermalPolicyManager
+    {
+        new IDPTFThermalPolicy Policy { get; set; }
+    }
 }
