@@ -2,7 +2,6 @@ using System.IO;
 using System.Xml;
 using Intel.NORLAVEX.Common.Models;
 using Intel.NORLAVEX.Common.Extensions;
-using Intel.NORLAVEX.Common.Models.Serializers;
 using Intel.NORLAVEX.Common.Utilities;
 using Intel.NORLAVEX.Framework.DocumentModel;
 using Intel.NORLAVEX.TTC.Interfaces.Characterization;
@@ -24,7 +23,7 @@ namespace Intel.NORLAVEX.TTC.Models.DocumentModel
         {
             // The item is enabled, and it can be deleted and renamed.
             Attributes &= ~IWorkspaceItemAttributes.Disabled;
-            Attributes |= IWorkspaceItemAttributes.Deletable | IWorkspaceItemAttributes.Renamable;
+            Attributes |= IWorkspaceItemAttributes.CAN_REMOVE | IWorkspaceItemAttributes.CAN_RENAME;
             Name = "Characterization";
         }
 
