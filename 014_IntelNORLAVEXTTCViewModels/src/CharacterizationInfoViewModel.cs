@@ -1,6 +1,5 @@
 using Intel.NORLAVEX.Common.ViewModels;
 using Intel.NORLAVEX.Common.Models;
-using Intel.NORLAVEX.Common.Enums;
 using Intel.NORLAVEX.Common.Utilities;
 using Intel.NORLAVEX.Common.Extensions;
 using Intel.NORLAVEX.TTC.Models;

@@ -1,6 +1,5 @@
 using Intel.NORLAVEX.Common.ViewModels;
 using Intel.NORLAVEX.Common.Models;
-using Intel.NORLAVEX.Common.Enums;
 using Intel.NORLAVEX.TTC.Interfaces;
 using Intel.NORLAVEX.TTC.Interfaces.Characterization;
 using Intel.NORLAVEX.Common.Utilities;

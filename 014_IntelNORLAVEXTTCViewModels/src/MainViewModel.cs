@@ -1026,7 +1026,7 @@ namespace Intel.NORLAVEX.TTC.ViewModels
         {
             try
             {
-                var characterization = characterizationFile.GetCharacterization(forceLoad: true);
+                var characterization = characterizationFile.GetCharacterization(reload: true);
                 if (characterization != null)
                 {
                     characterization.Validate(characterizationFile.Name, usingThermalManagement, false);

@@ -18,6 +18,8 @@ using Intel.NORLAVEX.TTC.Interfaces;
 using Intel.NORLAVEX.TTC.Interfaces.Characterization;
 using Intel.NORLAVEX.TTC.Interfaces.Results;
 using Intel.NORLAVEX.TTC.Models;
+using LineStyle = Intel.NORLAVEX.TTC.Interfaces.LineStyle;
+using DataPoint = Intel.NORLAVEX.Common.Models.DataPoint;
 
 namespace Intel.NORLAVEX.TTC.ViewModels
 {

@@ -1,4 +1,3 @@
-using Intel.NORLAVEX.Common.Enums;
 using Intel.NORLAVEX.Common.ViewModels;
 using Intel.NORLAVEX.TTC.Interfaces.RCNetwork;
 using Intel.NORLAVEX.TTC.Models;
