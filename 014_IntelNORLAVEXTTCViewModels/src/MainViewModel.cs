@@ -792,7 +792,7 @@ namespace Intel.NORLAVEX.TTC.ViewModels
         /// </param>
         private void MainViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName.Equals("SelectedCharacterization") || e.PropertyName.Equals("SelectedPowerProfileLocation")
+            if (e.PropertyName.Equals("SelectedCharacterization") || e.PropertyName.Equals("SelectedPowerProfile")
                 || e.PropertyName.Equals("SelectedThermalManagementPolicy") || e.PropertyName.Equals("SelectedEngine"))
             {
                 // Clearing the stored folder makes CurrentResultsFolder derive the path again from
@@ -894,7 +894,9 @@ namespace Intel.NORLAVEX.TTC.ViewModels
                 this.TaskMgr.AddTask(task);
             }
 
-            _selectedEngine.TimeChanged += (sender, ca) => OnTimeChanged(sender, ca, powerProfile, task);
+            var engine = _selectedEngine;
+            Engine.CalculationProgressHandler progress = (sender, ca) => OnTimeChanged(sender, ca, powerProfile, task);
+            engine.TimeChanged += progress;
             // On success OnResultsReady clears the in-progress flag. On error the flag is cleared
             // here, and the error is returned to AsyncCall.
             this.AsyncCall(null, "Error running calculations", () =>
@@ -902,10 +904,12 @@ namespace Intel.NORLAVEX.TTC.ViewModels
                     return SelectedEngine.Calculate(characterization, thermalPolicyManager, null);
                 }, results =>
                 {
+                    engine.TimeChanged -= progress;
                     task.Finish();
                     this.OnResultsReady(results);
                 }, error =>
                 {
+                    engine.TimeChanged -= progress;
                     task.Finish();
                     this.CalculationsInProgress = false;
                     return error;

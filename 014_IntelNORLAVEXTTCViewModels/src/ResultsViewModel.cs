@@ -473,10 +473,11 @@ namespace Intel.NORLAVEX.TTC.ViewModels
         /// </summary>
         public void ResetChartedTraces()
         {
-            // Clears the plot and rebuilds everything through Load.
+            // Clears the plot and rebuilds everything through Reload, since Load does nothing once
+            // loaded.
             PlotModel.Series.Clear();
 
-            Load();
+            Reload();
         }
         #endregion
 
