@@ -41,11 +41,11 @@ namespace CurveFitterDriver
           // Location is the full path of the loaded assembly file, including the file name.
           string ctfFilePath= assembly.Location;
 
-          // Only a backslash is treated as a separator. If there is none, this is -1, Remove
-          // throws, and the catch records the failure.
-          int lastDelimiter= ctfFilePath.LastIndexOf(@"\");
+          // The platform's directory separator (a backslash on Windows). If there is none, this is
+          // -1, Remove throws, and the catch records the failure.
+          int lastDelimiter= ctfFilePath.LastIndexOf(Path.DirectorySeparatorChar);
 
-          // Drops the last backslash and everything after it. For example,
+          // Drops the last separator and everything after it. For example,
           // "D:\tools\bin\CurveFitterDriver.dll" becomes "D:\tools\bin", with no trailing
           // separator.
           ctfFilePath= ctfFilePath.Remove(lastDelimiter, (ctfFilePath.Length - lastDelimiter));

@@ -34,12 +34,15 @@ namespace MathWorks.MATLAB.NET.Arrays
 
     public class MWNumericArray : MWArray
     {
-        public MWNumericArray(double[,] value) { Value = value; }
+        private readonly Array _value;
 
-        public MWNumericArray(int value) { Value = new double[,] { { value } }; }
+        public MWNumericArray(double[,] value) { _value = value; }
 
-        public double[,] Value { get; private set; }
+        public MWNumericArray(int value) { _value = new double[,] { { value } }; }
 
-        public override Array ToArray() { return Value; }
+        /// <summary>An array of any rank, as the runtime's functions return them.</summary>
+        internal MWNumericArray(Array value) { _value = value; }
+
+        public override Array ToArray() { return _value; }
     }
 }

@@ -11,9 +11,22 @@ namespace MathWorks.MATLAB.NET.Utility
 
         public MWMCR(string componentId, string componentPath, Stream embeddedCtfStream, bool isLibrary) { }
 
+        /// <summary>
+        /// Runs the compiled functions the curve fitter component names, as C# implementations
+        /// (DotNetDriver.cs, Pade.cs); any other function is refused.
+        /// </summary>
         public MWArray[] EvaluateFunction(int numArgsOut, string functionName, params MWArray[] argsIn)
         {
-            throw new NotSupportedException("The MATLAB runtime stand-in does not evaluate " + functionName + ".");
+            switch (functionName)
+            {
+                case "DotNetDriver":
+                    DotNetDriver.Run(argsIn);
+                    return new MWArray[numArgsOut];
+                case "pade":
+                    return Pade.Run(numArgsOut, argsIn);
+                default:
+                    throw new NotSupportedException("The MATLAB runtime stand-in does not evaluate " + functionName + ".");
+            }
         }
 
         public MWArray EvaluateFunction(string functionName, params MWArray[] argsIn)
