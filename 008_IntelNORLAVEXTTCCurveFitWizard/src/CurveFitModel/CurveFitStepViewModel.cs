@@ -80,7 +80,16 @@ namespace Intel.NORLAVEX.TTC.CurveFitWizard.CurveFitModel
         public bool Running
         {
             get { return _running; }
-            set { if (value != _running) { _running = value; NotifyPropertyChanged("Running"); } }
+            set
+            {
+                if (value != _running)
+                {
+                    _running = value;
+                    NotifyPropertyChanged("Running");
+                    ((Microsoft.Practices.Prism.Commands.DelegateCommand)RunCurveFitCommand).RaiseCanExecuteChanged();
+                    ((Microsoft.Practices.Prism.Commands.DelegateCommand)CancelCurveFitCommand).RaiseCanExecuteChanged();
+                }
+            }
         }
 
         public bool Complete
@@ -170,6 +179,7 @@ namespace Intel.NORLAVEX.TTC.CurveFitWizard.CurveFitModel
             // the directory name.
             BusinessObject.ResultsDirectory = WorkingDirectory;
             WriteKnobsToWorkingDirectory();
+            FilterInputDataSets();
             string dirname = WorkingDirectory.DirectoryName;
             using (new WaitCursor())
             {
