@@ -3,7 +3,6 @@ using Intel.NORLAVEX.TTC.Models.Characterization;
 using Intel.NORLAVEX.Common.Extensions;
 using Intel.NORLAVEX.TTC.Interfaces.Characterization;
 using Intel.NORLAVEX.TTC.Interfaces.PowerProfile;
-using System.Linq;
 
 namespace Intel.NORLAVEX.TTC.Models
 {

@@ -163,7 +163,7 @@ namespace Intel.NORLAVEX.TTC.Models.PowerEnvelope
         public void SetTraceValue(EnvelopeTraceType traceType, TransientTraceType transientType, 
             double xValue, double yValue, string traceName)
         {
-            if (DataSets.FirstOrDefault(ds => ds.TraceName == traceName) == null)
+            if (DataSets.FirstOrDefault(set => set.TraceName == traceName) == null)
             {
                 var newSet = new PowerEnvelopeDataSet
                 {
