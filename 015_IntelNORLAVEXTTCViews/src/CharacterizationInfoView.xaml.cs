@@ -7,6 +7,7 @@ using Intel.NORLAVEX.Common.Models;
 using Intel.NORLAVEX.Common.Utilities;
 using Intel.NORLAVEX.Common.ViewModels;
 using Intel.NORLAVEX.Common.Views;
+using ViewBase = Intel.NORLAVEX.Common.Views.ViewBase;
 using Intel.NORLAVEX.TTC.Interfaces.Characterization;
 using Intel.NORLAVEX.TTC.ViewModels;
 using Intel.NORLAVEX.TTC.Models.Characterization;

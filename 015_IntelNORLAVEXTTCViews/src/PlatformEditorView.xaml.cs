@@ -14,6 +14,7 @@ using Intel.NORLAVEX.Common.Interfaces;
 using Intel.NORLAVEX.Common.Utilities;
 using Intel.NORLAVEX.Common.ViewModels;
 using Intel.NORLAVEX.Common.Views;
+using ViewBase = Intel.NORLAVEX.Common.Views.ViewBase;
 using Intel.NORLAVEX.Framework;
 using Intel.NORLAVEX.TTC.Interfaces.RCNetwork;
 using Intel.NORLAVEX.TTC.Models.Characterization;

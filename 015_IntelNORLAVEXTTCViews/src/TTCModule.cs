@@ -12,7 +12,7 @@ using System.Windows.Input;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.MefExtensions.Modularity;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Microsoft.Win32;
 
 using Intel.NORLAVEX.Common;
@@ -25,7 +25,6 @@ using Intel.NORLAVEX.Framework;
 using Intel.NORLAVEX.Framework.DocumentModel;
 using Intel.NORLAVEX.Framework.Library;
 using Intel.NORLAVEX.TTC.Interfaces.DocumentModel;
-using Intel.NORLAVEX.TTC.Interfaces.PowerEnvelope;
 using Intel.NORLAVEX.TTC.Interfaces.ThermalManagement;
 using Intel.NORLAVEX.TTC.Interfaces.ThermalManagement.DPTF;
 using Intel.NORLAVEX.TTC.Models;
@@ -1250,7 +1249,7 @@ public class TTCModule : IModule
         var sel = Libraries.FirstOrDefault(x => x.Name == "User");
         if (sel == null)
         {
-            ServiceLocator.Get<IMessageBoxService>().ShowError("Error", "Missing User library definition.");
+            ServiceLocator.Get<IMessageBoxService>().ShowError("Error", "Missing User library definition.", (string)null);
             return;
         }
 

@@ -22,7 +22,7 @@ namespace Intel.NORLAVEX.TTC.Views.PlatformEditing
         private void OnComboboxChanged(object sender, SelectionChangedEventArgs e)
         {
             ComboBox box = sender as ComboBox;
-            DataGridRow dgr = box.FindAncestor<DataGridRow>();
+            DataGridRow dgr = WPFUtils.FindAncestor<DataGridRow>(box);
             if (dgr == null) return;
             bool is_new = dgr.IsNewItem;
             if (!is_new) return;

@@ -9,6 +9,7 @@ using System.Windows.Input;
 using Intel.NORLAVEX.Common.Commands;
 using Intel.NORLAVEX.Common.Interfaces;
 using Intel.NORLAVEX.Common.Views;
+using ViewBase = Intel.NORLAVEX.Common.Views.ViewBase;
 using Intel.NORLAVEX.Framework;
 using Intel.NORLAVEX.TTC.Enums;
 using Intel.NORLAVEX.TTC.Interfaces.Characterization;

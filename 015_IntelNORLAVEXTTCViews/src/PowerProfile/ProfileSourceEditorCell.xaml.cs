@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 using Intel.NORLAVEX.Common.Utilities;
-using Intel.NORLAVEX.TTC.Models.Profile;
 
 namespace Intel.NORLAVEX.TTC.Views.PowerProfile
 {

@@ -5,10 +5,8 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Intel.NORLAVEX.Common.Controls;
 using Intel.NORLAVEX.Common.Interfaces;
-using Intel.NORLAVEX.Common.Utils;
 using Intel.NORLAVEX.Framework;
 using Intel.NORLAVEX.TTC.CurveFitWizard;
-using Intel.NORLAVEX.TTC.Interfaces.Extensibility;
 using Intel.NORLAVEX.TTC.ViewModels.ThermalManagement;
 
 namespace Intel.NORLAVEX.TTC.Views.ThermalManagement

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Intel.NORLAVEX.Common.Utils;
 using Intel.NORLAVEX.TTC.ViewModels.ThermalManagement;
 
 namespace Intel.NORLAVEX.TTC.Views.ThermalManagement
