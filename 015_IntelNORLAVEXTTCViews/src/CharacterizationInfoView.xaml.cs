@@ -226,6 +226,7 @@ namespace Intel.NORLAVEX.TTC.Views
                 Dimensions = "Unknown";
                 UseCases = "Unknown";
                 ThermalSources = "Unknown";
+                ThermalSensors = "Unknown";
             }
             else
             {

@@ -23,6 +23,14 @@ namespace Intel.NORLAVEX.TTC.Views.PlatformEditing
         /// When validation fails, the message is shown and Cancel is set, so the dialog stays open.
         /// It closes only after Validate succeeds.
         /// </summary>
+        private void OnOK(object sender, RoutedEventArgs e)
+        {
+            var args = new CancelEventArgs();
+            OnOKClicked(sender, args);
+            if (!args.Cancel)
+                DialogResult = true;
+        }
+
         private void OnOKClicked(object sender, CancelEventArgs event_args)
         {
             RCCircuitViewModel vm = DataContext as RCCircuitViewModel;

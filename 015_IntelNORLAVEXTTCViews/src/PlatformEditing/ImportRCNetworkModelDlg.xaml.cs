@@ -26,5 +26,10 @@ namespace Intel.NORLAVEX.TTC.Views.PlatformEditing
             DataContext = new pe.ImportRCNetworkViewModel();
             InitializeComponent();
         }
+
+        private void OnOK(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
     }
 }

@@ -126,6 +126,18 @@ namespace Intel.NORLAVEX.TTC.Views.ThermalManagement.DPTF
 
         private void OnSaveAsExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            e.Handled = true;
+            var dialog = new Microsoft.Win32.SaveFileDialog
+            {
+                Title = "Save Thermal Management Policy As",
+                Filter = "Thermal Management Policies|*." + Intel.NORLAVEX.Common.ConfigSettings.ThermalManagementPolicyFileExtension,
+                FileName = System.IO.Path.GetFileName(ViewModel.FileName ?? "")
+            };
+            if (dialog.ShowDialog() != true)
+                return;
+
+            DocumentPath = dialog.FileName;
+            ViewModel.Save();
         }
     }
 }
