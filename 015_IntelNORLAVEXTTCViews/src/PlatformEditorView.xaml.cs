@@ -14,6 +14,7 @@ using Intel.NORLAVEX.Common.Interfaces;
 using Intel.NORLAVEX.Common.Utilities;
 using Intel.NORLAVEX.Common.ViewModels;
 using Intel.NORLAVEX.Common.Views;
+using ViewBase = Intel.NORLAVEX.Common.Views.ViewBase;
 using Intel.NORLAVEX.Framework;
 using Intel.NORLAVEX.TTC.Interfaces.RCNetwork;
 using Intel.NORLAVEX.TTC.Models.Characterization;
@@ -363,11 +364,11 @@ namespace Intel.NORLAVEX.TTC.Views
             {
                 if (Object.Equals(sender, RBPortrait))
                 {
-                    viewModel.SkinMapOrientation = MapOrientation.PORTRAIT;
+                    viewModel.SkinMapOrientation = MapOrientation.Portrait;
                 }
                 else if (Object.Equals(sender, RBLandscape))
                 {
-                    viewModel.SkinMapOrientation = MapOrientation.LANDSCAPE;
+                    viewModel.SkinMapOrientation = MapOrientation.Landscape;
                 }
                 else
                 {
@@ -492,12 +493,12 @@ namespace Intel.NORLAVEX.TTC.Views
             if (viewModel != null)
             {
 
-                RBPortrait.IsChecked = viewModel.SkinMapOrientation == MapOrientation.PORTRAIT;
-                RBLandscape.IsChecked = viewModel.SkinMapOrientation == MapOrientation.LANDSCAPE;
+                RBPortrait.IsChecked = viewModel.SkinMapOrientation == MapOrientation.Portrait;
+                RBLandscape.IsChecked = viewModel.SkinMapOrientation == MapOrientation.Landscape;
 
                 if (viewModel.SelectedSource != null)
                 {
-                    this.DependentSourceInfoPanel.IsEnabled = viewModel.SelectedSource.Type == Enums.EditableSourceType.DEPENDENT;
+                    this.DependentSourceInfoPanel.IsEnabled = viewModel.SelectedSource.Type == Enums.EditableSourceType.Dependent;
                 }
                 RefreshUseCaseValueListItems();
             }
