@@ -7,7 +7,6 @@ namespace Intel.NORLAVEX.PTherm
     using Intel.NORLAVEX.Framework;
     using Intel.NORLAVEX.Framework.DocumentModel;
     using Intel.NORLAVEX.Framework.DocumentModel.DataModel;
-    using Intel.NORLAVEX.Framework.MEFExtentions;
     using Intel.NORLAVEX.TTC.Interfaces;
     using Intel.NORLAVEX.TTC.Interfaces.DocumentModel;
     using Intel.NORLAVEX.TTC.Interfaces.Engine;
@@ -15,7 +14,7 @@ namespace Intel.NORLAVEX.PTherm
     using Microsoft.Practices.Prism.Commands;
     using Microsoft.Practices.Prism.MefExtensions.Modularity;
     using Microsoft.Practices.Prism.Modularity;
-    using Microsoft.Practices.ServiceLocation;
+    using CommonServiceLocator;
     using Microsoft.Win32;
     using System;
     using System.Collections.Generic;
@@ -243,8 +242,8 @@ namespace Intel.NORLAVEX.PTherm
                 // The page title combines the folder name with the model's unsaved-changes state.
                 // Both bindings are one-way, so the title follows renames and edits.
                 var multi = new MultiBinding() { Converter = new TitleConverter() };
-                multi.AddChild(new Binding() { Source = hotspot_folder, Path = new System.Windows.PropertyPath("Name"), Mode = BindingMode.OneWay });
-                multi.AddChild(new Binding() { Source = model, Path = new System.Windows.PropertyPath("HasChanges"), Mode = System.Windows.Data.BindingMode.OneWay });
+                multi.Bindings.Add(new Binding() { Source = hotspot_folder, Path = new System.Windows.PropertyPath("Name"), Mode = BindingMode.OneWay });
+                multi.Bindings.Add(new Binding() { Source = model, Path = new System.Windows.PropertyPath("HasChanges"), Mode = System.Windows.Data.BindingMode.OneWay });
                 IPageContainerProperties.SetPageTitle(page, multi);
 
                 return page;
@@ -298,7 +297,7 @@ namespace Intel.NORLAVEX.PTherm
             IWorkspaceItem existing_results_item = parent.Children.FirstOrDefault(child => child is HotspotEstimationResults);
             if (existing_results_item != null)
             {
-                existing_results_item.Remove(false);
+                existing_results_item.Remove(true);
             }
 
             parent.OnPThermResultsReady();

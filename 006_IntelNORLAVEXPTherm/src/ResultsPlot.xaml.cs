@@ -14,7 +14,6 @@ using Intel.NORLAVEX.Common.PlotUtils;
 using System.Windows.Media.TextFormatting;
 using System.Windows.Interop;
 using System.Xml.Serialization;
-using Intel.NORLAVEX.Common.IO;
 using System.Windows.Markup;
 using System.Windows.Ink;
 namespace Intel.NORLAVEX.PTherm

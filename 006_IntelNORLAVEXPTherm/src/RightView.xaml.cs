@@ -1,18 +1,21 @@
 using Intel.NORLAVEX.Framework;
-using Intel.NORLAVEX.Common.BaseClasses;
-using Intel.NORLAVEX.Framework.Events;
-using Intel.NORLAVEX.Framework.UtilityClasses;
-using Intel.NORLAVEX.Common.RelayCommand;
 using System.Windows;
-using Intel.NORLAVEX.Common.UserInputs;
 using Intel.NORLAVEX.PTherm.Model;
 using Intel.NORLAVEX.PTherm.ViewModel;
-using Intel.NORLAVEX.Framework.Controls;
 using Microsoft.Practices.Prism.Commands;
-using Microsoft.Practices.Prism.Mvvm;
 using System.Windows.Shell;
 
 namespace Intel.NORLAVEX.PTherm {
+	/// <summary>
+	/// Legend beside the results plot: the measured and the estimated series under their headings
+	/// (PlotViewModel.SeriesLegend), each with its colour and dash.
+	/// </summary>
+	public partial class RightView : System.Windows.Controls.UserControl {
+		public RightView() {
+			InitializeComponent();
+		}
+	}
+
 	namespace ViewModel {
 		/// <summary>
 		/// One curve on a results chart; IsVisible, Color and IsDashed let series be toggled and

@@ -167,7 +167,7 @@ namespace Intel.NORLAVEX.PTherm.Model
       sw.WriteLine("% Ambient temperature modeling settings");
       if (config.DoAmbient)
       {
-        sw.WriteLine("amb_est_type = 'multi_sensor'");
+        sw.WriteLine("amb_est_type = '{0}'", config.AmbSolutionMethod == SolutionMethod.MULTIPLE ? "multi_sensor" : "single_sensor");
         sw.WriteLine("amb_est_pcb_sensor_col_set = {0}", ToMATLAB(config.AmbSensors));
       }
       else
@@ -323,11 +323,9 @@ namespace Intel.NORLAVEX.PTherm.Model
     protected void GetCommandLine(string cfg_name, out string exe, out string[] args)
     {
       // Locate the executable
-      string exePath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase);
-      // CodeBase is a URI, and GetDirectoryName turns it into "file:\..." with the scheme prefix
-      // stripped here. The engine executable must sit beside this assembly.
-      if (exePath.StartsWith(@"file:\"))
-        exePath = exePath.Remove(0, 6);
+      // CodeBase is a URI; its local path is the assembly file. The engine executable must sit
+      // beside this assembly.
+      string exePath = System.IO.Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
       exe = Path.Combine(exePath, @"ptherm_engine.exe");
 
       args = new string[1] { cfg_name };

@@ -352,12 +352,14 @@ namespace Intel.NORLAVEX.PTherm.Model
             _PThermEngineStatus = new PThermEngineStatus();
 
             // Start the PTherm engine
-            _CancelHandler = () => PThermEngine.Terminate();
+            // Terminate drops the engine's Finished handlers, so the wait below is released here.
+            _CancelHandler = () => { PThermEngine.Terminate(); _PThermDone.Set(); };
             if (!PThermEngine.RunAsync(cfg)) throw new Exception("Failed to start PTherm engine");
 
             // Wait for the PTherm engine to finish
             _PThermDone.WaitOne();
             _CancelHandler = null;
+            if (Canceled) return null;
             if (!_PThermEngineStatus.Status) throw new Exception("Failed to run PTherm engine");
 
             // Update input dir because engine probably doesn't have the correct one

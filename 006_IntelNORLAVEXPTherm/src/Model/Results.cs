@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Input;
-using Intel.NORLAVEX.Common.RelayCommand;
 using Microsoft.Practices.Prism.Commands;
 
 namespace Intel.NORLAVEX.PTherm.Model {

@@ -1,4 +1,3 @@
-using Intel.NORLAVEX.Common.RelayCommand;
 using Microsoft.Practices.Prism.Commands;
 using System;
 using System.IO;
