@@ -503,7 +503,7 @@ namespace Intel.NORLAVEX.PTherm.Model
         {
             // The checks run in this order, so a name found in more than one list resolves to the
             // first match.
-            if (platform.ThermalSensorNames.Contains(traceName)) return TransientTraceType.Ambient;
+            if (platform.ThermalSensorNames.Contains(traceName)) return TransientTraceType.ThermalSensors;
             if (platform.FrontSkinPointNames.Contains(traceName)) return TransientTraceType.FrontSkinPoints;
             if (platform.BackSkinPointNames.Contains(traceName)) return TransientTraceType.BackSkinPoints;
 
