@@ -100,6 +100,10 @@ namespace Intel.NORLAVEX.Framework.DocumentModel.DataModel
       // Pick the results node.
       foreach (var ss in Children)
         Results = ss as HotspotEstimationResults;
+      // The results item stores no path of its own (its attributes are cleared), so its file is
+      // the one OnPThermResultsReady names in this folder.
+      if (Results != null)
+        Results.FullPath = Path.Combine(FullPath, Results.Name + ".pthermresults");
 
       // Clear the "modified" flag.
       Modified = false;
