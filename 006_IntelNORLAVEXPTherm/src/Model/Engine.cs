@@ -27,6 +27,8 @@ namespace Intel.NORLAVEX.PTherm.Model
       // Store the configuration
       string cfg_name = Path.GetTempFileName();
       string output_dir = FileUtilities.GetTmpDir();
+      mCleanUp.Add(cfg_name);
+      mCleanUp.Add(output_dir);
       if (!WriteConfig(config, cfg_name, output_dir)) return false;
 
       // The input directory is stored so that the results can be tagged with it later.
