@@ -24,7 +24,6 @@ namespace Intel.NORLAVEX.PTherm
         public SettingsView(SettingsModel model)
         {
             Model = model;
-            DataContext = model;
             InitializeComponent();
 
             var methods = new Dictionary<SolutionMethod, string>() { { SolutionMethod.SINGLE, "Single sensor" }, { SolutionMethod.MULTIPLE, "Multiple sensors" } };
@@ -33,6 +32,7 @@ namespace Intel.NORLAVEX.PTherm
             AmbMethodBox.ItemsSource = methods;
             SkinFilterBox.ItemsSource = filters;
             AmbFilterBox.ItemsSource = filters;
+            DataContext = model;
 
             Model.PropertyChanged += OnModelPropertyChanged;
             OnModelPropertyChanged(Model, new PropertyChangedEventArgs(null));
