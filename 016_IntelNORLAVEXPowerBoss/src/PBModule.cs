@@ -10,7 +10,7 @@ using Intel.NORLAVEX.TTC.Interfaces.DocumentModel;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.MefExtensions.Modularity;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -155,7 +155,7 @@ namespace Intel.NORLAVEX.PowerBoss
 
                 catch (Exception ex)
                 {
-                    Common.Utilities.ServiceLocator.Get<Common.Interfaces.IMessageBoxService>().ShowError("Problem Loading Results", ex.Message, ex);
+                    Intel.NORLAVEX.Common.Utilities.ServiceLocator.Get<Intel.NORLAVEX.Common.Interfaces.IMessageBoxService>().ShowError("Problem Loading Results", ex.Message, ex);
                     return;
                 }
 
@@ -180,7 +180,6 @@ namespace Intel.NORLAVEX.PowerBoss
             this.Editors.Register(PowerBossCharacterizationItem.ITEM_TYPE, OnEditPowerBoss);
 
             this.WorkspaceMenu.PrepareMenu += OnShowWorkspaceMenu;
-            workspace.ItemModified += OnWorkspaceItemModified;
         }
 
         private void OnShowWorkspaceMenu(PrepareWorkspaceMenuArgs args)
@@ -236,7 +235,7 @@ namespace Intel.NORLAVEX.PowerBoss
                 // while the wait cursor is shown.
                 file = w.CharacterizationFile;
 
-                Common.TelemetryClass.TelemetryClass.SingleTelemetryObject.RecordTelemetryEvent("Power Boss", 1);
+                Intel.NORLAVEX.Common.TelemetryClass.TelemetryClass.SingleTelemetryObject.RecordTelemetryEvent("Power Boss", 1);
 
                 // The "<New>" platform name opens the new-platform editor. Any other name,
                 // including the empty string set after a save, opens the main view.
@@ -244,7 +243,7 @@ namespace Intel.NORLAVEX.PowerBoss
                 {
                     PowerBossViewModel viewModel = new PowerBossViewModel(file, true);
                     var view = new PowerBossEditorView(viewModel);
-                    IPageContainerProperties.SetPageTitle(view, "EditorTitle");
+                    IPageContainerProperties.SetPageTitle(view, viewModel, "EditorTitle");
                     view.DocumentSaved += OnPowerBossCharacterizationSaved;
                     return view;
                 }

@@ -12,16 +12,13 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Controls;
 using Intel.NORLAVEX.PTherm;
-using Intel.NORLAVEX.PowerBoss.ExpectedValues.ViewModel;
-using Intel.NORLAVEX.PowerBoss.ExpectedValues.View;
-using Intel.NORLAVEX.PowerBoss.Extensions;
 
 namespace Intel.NORLAVEX.PowerBoss
 {
     /// <summary>
     /// Interaction logic for PowerBossEditorView.xaml
     /// </summary>
-    public partial class PowerBossEditorView : ViewBase, IMenuProvider, IEditor, ISavableElement, IClosableElement, INotifyPropertyChanged
+    public partial class PowerBossEditorView : Intel.NORLAVEX.Common.Views.ViewBase, IMenuProvider, IEditor, ISavableElement, IClosableElement, INotifyPropertyChanged
     {
         private const string SAVE_LOAD_PLATFORM_USER_SETTING_KEY = "PlatformEditorView-Save-Load-PlatformCharacterization";
         public event PropertyChangedEventHandler PropertyChanged;

@@ -59,6 +59,9 @@ namespace Intel.NORLAVEX.PowerBoss
             PowerBossEditorViewModel.DrawChart += DrawGraphs;
 
             PowerBossEditorViewModel.TriggerOnACPIObjectChanged += OnACPIObjectChanged;
+
+            // The view model built the first preview before these handlers were attached.
+            PsysEnableChanged(PowerBossEditorViewModel.MainGrid);
            
             
             //Setting selected index to none to alleviate binding error
@@ -186,7 +189,7 @@ namespace Intel.NORLAVEX.PowerBoss
             // This is async void so the SizeChanged handler returns at once. Each width change
             // queues its own delayed resize, so quick resizes run several times and the last one
             // to finish sets the label widths.
-            await Task.Delay(TimeSpan.FromMilliseconds(1000)/* we need to add a delay because fitting to container takes around 400-1000 ms */);
+            await System.Threading.Tasks.Task.Delay(TimeSpan.FromMilliseconds(1000)/* we need to add a delay because fitting to container takes around 400-1000 ms */);
             ResizeTableLabels(tableName, version);
         }
         void PsysEnableChanged(MainGrid mainGrid)
@@ -197,6 +200,19 @@ namespace Intel.NORLAVEX.PowerBoss
             gvMainView2.ItemsSource = mainGrid.Row;
             gvMainView4.ItemsSource = mainGrid.Row;
             gvMainView41.ItemsSource = mainGrid.Row;
+        }
+
+        /// <summary>
+        /// Runs the view model command held in the combo box's Tag when the user picks another
+        /// item; the first selection made by the binding runs nothing.
+        /// </summary>
+        private void OnSelectionCommand(object sender, SelectionChangedEventArgs e)
+        {
+            ICommand command = (sender as FrameworkElement)?.Tag as ICommand;
+            if (e.RemovedItems.Count > 0 && command != null && command.CanExecute(null))
+            {
+                command.Execute(null);
+            }
         }
 
         private void cmbPLSetting_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -462,10 +478,17 @@ namespace Intel.NORLAVEX.PowerBoss
         {
             string file = PowerBossEditorViewModel.Filepath;
 
-            // When no path is known, the method returns false without writing anything.
+            // Without a known path, or for Save As, the user picks the file; a cancelled dialog writes nothing.
             if (file == null || saveAs)
             {
-                FileUtilities.GetUserFolder(ConfigSettings.PowerBossCharacterizationFolderName);
+                SaveFileDialog dialog = new SaveFileDialog
+                {
+                    Title = caption,
+                    Filter = "Power Boss Characterizations|*." + ConfigSettings.PowerBossCharacterizationFileExtension,
+                    InitialDirectory = FileUtilities.GetUserFolder(ConfigSettings.PowerBossCharacterizationFolderName),
+                    FileName = System.IO.Path.GetFileName(file)
+                };
+                file = dialog.ShowDialog() == true ? dialog.FileName : null;
                 if (file == null)
                 {
                     return false;

@@ -276,16 +276,16 @@ namespace Intel.NORLAVEX.PowerBoss
         {
             // attempt to build the platform list
             CatalogViewModel tempPlat = GetPlatformList();
-            // tempPlat and Platforms are the same instance, so the "<New>" entry inserted below
-            // also lands in Platforms, but only after the setter has picked its selection.
-            Platforms = tempPlat;
 
             if (EnableNew)
             {
                 // Appends at the end: with 3 platforms, "<New>" goes in at index 3.
-                int count = (Platforms != null && Platforms.Count() > 0) ? Platforms.Count() : 0;
+                int count = (tempPlat != null && tempPlat.Count() > 0) ? tempPlat.Count() : 0;
                 tempPlat.Insert(count, new CatalogItemViewModel(new FileSource() { Name = NEW_PROJECT_NAME }));
             }
+            // The "<New>" entry is in the list before the setter picks its selection, so a
+            // workspace without library platforms still starts with one selected.
+            Platforms = tempPlat;
             
            
                 var dialog = new PowerBossProjectSelectorView

@@ -24,6 +24,12 @@ namespace Intel.NORLAVEX.PowerBoss
             MinWidth = ActualWidth;
         }
 
+        void OnOk(object sender, RoutedEventArgs args)
+        {
+            // The selector carries out the chosen new or existing project once the dialog returns true.
+            DialogResult = true;
+        }
+
         void OnBrowse(object sender, RoutedEventArgs args)
         {
             var diagram = new OpenFileDialog{Title = "Select Platform Characterization File", Filter = "Characterization Files|*.xml"};

@@ -118,10 +118,10 @@ namespace Intel.NORLAVEX.PowerBoss.DocumentModel
             // if this is a copy ctor from the same directory we may have file name issues
             // I think windows deals with it but JIC
 
-            System.IO.File.SetAccessControl(outfile, System.IO.File.GetAccessControl(outfile, AccessControlSections.Owner));
-
             // Overwrites any existing file of the same name.
             System.IO.File.Copy(CharacterizationFile.Location, outfile, true);
+
+            System.IO.File.SetAccessControl(outfile, System.IO.File.GetAccessControl(outfile, AccessControlSections.Owner));
 
 
             (dest_item as PowerBossCharacterizationItem).CharacterizationFile = new ConfigFile(new FileSource(outfile));

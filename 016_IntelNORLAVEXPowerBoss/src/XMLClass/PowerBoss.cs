@@ -551,13 +551,8 @@ namespace Intel.NORLAVEX.PowerBoss.XMLClass
         /// <returns></returns>
         private static PowerBossData FromXml(string xml)
         {
-            // The xml argument is never read: every load parses the bundled template, so contents
-            // returned by the config file do not reach the result.
-            var loadPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)
-                           + "\\XMLClass\\PowerBoss.xml";
-            // SetBaseUri only records the file location on the document; ToString drops it, so the
-            // serializer gets the plain markup.
-            XDocument doc = XDocument.Load(loadPath, LoadOptions.SetBaseUri);
+            // The contents returned by the config file are parsed, so a load gives that file's data.
+            XDocument doc = XDocument.Parse(xml);
             // Round-tripping through a string means the XDocument parse and the XmlSerializer
             // parse both have to succeed for a load to work.
             var newCharacterization = XMLSerializer.Deserialize<PowerBossData>(doc.ToString());
@@ -617,8 +612,7 @@ namespace Intel.NORLAVEX.PowerBoss.XMLClass
         {
             try
             {
-                // LoadContents is still called, so a failure reading the config file surfaces
-                // here, even though its text is not used for the result.
+                // A failure reading the config file surfaces here.
                 var newCharacterization = FromXml(config.LoadContents());
                 newCharacterization.Filename = config.Name;
                 // When the config has no source, one is built from its location so Source is never
