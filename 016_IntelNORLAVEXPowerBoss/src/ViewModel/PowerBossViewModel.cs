@@ -268,6 +268,8 @@ namespace Intel.NORLAVEX.PowerBoss.ViewModel
             // always leaves construction with tracking on.
             EnableTracking();
             PropertyChanged += OnUpdateTitle;
+            // A selection changed in the option model marks the characterization as changed.
+            objModel.PropertyChanged += ItemPropertyChanged;
             // The title is set last, after Filepath has been assigned from the loaded file.
             SetEditorTitle();
         }
@@ -5631,6 +5633,8 @@ namespace Intel.NORLAVEX.PowerBoss.ViewModel
         /// </summary>
         private void OnACsourceRatingChange(object sender, EventArgs e)
         {
+            // An edit made after loading marks the characterization as changed, so it can be saved.
+            if (TrackingEnabled) HasChanges = true;
             if (IsAP01Enable)
             {
                 ViewModelBase args = new ViewModelBase();
@@ -5707,6 +5711,8 @@ namespace Intel.NORLAVEX.PowerBoss.ViewModel
 
         private void OnBatteryStateOfChargeChange(object sender, EventArgs e)
         {
+            // An edit made after loading marks the characterization as changed, so it can be saved.
+            if (TrackingEnabled) HasChanges = true;
             if (sender is ChargeItems)
             {
                 ChargeItems item = sender as ChargeItems;
@@ -5729,6 +5735,8 @@ namespace Intel.NORLAVEX.PowerBoss.ViewModel
 
         private void OnTextChanged(object sender, EventArgs e)
         {
+            // An edit made after loading marks the characterization as changed, so it can be saved.
+            if (TrackingEnabled) HasChanges = true;
 
             GenerateTopPreviewTable();
         }
@@ -6623,6 +6631,8 @@ namespace Intel.NORLAVEX.PowerBoss.ViewModel
 
         private void objinputlistchrg_DataGridTextColumnChanged(object sender, EventArgs e)
         {
+            // An edit made after loading marks the characterization as changed, so it can be saved.
+            if (TrackingEnabled) HasChanges = true;
             // Exact type check, so a subclass of InputListChargeItems is ignored.
             if (sender.GetType() == typeof(Model.InputListChargeItems))
             {
@@ -6695,6 +6705,8 @@ namespace Intel.NORLAVEX.PowerBoss.ViewModel
 
         private void ModelItem_DataGridTextColumnChanged(object sender, EventArgs e)
         {
+            // An edit made after loading marks the characterization as changed, so it can be saved.
+            if (TrackingEnabled) HasChanges = true;
             if (sender.GetType() == typeof(Model.Row))
             {
                 Model.Row row = sender as Model.Row;
@@ -6710,6 +6722,8 @@ namespace Intel.NORLAVEX.PowerBoss.ViewModel
 
         private void ModelItem1_DataGridTextColumnChanged(object sender, EventArgs e)
         {
+            // An edit made after loading marks the characterization as changed, so it can be saved.
+            if (TrackingEnabled) HasChanges = true;
             if (sender.GetType() == typeof(Model.ChargeItems))
             {
                 Model.ChargeItems item = sender as Model.ChargeItems;
