@@ -551,11 +551,9 @@ namespace Intel.NORLAVEX.PowerBoss.XMLClass
         /// <returns></returns>
         private static PowerBossData FromXml(string xml)
         {
-            // The contents returned by the config file are parsed, so a load gives that file's data.
-            XDocument doc = XDocument.Parse(xml);
-            // Round-tripping through a string means the XDocument parse and the XmlSerializer
-            // parse both have to succeed for a load to work.
-            var newCharacterization = XMLSerializer.Deserialize<PowerBossData>(doc.ToString());
+            // The contents returned by the config file are parsed, so a load gives that file's data;
+            // malformed text fails in the serializer as an InvalidOperationException.
+            var newCharacterization = XMLSerializer.Deserialize<PowerBossData>(xml);
             return newCharacterization;
         }
 
