@@ -5789,10 +5789,10 @@ namespace Intel.NORLAVEX.PowerBoss.ViewModel
             foreach (ChargeItems item in _chargingRow)
             {
                 double batteryState = item.Column2.ToDouble();
-                // Only the DBPTVER1 fuel gauge type reports pack watts per charge row; every other
+                // Only the NODBPT fuel gauge type has pack watts (PMAX) per charge row; every other
                 // type reuses the single PMAX value from the battery grid, which is 0 when no
                 // matching row exists.
-                double row = SelectedFGType == FGTypes.DBPTVER1 ? item.Column4.ToDouble() : maxWatts;
+                double row = SelectedFGType == FGTypes.NODBPT ? item.Column4.ToDouble() : maxWatts;
                 // Usable peak power at this charge level: pack watts derated for end of life,
                 // minus the peak load drawn through its converter efficiency, then scaled by the
                 // ICCmax path efficiency. Example: 60 W pack, 90% derating, 30 W peak at 75%, 90%
@@ -5803,10 +5803,10 @@ namespace Intel.NORLAVEX.PowerBoss.ViewModel
                 // cannot carry the sub-peak load at that charge.
                 double subpeakPower = ((batteryState * eol) - (subPeakPower / psuEfficiency)) * powerdeliveryEfficiency;
 
-                if (SelectedFGType == FGTypes.DBPTVER1)
+                if (SelectedFGType == FGTypes.NODBPT)
                 {
                     title = "state-of-charge";
-                    // For DBPTVER1 a row is flagged when either the peak headroom falls below the
+                    // For NODBPT a row is flagged when either the peak headroom falls below the
                     // PL1 target or the sub-peak headroom goes negative.
                     if (maximumPower < targetPpl1 || subpeakPower < 0)
                     {
