@@ -420,8 +420,8 @@ namespace Intel.NORLAVEX.PowerBoss
                         return VisitStatus.SKIP_ITEM;
                     }
                     // indicate that this only work if characterization is inside the project folder
-                    if (proj.Characterization.CharacterizationFile.Source.FullPath
-                        .IsInSubDirectory(proj.BaseDirectory))
+                    if (FileUtilities.IsInSubDirectory(proj.Characterization.CharacterizationFile.Source.FullPath,
+                        proj.BaseDirectory))
                     {
                         // With entries present, each project goes in ahead of the last one: with 4
                         // entries it is inserted at index 3.
