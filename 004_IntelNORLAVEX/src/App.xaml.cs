@@ -86,8 +86,6 @@ namespace Intel.NORLAVEX
             //create progress dialog service
             _ProgressDlgService = new ProgressDialogService();
             _ProgressDlgService.TaskMgr = mBootstrapper.ServiceLocator.GetInstance<ITaskManager>();
-
-            mBootstrapper.ServiceLocator.GetInstance<Framework.Library.ILibraryManager>().RestoreLibrariesFromSettings();
         }
 
         protected override void OnExit(ExitEventArgs e)

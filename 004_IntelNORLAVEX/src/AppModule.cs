@@ -20,7 +20,7 @@ using Intel.NORLAVEX.TTC.Controls;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.MefExtensions.Modularity;
 using Microsoft.Practices.Prism.Modularity;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Microsoft.Win32;
 using Intel.NORLAVEX.Common.TelemetryClass;
 
@@ -108,6 +108,9 @@ namespace Intel.NORLAVEX
 
         private void InitializeWorkspace()
         {
+            // Projects that refer to files in user libraries resolve them while the workspace opens.
+            LibraryManager.RestoreLibrariesFromSettings();
+
             Editors.Register(WelcomeItem.ITEM_TYPE, OnCreateWelcomePage);
 
             Workspace.WorkspaceReset += OnWorkspaceReset;
@@ -249,6 +252,9 @@ namespace Intel.NORLAVEX
             if (_WelcomeItem.Parent == null)
             {
                 workspace.Children.Insert(0, _WelcomeItem);
+
+                // The Welcome item is not saved with the workspace, so adding it leaves nothing to save.
+                workspace.Modified = false;
             }
 
             Editors.OpenEditor(_WelcomeItem);

@@ -4,7 +4,7 @@ using System.ComponentModel.Composition.Primitives;
 using System.Windows;
 using Microsoft.Practices.Prism.MefExtensions;
 using Microsoft.Practices.Prism.Modularity;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using System.Reflection;
 using Intel.NORLAVEX.Framework;
 using Intel.NORLAVEX.Common.Utilities;
@@ -71,11 +71,13 @@ namespace Intel.NORLAVEX
         {
             ModuleCatalog module_catalog = new ModuleCatalog();
 
+            // AppModule opens the workspace, so it comes after the modules that register the
+            // item types of the projects the workspace holds.
             Type[] module_types = new Type[] {
-                typeof( AppModule )
-                , typeof( PBModule )
+                typeof( PBModule )
                 , typeof( PThermModule )
                 , typeof (TTCModule)
+                , typeof( AppModule )
             };
 
             foreach (Type module_type in module_types)

@@ -10,6 +10,9 @@ namespace Intel.NORLAVEX
 
         public DiamondMonitoringService()
         {
+            // The monitoring session runs from the service's creation until the application exits.
+            _Diamond = new diamond_dotnet.DiamondCsBridge();
+            Application.Current.Exit += OnAppExit;
         }
 
         public void ReportFeature(string feature)

@@ -1,6 +1,7 @@
 using Intel.NORLAVEX.Framework;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -10,12 +11,28 @@ namespace Intel.NORLAVEX
     {
         public Menus Menus { get; protected set; }
 
+        private List<object> mFileItems = new List<object>();
+
         public MainMenu()
         {
             // Menus is set before InitializeComponent, so the XAML bindings to Menus.* find a
             // value when they first resolve.
             Menus = new Menus();
             InitializeComponent();
+
+            Menus.FILE.CollectionChanged += (sender, args) => ShowFileRegion();
+        }
+
+        /// <summary>
+        /// The items of the FILE region stand in the File menu itself, above Exit.
+        /// </summary>
+        private void ShowFileRegion()
+        {
+            mFileItems.ForEach(x => FileMenu.Items.Remove(x));
+            mFileItems = Menus.FILE.Cast<object>().ToList();
+
+            int index = FileMenu.Items.Count - 2;
+            mFileItems.ForEach(x => FileMenu.Items.Insert(index++, x));
         }
 
         public void AddMenu(MenuRegions region, IEnumerable<Control> items, int priority = 0)
@@ -30,7 +47,9 @@ namespace Intel.NORLAVEX
 
         private void OnExit(object sender, RoutedEventArgs args)
         {
-            Application.Current.Shutdown();
+            // Closing the window asks to save and lets the pages refuse; its Closed event shuts
+            // the application down.
+            Window.GetWindow(this).Close();
         }
 
         private void OnReportAnIssue(object sender, RoutedEventArgs args)

@@ -12,7 +12,7 @@ namespace Intel.NORLAVEX
 {
     using System.ComponentModel.Composition;
     using Microsoft.Practices.Prism.Commands;
-    using Microsoft.Practices.ServiceLocation;
+    using CommonServiceLocator;
     using Common;
 
     [Export(typeof(Intel.NORLAVEX.Framework.IShell))]
@@ -103,7 +103,7 @@ namespace Intel.NORLAVEX
         }
         async private void LoadTelemetry()
         {
-            await Task.Delay(1000);
+            await System.Threading.Tasks.Task.Delay(1000);
             if (Application.Current != null && Application.Current is Intel.NORLAVEX.App)
             {
                 Intel.NORLAVEX.Common.TelemetryClass.TelemetryClass.SingleTelemetryObject.APP_VERSION = (Application.Current as Intel.NORLAVEX.App).FullVersion.ToString();

@@ -1,6 +1,5 @@
 using Intel.NORLAVEX.Framework;
 using Microsoft.Practices.Prism.Commands;
-using Microsoft.Practices.Prism.Mvvm;
 using Microsoft.Win32;
 using System;
 using System.Collections;

@@ -59,8 +59,6 @@ namespace Intel.NORLAVEX.Framework
                 return;
             }
 
-            // ShowModalDialog may block here until the dialog closes, so the cancel and finish
-            // hooks below may be attached only after that.
             ShowProgressDialog(e.NewItems);
             foreach (ITask item in e.NewItems)
             {
@@ -68,6 +66,9 @@ namespace Intel.NORLAVEX.Framework
                 ProgDlg.Canceled += item.Cancel;
                 item.TaskFinished += OnTaskFinished;
             }
+
+            // A task may have finished before this handler reached the dispatcher.
+            ConsiderToCloseProgressDialog();
         }
 
         private void OnTaskFinished(ITask task)
@@ -100,7 +101,7 @@ namespace Intel.NORLAVEX.Framework
         {
             // While a dialog is already active, later tasks reuse it; only the first task in the
             // list drives the label, title and value.
-            if (ProgDlg != null && ProgDlg.IsActive)
+            if (ProgDlg != null && ProgDlg.IsVisible)
                 return;
 
             ProgDlg = new ProgressDialog();
