@@ -195,6 +195,21 @@ namespace Intel.NORLAVEX
         private void OnPageRemoved(TabItem tab)
         {
         }
+
+        /// <summary>
+        /// The close button of a tab removes its page, unless the page refuses to close.
+        /// </summary>
+        private void OnClosePage(object sender, RoutedEventArgs e)
+        {
+            var tab = Common.Utilities.WPFUtils.FindAncestor<TabItem>(sender as DependencyObject);
+            var page = tab.Content as FrameworkElement;
+
+            var closable = page as Common.Interfaces.IClosableElement;
+            if (closable != null && !closable.CanClose())
+                return;
+
+            RemovePage(page);
+        }
         #endregion
 
         // Note: Really should not have this here, but putting it in elsewhere required accessing
