@@ -11,6 +11,7 @@ namespace Intel.NORLAVEX.TTC.ViewModels
     using Intel.NORLAVEX.Common;
     using Intel.NORLAVEX.Common.Commands;
     using Intel.NORLAVEX.Common.Models;
+    using Intel.NORLAVEX.Common.Utilities;
     using Intel.NORLAVEX.Common.ViewModels;
     using Intel.NORLAVEX.TTC.Interfaces.Characterization;
     using Intel.NORLAVEX.TTC.Interfaces.PowerProfile;
@@ -150,18 +151,21 @@ namespace Intel.NORLAVEX.TTC.ViewModels
                 segment.PropertyChanged -= OnSegmentPropertyChanged;
             Segments.Clear();
 
-            _Definition = PowerProfileDefinition.Load(path, _Characterization);
+            _Definition = _Characterization != null
+                ? PowerProfileDefinition.Load(path, _Characterization)
+                : SerializationUtilities.XmlDeserialize<PowerProfileDefinition>(File.ReadAllText(path));
             foreach (PowerProfileSegment segment in _Definition.PowerProfileSegments)
             {
-                if (_Characterization != null)
-                    Relink(segment);
                 segment.PropertyChanged += OnSegmentPropertyChanged;
                 Segments.Add(segment);
             }
             SelectedSegment = Segments.FirstOrDefault();
 
-            DisableTracking();
-            EnableTracking();
+            if (TrackingEnabled)
+                ObservableObject.EnableTracking(Segments, this);
+            else
+                EnableTracking();
+            HasChanges = false;
         }
 
         /// <summary>
