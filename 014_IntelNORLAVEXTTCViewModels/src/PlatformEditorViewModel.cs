@@ -352,9 +352,9 @@ namespace Intel.NORLAVEX.TTC.ViewModels
             {
                 var oldName = _SourceNames[source];
                 _SourceNames[source] = source.Name;
-                foreach (var ucs in UseCases.SelectMany(x => x.UseCaseSources).Where(x => x.Name == oldName))
+                foreach (var ucs in UseCases.Where(x => x.UseCaseSources != null).SelectMany(x => x.UseCaseSources).Where(x => x.Name == oldName))
                     ucs.Name = source.Name;
-                foreach (var cs in Sources.SelectMany(x => x.EditableDependentSource.ContributingSources).Where(x => x.SourceName == oldName))
+                foreach (var cs in Sources.Where(x => x.EditableDependentSource.ContributingSources != null).SelectMany(x => x.EditableDependentSource.ContributingSources).Where(x => x.SourceName == oldName))
                     cs.SourceName = source.Name;
             }
             OnEdited("Sources");

@@ -7,7 +7,7 @@ using NORLAVEX.Tests.TTC;
 namespace NORLAVEX.Tests.ViewModels
 {
     /// <summary>
-    /// The TTC test characterization (sources CPU, sensor S1) with two use cases: "Idle" at 1 W
+    /// The TTC test characterization (sources CPU, sensor S1), saved with two use cases: "Idle" at 1 W
     /// and "Work" whose CPU power is the range 0-20 W.
     /// </summary>
     internal static class VmData
@@ -20,7 +20,9 @@ namespace NORLAVEX.Tests.ViewModels
                 new PowerProfileUseCase { Name = "Idle", UseCaseSources = new List<UseCaseSource> { new UseCaseSource { Name = "CPU", Value = 1 } } },
                 new PowerProfileUseCase { Name = "Work", UseCaseSources = new List<UseCaseSource> { new UseCaseSource { Name = "CPU", LowerLimit = 0, UpperLimit = 20 } } },
             };
-            return new ConfigFile { Location = Path.Combine(dir, "Characterization.xml"), ModelInstance = characterization };
+            var file = new ConfigFile { Location = Path.Combine(dir, "Characterization.xml") };
+            characterization.SaveModelInstance(file, false);
+            return file;
         }
     }
 }
