@@ -60,6 +60,7 @@ namespace Intel.NORLAVEX.TTC.ViewModels.ThermalManagement
                 if (Model != null)
                 {
                     Model.Name = value;
+                    NotifyPropertyChanged("ZoneStateName");
                     // Any assignment marks changes, even one that repeats the current name.
                     HasChanges = true;
                 }
@@ -75,6 +76,7 @@ namespace Intel.NORLAVEX.TTC.ViewModels.ThermalManagement
                 if (Model != null && value != Model.PollDelay)
                 {
                     Model.PollDelay = value;
+                    NotifyPropertyChanged("ZonePollDelay");
                     HasChanges = true;
                 }
             }
