@@ -196,6 +196,7 @@ namespace Intel.NORLAVEX.TTC.CurveFitWizard.CurveFitModel
             }
             else
             {
+                CanContinue = false;
                 diagnostics.Append("\r\nAborting curve fit process. Click 'Cancel' to close this window.");
             }
 
