@@ -101,7 +101,7 @@ namespace Intel.NORLAVEX.TTC.Engines
                     {
                         var first = CalculateNextTempForTrace(deltaTime, prevTemps, 0, power, thermalResistanceNode.CoefA, timeConstNode.CoefA);
                         var second = CalculateNextTempForTrace(deltaTime, prevTemps, 1, power, thermalResistanceNode.CoefB, timeConstNode.CoefB);
-                        // The second-order branch uses three stages, A to C.
+                        // The third-order branch uses three stages, A to C.
                         var third = CalculateNextTempForTrace(deltaTime, prevTemps, 2, power, thermalResistanceNode.CoefC, timeConstNode.CoefC);
 
                         temperatureRise += first + second + third;

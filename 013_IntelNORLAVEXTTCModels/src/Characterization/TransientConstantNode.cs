@@ -71,7 +71,7 @@ namespace Intel.NORLAVEX.TTC.Models.Characterization
         }
 
         /// <summary>
-        /// Quadratic uses 6 coefficients, Linear uses 3 and Constant uses 1. Any other type falls
+        /// SixthOrder uses 6 coefficients, ThirdOrder uses 3 and FirstOrder uses 1. Any other type falls
         /// back to all 6 slots.
         /// </summary>
         [XmlIgnore]

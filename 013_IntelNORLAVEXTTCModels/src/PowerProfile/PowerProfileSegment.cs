@@ -214,7 +214,7 @@ namespace Intel.NORLAVEX.TTC.Models.PowerProfile
 
 
         /// <summary>
-        /// A null use case resets every source to NotInUse with a value of 0.
+        /// A null use case resets every source to Disabled with a value of 0.
         /// </summary>
         public void UpdateUseCase(IPowerProfileUseCase usecase)
         {
@@ -247,7 +247,7 @@ namespace Intel.NORLAVEX.TTC.Models.PowerProfile
                 var existing = powerProfileSources.FirstOrDefault(x => x.Name == source.Name);
                 if (existing != null)
                 {
-                    // Only sources in Drop mode get their options refreshed; every other mode is
+                    // Only sources in UserOptions mode get their options refreshed; every other mode is
                     // skipped.
                     switch (existing.EditMode)
                     {

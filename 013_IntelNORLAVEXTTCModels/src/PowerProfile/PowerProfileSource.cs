@@ -115,7 +115,7 @@ namespace Intel.NORLAVEX.TTC.Models.PowerProfile
 
         /// <summary>
         /// Options are left out of XML and must be refilled, as UpdateUseCase does for sources in
-        /// Drop mode.
+        /// UserOptions mode.
         /// </summary>
         [XmlIgnore]
         public List<ISourceOption> UserOptions
@@ -158,14 +158,14 @@ namespace Intel.NORLAVEX.TTC.Models.PowerProfile
 		}
 
         /// <summary>
-        /// New sources start as NotInUse, the mode ResetSources gives to names it adds.
+        /// New sources start as Disabled, the mode ResetSources gives to names it adds.
         /// </summary>
         public PowerProfileSource()
         {
             EditMode = PowerProfileSourceEditMode.Disabled;
         }
         /// <summary>
-        /// This constructor sets nothing, so EditMode keeps the enum default instead of NotInUse.
+        /// This constructor sets nothing, so EditMode keeps the enum default instead of Disabled.
         /// </summary>
         public PowerProfileSource(IUseCaseSource src)
         {
@@ -173,7 +173,7 @@ namespace Intel.NORLAVEX.TTC.Models.PowerProfile
 
 
 		/// <summary>
-		/// Only Drop mode needs a chosen option; other modes pass with none.
+		/// Only UserOptions mode needs a chosen option; other modes pass with none.
 		/// </summary>
 		public static ValidationResult ValidateSelectedUserOption(ISourceOption selectedUserOption, ValidationContext context)
 		{

@@ -294,7 +294,7 @@ namespace Intel.NORLAVEX.TTC.Models.ThermalManagement
 
         /// <summary>
         /// States are treated as ordered from lowest to highest, so the scan goes from the top
-        /// down. With AND logic every sensor must exceed its threshold; otherwise one sensor is
+        /// down. With All logic every sensor must exceed its threshold; otherwise one sensor is
         /// enough. If none match, the first state is chosen.
         /// </summary>
         private IZoneState GetCurrentHighestZoneState(IZone zone, IZoneState previousState, Dictionary<string, double> sensorValues)
