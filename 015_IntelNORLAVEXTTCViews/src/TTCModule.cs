@@ -487,6 +487,8 @@ public class TTCModule : IModule
                 SelectedCharacterization = proj.Characterization.CharacterizationFile,
             };
 
+            vm.PowerEnvelopeResultsReady += (sender, args) => OnPowerEnvelopeResultsReady(item, vm);
+
             // Change tracking is reset after setup so the page title does not show unsaved changes
             // on first open.
             vm.ClearHasChanges();
@@ -500,6 +502,31 @@ public class TTCModule : IModule
             view.SetPageTitle(multibinding);
         }
         return view;
+    }
+
+    /// <summary>
+    /// Called when a power envelope calculation has saved its results: the folder's results item
+    /// is created on the first run, and its page opens, or shows the new results when open.
+    /// </summary>
+    private void OnPowerEnvelopeResultsReady(PowerEnvelopeFolder folder, PowerEnvelopeSetupViewModel model)
+    {
+        var item = folder.Results;
+        if (item == null)
+        {
+            item = new PowerEnvelopeResultFolder { Name = PowerEnvelopeSetupViewModel.RESULTS_FOLDER_NAME, FullPath = model.ResultsFolder };
+            folder.AddChild(item);
+        }
+
+        var editor = Editors.GetEditor(item) as PowerEnvelopeResultsView;
+        if (editor != null)
+        {
+            editor.PowerEnvelopeResultsViewModel.Results = model.Results;
+            Shell.PageContainer.ShowPage(editor);
+        }
+        else
+        {
+            Editors.OpenEditor(item);
+        }
     }
 
     private FrameworkElement OnEditPowerEnvelopeResults(IWorkspaceItem arg)
