@@ -352,12 +352,14 @@ namespace Intel.NORLAVEX.PTherm.Model
             _PThermEngineStatus = new PThermEngineStatus();
 
             // Start the PTherm engine
-            _CancelHandler = () => PThermEngine.Terminate();
+            // Terminate drops the engine's Finished handlers, so the wait below is released here.
+            _CancelHandler = () => { PThermEngine.Terminate(); _PThermDone.Set(); };
             if (!PThermEngine.RunAsync(cfg)) throw new Exception("Failed to start PTherm engine");
 
             // Wait for the PTherm engine to finish
             _PThermDone.WaitOne();
             _CancelHandler = null;
+            if (Canceled) return null;
             if (!_PThermEngineStatus.Status) throw new Exception("Failed to run PTherm engine");
 
             // Update input dir because engine probably doesn't have the correct one
@@ -501,7 +503,7 @@ namespace Intel.NORLAVEX.PTherm.Model
         {
             // The checks run in this order, so a name found in more than one list resolves to the
             // first match.
-            if (platform.ThermalSensorNames.Contains(traceName)) return TransientTraceType.Ambient;
+            if (platform.ThermalSensorNames.Contains(traceName)) return TransientTraceType.ThermalSensors;
             if (platform.FrontSkinPointNames.Contains(traceName)) return TransientTraceType.FrontSkinPoints;
             if (platform.BackSkinPointNames.Contains(traceName)) return TransientTraceType.BackSkinPoints;
 
