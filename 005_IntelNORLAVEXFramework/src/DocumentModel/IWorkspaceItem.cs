@@ -92,41 +92,16 @@ namespace Intel.NORLAVEX.Framework.DocumentModel
         /// or configurations that are parented therein.
         /// </remarks>
         PERSISTENCY_PARENT = 0x20,
-        /// <summary>
-        /// Specifies that the item can be selected in the workspace tree
-        /// </summary>
+        // The flags below are set or cleared by the modules on their own items; nothing in the
+        // framework tests them.
         Selectable = 0x40,
-        /// <summary>
-        /// Specifies that the item is shown to the user although the workspace owns it
-        /// </summary>
         Public = 0x80,
-        /// <summary>
-        /// Specifies that the item is opened in an editor that can change it
-        /// </summary>
         IS_EDITABLE_ITEM = 0x100,
-        /// <summary>
-        /// Specifies that the item's data can be read as an ordinary document
-        /// </summary>
         Readable = 0x200,
-        /// <summary>
-        /// Specifies that the item's data can be written as an ordinary document
-        /// </summary>
         Writable = 0x400,
-        /// <summary>
-        /// Specifies that the item is shown but cannot be used
-        /// </summary>
         Disabled = 0x800,
-        /// <summary>
-        /// Specifies that the item belongs to the workspace it is shown in
-        /// </summary>
         HAS_OWNING_WORKSPACE = 0x1000,
-        /// <summary>
-        /// Specifies that the item's library path is written relative, with the library name as prefix
-        /// </summary>
         LIBRARY_PATH_IS_RELATIVE_PLUS_PREFIX = 0x2000,
-        /// <summary>
-        /// Specifies that the item makes its own files on disk when it is created
-        /// </summary>
         CREATE_ON_DISK = 0x4000,
         /// <summary>
         /// Every attribute

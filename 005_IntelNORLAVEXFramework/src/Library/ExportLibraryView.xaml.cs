@@ -3,7 +3,7 @@ using System.Windows;
 namespace Intel.NORLAVEX.Framework.Library
 {
     /// <summary>
-    /// Modal dialog over an ExportLibraryViewModel; OK hands the chosen destination to it.
+    /// Modal dialog over an ExportLibraryViewModel.
     /// </summary>
     public partial class ExportLibraryView : Window
     {
@@ -14,7 +14,6 @@ namespace Intel.NORLAVEX.Framework.Library
 
         private void OnOK(object sender, RoutedEventArgs e)
         {
-            (DataContext as ExportLibraryViewModel).Path = DestinationPart.Path;
             DialogResult = true;
         }
     }
