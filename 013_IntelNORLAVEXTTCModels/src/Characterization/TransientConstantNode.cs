@@ -71,7 +71,7 @@ namespace Intel.NORLAVEX.TTC.Models.Characterization
         }
 
         /// <summary>
-        /// Quadratic uses 6 coefficients, Linear uses 3 and Constant uses 1. Any other type falls
+        /// SixthOrder uses 6 coefficients, ThirdOrder uses 3 and FirstOrder uses 1. Any other type falls
         /// back to all 6 slots.
         /// </summary>
         [XmlIgnore]
@@ -79,15 +79,15 @@ namespace Intel.NORLAVEX.TTC.Models.Characterization
         {
             get
             {
-                if (Type == NumericalModelType.Quadratic)
+                if (Type == NumericalModelType.SixthOrder)
                 {
                     return 6;
                 }
-                else if (Type == NumericalModelType.Linear)
+                else if (Type == NumericalModelType.ThirdOrder)
                 {
                     return 3;
                 }
-                else if (Type == NumericalModelType.Constant)
+                else if (Type == NumericalModelType.FirstOrder)
                 {
                     return 1;
                 }
