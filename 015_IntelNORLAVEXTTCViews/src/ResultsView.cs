@@ -45,8 +45,7 @@ namespace Intel.NORLAVEX.TTC.Views
                     }
                 };
 
-            // This item is kept in a local so that its IsChecked can be bound to the view model
-            // once the settings array is built; the other toggles carry no binding.
+            // The first five items are toggles, bound to the view model once the array is built.
             var displayPowerProfileTracesMenuItem = new MenuItem
                                                         {
                                                             Header = "Display Power Profile Traces",
@@ -99,11 +98,16 @@ namespace Intel.NORLAVEX.TTC.Views
                                                                             },
                                                                 
                                                                     };
-            // The binding source is read from DataContext once, at this point, so a later Update
-            // with a new view model does not move this binding to the new model.
-            displayPowerProfileTracesMenuItem.SetBinding(
-                MenuItem.IsCheckedProperty,
-                new Binding("DisplayPowerProfileTraces") { Mode = BindingMode.TwoWay, Source = this.DataContext });
+            // The toggles bind through the view's DataContext, so they follow the view model that
+            // a later Update sets.
+            var options = (MenuItem[])this.MenuContainer[Framework.MenuRegions.OPTIONS];
+            var toggled = new[] { "DisplayPowerProfileTraces", "DisplayAmbientTemperatureTrace", "ShowXAxisGridLines", "ShowPrimaryYAxisGridLines", "ShowSecondaryYAxisGridLines" };
+            for (int i = 0; i < toggled.Length; i++)
+            {
+                options[i].SetBinding(
+                    MenuItem.IsCheckedProperty,
+                    new Binding("DataContext." + toggled[i]) { Mode = BindingMode.TwoWay, Source = this });
+            }
 
             this.MenuContainer[Framework.MenuRegions.TOOLS] = new Control[]
                 {
@@ -352,7 +356,7 @@ namespace Intel.NORLAVEX.TTC.Views
             // Null means the dialog was cancelled, and then nothing is saved.
             string fullFileName = this.ShowSaveFileDialog(
                 "Save Results",
-                string.Format("Power Profile|*.{0}", Common.ConfigSettings.PowerProfileFileExtension),
+                string.Format("Result Files|*.{0}", Common.ConfigSettings.ResultsFileExtension),
                 folderPath,
                 fileName);
 
@@ -366,44 +370,17 @@ namespace Intel.NORLAVEX.TTC.Views
 
         private void DoSaveTraceSelections(object param)
         {
-            var vm = (DataModel)this.ViewModel;
-            string folderPath = vm.MainCalculatedResults.FolderPath;
-            string fileName = vm.MainCalculatedResults.FileName;
-            string fullFileName = this.ShowSaveFileDialog(
-                "Save Trace Selections",
-                string.Format("Power Profile|*.{0}", Common.ConfigSettings.PowerProfileFileExtension),
-                folderPath,
-                fileName);
-
-
+            this.ResultsViewModel.SaveTraceSelectionsCommand.Execute(param);
         }
 
         private void DoResetTraceSelections(object param)
         {
-            var vm = (DataModel)this.ViewModel;
-            string folderPath = vm.MainCalculatedResults.FolderPath;
-            string fileName = vm.MainCalculatedResults.FileName;
-            string fullFileName = this.ShowSaveFileDialog(
-                "Reset Trace Selections to Default",
-                string.Format("Power Profile|*.{0}", Common.ConfigSettings.PowerProfileFileExtension),
-                folderPath,
-                fileName);
-
-
+            this.ResultsViewModel.ResetTraceSelectionsCommand.Execute(param);
         }
 
         private void DoResetAxes(object param)
         {
-            var vm = (DataModel)this.ViewModel;
-            string folderPath = vm.MainCalculatedResults.FolderPath;
-            string fileName = vm.MainCalculatedResults.FileName;
-            string fullFileName = this.ShowSaveFileDialog(
-                    "Reset Axes",
-                    string.Format("Power Profile|*.{0}", Common.ConfigSettings.PowerProfileFileExtension),
-                    folderPath,
-                    fileName);
-
-
+            this.ResultsViewModel.ResetAxesCommand.Execute(param);
         }
 
         /// <summary>

@@ -307,7 +307,7 @@ public class TTCModule : IModule
             // Only a change of power profile or policy marks the simulation folder as modified.
             viewmodel.PropertyChanged += (sender, args) =>
             {
-                if (args.PropertyName == "SelectedPowerProfile" || args.PropertyName == "ThermalManagementPolicy")
+                if (args.PropertyName == "SelectedPowerProfile" || args.PropertyName == "SelectedThermalManagementPolicy")
                     folder.Modified = true;
             };
         }
@@ -486,6 +486,8 @@ public class TTCModule : IModule
                 SelectedCharacterization = proj.Characterization.CharacterizationFile,
             };
 
+            vm.PowerEnvelopeResultsReady += (sender, args) => OnPowerEnvelopeResultsReady(item, vm);
+
             // Change tracking is reset after setup so the page title does not show unsaved changes
             // on first open.
             vm.ClearHasChanges();
@@ -519,14 +521,41 @@ public class TTCModule : IModule
         }
 
         var view = new PowerEnvelopeResultsView();
+        // The results come first, so the page's menus start with the export available.
         var vm = new PowerEnvelopeResultsViewModel();
-        view.ViewModel = vm;
-
         vm.Results = results;
+
+        view.PowerEnvelopeResultsViewModel = vm;
 
         view.SetPageTitle(item.Parent.Name + " Results");
 
         return view;
+    }
+
+    /// <summary>
+    /// A finished power envelope calculation is shown under its folder: the results folder item
+    /// is added on the first run, and its page is opened, or updated when already open.
+    /// </summary>
+    private void OnPowerEnvelopeResultsReady(PowerEnvelopeFolder folder, PowerEnvelopeSetupViewModel model)
+    {
+        var item = folder.Results;
+        if (item == null)
+        {
+            item = new PowerEnvelopeResultFolder();
+            item.Create(model.ResultsFolder);
+            folder.Results = item;
+        }
+
+        var editor = Editors.GetEditor(item) as PowerEnvelopeResultsView;
+        if (editor != null)
+        {
+            editor.PowerEnvelopeResultsViewModel.Results = model.Results;
+            Shell.PageContainer.ShowPage(editor);
+        }
+        else
+        {
+            Editors.OpenEditor(item);
+        }
     }
 
     private void OnShowWorkspaceMenu(PrepareWorkspaceMenuArgs args)
@@ -656,11 +685,20 @@ public class TTCModule : IModule
         {
             var config = new ConfigFile() { Location = path };
 
-            var policy = config.GetThermalManagementPolicy() as ThermalManagementPolicy;
+            var policy = config.GetThermalManagementPolicy();
 
-            var vm = new Intel.NORLAVEX.TTC.ViewModels.ThermalManagement.ThermalPolicyEditorViewModel(policy);
+            // The editor follows the kind of policy in the file, and saves back to it.
+            FrameworkElement view;
+            if (policy is DPTFThermalPolicy)
+            {
+                view = new DPTFPolicyView(new DPTFPolicyViewModel(policy as DPTFThermalPolicy) { FileName = path, MessageBoxService = ServiceLocator.Get<IMessageBoxService>() });
+            }
+            else
+            {
+                var vm = new Intel.NORLAVEX.TTC.ViewModels.ThermalManagement.ThermalPolicyEditorViewModel(policy as ThermalManagementPolicy) { FileName = path };
 
-            var view = new Intel.NORLAVEX.TTC.Views.ThermalManagement.ThermalPolicyEditorView(vm);
+                view = new Intel.NORLAVEX.TTC.Views.ThermalManagement.ThermalPolicyEditorView(vm);
+            }
 
             ShowNewPage("Thermal Management Policy Editor", view);
         }
@@ -923,8 +961,8 @@ public class TTCModule : IModule
 
         var view = new PowerEnvelopeResultsView();
         var vm = new PowerEnvelopeResultsViewModel();
-        view.PowerEnvelopeResultsViewModel = vm;
         vm.Results = results;
+        view.PowerEnvelopeResultsViewModel = vm;
 
         ShowNewPage("Power Envelope Results", view);
     }
@@ -1272,8 +1310,8 @@ public class TTCModule : IModule
         };
 
         // If a target file already exists the user is asked once per file; Cancel aborts the whole
-        // export before any directory is created or file copied. Answering No does not stop that
-        // file from being copied below, because the copy loop copies every source that exists.
+        // export before any directory is created or file copied, and No keeps that file as it is.
+        var kept = new List<string>();
         foreach (var file in files)
             if (File.Exists(file.To))
             {
@@ -1281,8 +1319,8 @@ public class TTCModule : IModule
                 if (result == MessageBoxResult.Cancel)
                     return;
 
-                if (result == MessageBoxResult.No && file.From != from_path)
-                    continue;
+                if (result == MessageBoxResult.No)
+                    kept.Add(file.To);
 
             }
 
@@ -1297,7 +1335,7 @@ public class TTCModule : IModule
             // layout image is skipped rather than failing the export. A failure part way leaves
             // the files already copied in place and still refreshes the library.
             foreach (var file in files)
-                if (File.Exists(file.From))
+                if (File.Exists(file.From) && !kept.Contains(file.To))
                     File.Copy(file.From, file.To, true);
         }
         catch (Exception exception)

@@ -217,6 +217,10 @@ namespace Intel.NORLAVEX.TTC.Views
 			// For EXISTING the selected project is returned unchanged.
 			if (SelectionType == SelectionEnum.NEW)
 			{
+				// Without a platform, as with an empty catalog, there is nothing to create from.
+				if (SelectedPlatform == null)
+					return null;
+
 				ITransientCharacterization characterization = null;
 				var name = "ThermalProject";
 
@@ -278,7 +282,7 @@ namespace Intel.NORLAVEX.TTC.Views
                     {                        
                         // With 5 entries this inserts at index 4, before the last one. The
                         // position is temporary, because any insertion triggers the sort below.
-                        platforms.Insert(platforms.Count() - 1, new CatalogItemViewModel(new FileSource(project.Characterization.CharacterizationFile.Source.FullPath) { Name=project.Name}       )
+                        platforms.Insert(Math.Max(platforms.Count() - 1, 0), new CatalogItemViewModel(new FileSource(project.Characterization.CharacterizationFile.Source.FullPath) { Name=project.Name}       )
                         {
                             Comment = "Project"
                         });

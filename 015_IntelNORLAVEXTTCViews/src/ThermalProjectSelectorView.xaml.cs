@@ -20,6 +20,11 @@ namespace Intel.NORLAVEX.TTC.Views
             MinWidth = ActualWidth;
         }
 
+        private void OnOK(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
+
         private void OnBrowse(object sender, RoutedEventArgs args) 
         {
             var dialog = new OpenFileDialog()

@@ -31,7 +31,7 @@ namespace Intel.NORLAVEX.TTC.Views.PowerEnvelope
 
         protected PowerEnvelopeSetupViewModel SetupViewModel;
 
-        public ICommand StartPowerEnvelopeCalculationsCommand;
+        public ICommand StartPowerEnvelopeCalculationsCommand { get; private set; }
         
         public PowerEnvelopeSetupView(PowerEnvelopeSetupViewModel viewmodel)
         {
@@ -73,6 +73,8 @@ namespace Intel.NORLAVEX.TTC.Views.PowerEnvelope
                 this.ResetUseCaseUI(this.WorkloadUIGrid, SetupViewModel.WorkloadUseCase, SetupViewModel.WorkloadSegment);
             if (e.PropertyName == null || _updateProps.Contains(e.PropertyName))
                 this.SweepIntervalLabel.Content = (SetupViewModel.SweepStepCount > 0) ? string.Format("({0:0.###} W/step)", SetupViewModel.SweepPowerIncrement) : "";
+            // The start button asks again whether a calculation can run.
+            StartPowerEnvelopeCalculationsCommand.CanExecute(null);
         }
 
         /// <summary>
