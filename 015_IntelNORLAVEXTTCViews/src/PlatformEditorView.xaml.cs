@@ -59,6 +59,12 @@ namespace Intel.NORLAVEX.TTC.Views
                     Command = this.CurveFitWizardCommand,
                     ToolTip = "Launch curve fit wizard."
                 },
+                new MenuItem()
+                {
+                    Header = "Import RC Circuit...",
+                    Command = this.ImportRCNetworkModelCommand,
+                    ToolTip = "Derive the thermal constants from an RC circuit."
+                },
             };
             MenuContainer[MenuRegions.EDIT] = new Control[] {
                 new Separator(),
@@ -297,11 +303,16 @@ namespace Intel.NORLAVEX.TTC.Views
             if (e.PropertyName.StartsWith("SelectedSource"))
             {
                 RefreshSourceDependencyList();
+                viewModel.DeleteSourceCommand.CanExecute(null);
 
                 this._sourcesBox.Items.Refresh();
                 ManuallyBindRadioButtons();
 
                 CheckGroupSources();
+            }
+            if (e.PropertyName.Equals("SelectedUseCase"))
+            {
+                viewModel.DeleteUseCaseCommand.CanExecute(null);
             }
             if (e.PropertyName.Equals("SkinMapOrientation"))
             {

@@ -18,6 +18,8 @@ namespace Intel.NORLAVEX.TTC.Views.PowerProfile
         {
             SetViewModel(viewModel);
             InitializeComponent();
+            // Export needs segments; the button asks again whenever the definition changes.
+            viewModel.PropertyChanged += (sender, e) => viewModel.ExportCommand.CanExecute(null);
         }
 
         public PowerProfileEditorViewModel PowerProfileEditorViewModel
