@@ -874,7 +874,8 @@ public class TTCModule : IModule
         if (path == null)
             return;
 
-        var file = new ConfigFile() { Location = path };
+        // The source tells whether the file belongs to a library, which opens it read-only.
+        var file = new ConfigFile(LibraryPathResolver.GetLibraryItem(path));
         ICharacterizationItem item = new CharacterizationItem() { CharacterizationFile = file };
         Editors.OpenEditor(item);
     }

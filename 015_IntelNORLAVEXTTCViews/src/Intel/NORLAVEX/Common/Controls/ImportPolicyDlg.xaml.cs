@@ -35,5 +35,10 @@ namespace Intel.NORLAVEX.Common.Controls
         {
             InitializeComponent();
         }
+
+        private void OnOK(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
     }
 }
