@@ -557,32 +557,6 @@ public class TTCModule : IModule
         return view;
     }
 
-    /// <summary>
-    /// A finished power envelope calculation is shown under its folder: the results folder item
-    /// is added on the first run, and its page is opened, or updated when already open.
-    /// </summary>
-    private void OnPowerEnvelopeResultsReady(PowerEnvelopeFolder folder, PowerEnvelopeSetupViewModel model)
-    {
-        var item = folder.Results;
-        if (item == null)
-        {
-            item = new PowerEnvelopeResultFolder();
-            item.Create(model.ResultsFolder);
-            folder.Results = item;
-        }
-
-        var editor = Editors.GetEditor(item) as PowerEnvelopeResultsView;
-        if (editor != null)
-        {
-            editor.PowerEnvelopeResultsViewModel.Results = model.Results;
-            Shell.PageContainer.ShowPage(editor);
-        }
-        else
-        {
-            Editors.OpenEditor(item);
-        }
-    }
-
     private void OnShowWorkspaceMenu(PrepareWorkspaceMenuArgs args)
     {
         // The context menu is only extended when exactly one item is selected.
