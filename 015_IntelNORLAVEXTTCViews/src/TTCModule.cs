@@ -307,7 +307,7 @@ public class TTCModule : IModule
             // Only a change of power profile or policy marks the simulation folder as modified.
             viewmodel.PropertyChanged += (sender, args) =>
             {
-                if (args.PropertyName == "SelectedPowerProfile" || args.PropertyName == "ThermalManagementPolicy")
+                if (args.PropertyName == "SelectedPowerProfile" || args.PropertyName == "SelectedThermalManagementPolicy")
                     folder.Modified = true;
             };
         }
@@ -546,10 +546,11 @@ public class TTCModule : IModule
         }
 
         var view = new PowerEnvelopeResultsView();
+        // The results come first, so the page's menus start with the export available.
         var vm = new PowerEnvelopeResultsViewModel();
-        view.ViewModel = vm;
-
         vm.Results = results;
+
+        view.PowerEnvelopeResultsViewModel = vm;
 
         view.SetPageTitle(item.Parent.Name + " Results");
 
@@ -683,11 +684,20 @@ public class TTCModule : IModule
         {
             var config = new ConfigFile() { Location = path };
 
-            var policy = config.GetThermalManagementPolicy() as ThermalManagementPolicy;
+            var policy = config.GetThermalManagementPolicy();
 
-            var vm = new Intel.NORLAVEX.TTC.ViewModels.ThermalManagement.ThermalPolicyEditorViewModel(policy);
+            // The editor follows the kind of policy in the file, and saves back to it.
+            FrameworkElement view;
+            if (policy is DPTFThermalPolicy)
+            {
+                view = new DPTFPolicyView(new DPTFPolicyViewModel(policy as DPTFThermalPolicy) { FileName = path, MessageBoxService = ServiceLocator.Get<IMessageBoxService>() });
+            }
+            else
+            {
+                var vm = new Intel.NORLAVEX.TTC.ViewModels.ThermalManagement.ThermalPolicyEditorViewModel(policy as ThermalManagementPolicy) { FileName = path };
 
-            var view = new Intel.NORLAVEX.TTC.Views.ThermalManagement.ThermalPolicyEditorView(vm);
+                view = new Intel.NORLAVEX.TTC.Views.ThermalManagement.ThermalPolicyEditorView(vm);
+            }
 
             ShowNewPage("Thermal Management Policy Editor", view);
         }
@@ -863,7 +873,8 @@ public class TTCModule : IModule
         if (path == null)
             return;
 
-        var file = new ConfigFile() { Location = path };
+        // The source tells whether the file belongs to a library, which opens it read-only.
+        var file = new ConfigFile(LibraryPathResolver.GetLibraryItem(path));
         ICharacterizationItem item = new CharacterizationItem() { CharacterizationFile = file };
         Editors.OpenEditor(item);
     }
@@ -950,8 +961,8 @@ public class TTCModule : IModule
 
         var view = new PowerEnvelopeResultsView();
         var vm = new PowerEnvelopeResultsViewModel();
-        view.PowerEnvelopeResultsViewModel = vm;
         vm.Results = results;
+        view.PowerEnvelopeResultsViewModel = vm;
 
         ShowNewPage("Power Envelope Results", view);
     }
@@ -1299,8 +1310,8 @@ public class TTCModule : IModule
         };
 
         // If a target file already exists the user is asked once per file; Cancel aborts the whole
-        // export before any directory is created or file copied. Answering No does not stop that
-        // file from being copied below, because the copy loop copies every source that exists.
+        // export before any directory is created or file copied, and No keeps that file as it is.
+        var kept = new List<string>();
         foreach (var file in files)
             if (File.Exists(file.To))
             {
@@ -1308,8 +1319,8 @@ public class TTCModule : IModule
                 if (result == MessageBoxResult.Cancel)
                     return;
 
-                if (result == MessageBoxResult.No && file.From != from_path)
-                    continue;
+                if (result == MessageBoxResult.No)
+                    kept.Add(file.To);
 
             }
 
@@ -1324,7 +1335,7 @@ public class TTCModule : IModule
             // layout image is skipped rather than failing the export. A failure part way leaves
             // the files already copied in place and still refreshes the library.
             foreach (var file in files)
-                if (File.Exists(file.From))
+                if (File.Exists(file.From) && !kept.Contains(file.To))
                     File.Copy(file.From, file.To, true);
         }
         catch (Exception exception)
