@@ -6,9 +6,9 @@ using Intel.NORLAVEX.Framework;
 namespace Intel.NORLAVEX
 {
     /// <summary>
-    /// The Welcome page: the activities the modules registered, under their categories (in the
-    /// order the categories first appear) and by priority within each category. A new instance
-    /// each time the page is opened, as a closed page's view stays the content of its old tab.
+    /// The Welcome page: the activities the modules registered, by priority within each category,
+    /// a category placed by its first activity. A new instance each time the page is opened, as a
+    /// closed page's view stays the content of its old tab.
     /// </summary>
     [Export(typeof(WelcomeView))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
@@ -20,7 +20,8 @@ namespace Intel.NORLAVEX
             InitializeComponent();
 
             DataContext = activities.Activities
-                .GroupBy(x => x.Category, (category, items) => new { Category = category, Activities = items.OrderBy(x => x.Priority).ToList() })
+                .OrderBy(x => x.Priority)
+                .GroupBy(x => x.Category, (category, items) => new { Category = category, Activities = items.ToList() })
                 .ToList();
         }
     }
