@@ -13,6 +13,7 @@ using Intel.NORLAVEX.Common.Extensions;
 using Intel.NORLAVEX.Common.Interfaces;
 using Intel.NORLAVEX.Common.Models;
 using Intel.NORLAVEX.Common.PlotUtils;
+using Intel.NORLAVEX.Common.Utilities.Binding;
 using Intel.NORLAVEX.TTC.Enums;
 using Intel.NORLAVEX.TTC.Interfaces;
 using Intel.NORLAVEX.TTC.Interfaces.Characterization;
@@ -1585,6 +1586,27 @@ namespace Intel.NORLAVEX.TTC.ViewModels
                 Key = "XAxis",
                 TitleFontSize = 15
             });
+
+            // The axes follow the view model's ranges and grid-line choices, so Reset Axes and the
+            // chart menu's grid-line toggles reach the plot.
+            new CustomBinding(this, PlotModel.Axes[0]).Properties = new[]
+            {
+                new PropertyBinding("CurrentPrimaryYAxisMinimum", "Minimum"),
+                new PropertyBinding("CurrentPrimaryYAxisMaximum", "Maximum"),
+                new PropertyBinding("ShowPrimaryYAxisGridLines", "MajorGridlineStyle", new BoolToGridLineStyleConverter()),
+            };
+            new CustomBinding(this, PlotModel.Axes[1]).Properties = new[]
+            {
+                new PropertyBinding("CurrentSecondaryYAxisMinimum", "Minimum"),
+                new PropertyBinding("CurrentSecondaryYAxisMaximum", "Maximum"),
+                new PropertyBinding("ShowSecondaryYAxisGridLines", "MajorGridlineStyle", new BoolToGridLineStyleConverter()),
+            };
+            new CustomBinding(this, PlotModel.Axes[2]).Properties = new[]
+            {
+                new PropertyBinding("CurrentXAxisMinimum", "Minimum"),
+                new PropertyBinding("CurrentXAxisMaximum", "Maximum"),
+                new PropertyBinding("ShowXAxisGridLines", "MajorGridlineStyle", new BoolToGridLineStyleConverter()),
+            };
 
             PlotModel.IsLegendVisible = true;
             PlotModel.LegendPlacement = LegendPlacement.Inside;
