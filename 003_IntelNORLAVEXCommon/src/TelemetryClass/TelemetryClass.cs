@@ -1,6 +1,6 @@
 // Stand-in for the telemetry server: the product names no server, so UploadData writes the
-// recorded events to a CSV file in the user folder (Documents\<ApplicationName>\Telemetry)
-// instead of sending them anywhere.
+// recorded events to a CSV file in the user folder (FileUtilities.GetUserFolder: Documents\Telemetry,
+// or Documents\<ApplicationName>\Telemetry with that app setting) instead of sending them anywhere.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

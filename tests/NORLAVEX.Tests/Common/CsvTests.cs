@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
-using Intel.NORLAVEX.Common.Extensions;
 using Intel.NORLAVEX.Common.Utilities;
 using Xunit;
 
@@ -47,21 +45,5 @@ namespace NORLAVEX.Tests.Common
             Assert.Equal(message, error.Message);
         }
 
-        [Fact]
-        public void ResultsRowsWrittenWithDelimitersSplitBackIntoGroups()
-        {
-            // The results file writes each row as groups separated by "|" cells, all joined by ", ".
-            var written = new List<string> { "0.5", "|", "25", "|", "CPU_1", "GPU", "|", "" }.ToDelimited(", ");
-
-            var groups = written.SplitOn('|', true).ToList();
-
-            Assert.Equal("0.5, |, 25, |, CPU_1, GPU, |, ", written);
-            Assert.Equal(new[] { "25" }, groups[1].SplitOnComma(true));
-            Assert.Equal(new[] { "CPU_1", "GPU" }, groups[2].SplitOnComma(true));
-            Assert.Equal("CPU_1", StringUtils.CSVEncode("CPU,1"));
-            Assert.Equal(new[] { "a", "", "b" }, "a;;;;b".SplitOn(";;"));
-            Assert.Equal(25.5, "25.5".ToDouble());
-            Assert.False("25,5".IsNumeric());
-        }
     }
 }

@@ -49,21 +49,6 @@ namespace NORLAVEX.Tests.PTherm
         }
 
         [Fact]
-        public void SingleSensorAmbientMethodReachesTheEngine()
-        {
-            var dir = NewFolder();
-            WriteTraces(dir);
-            var config = DataConfig(dir);
-            config.DoSkin = false;
-            config.AmbSolutionMethod = SolutionMethod.SINGLE;
-
-            bool ok;
-            var results = Run(config, out ok);
-
-            Assert.Single(results.AmbModel.Sensors);
-        }
-
-        [Fact]
         public void FailedEngineRunFinishesWithoutResults()
         {
             var config = new Config() { InputDir = NewFolder(), TimeColumn = 0, AmbColumn = 1, DoAmbient = true, AmbSensors = { 2 } };

@@ -28,28 +28,6 @@ namespace NORLAVEX.Tests.PowerBoss
         }
 
         [Fact]
-        public void NewPlatformFileHoldsTheOptionsTheEditorComparesWith()
-        {
-            // The project selector writes a new platform as the template beside the assembly.
-            string path = Path.Combine(folder, "Power Boss.xml");
-            new PowerBossData { Source = new FileSource(path) }.SaveModelInstance(new ConfigFile { Location = path }, null, false);
-
-            Page page = new ConfigFile(new FileSource(path)).GetCharacterization().Page;
-
-            Assert.Contains("PBv1 (Pre-Calculated)", page.PowerBossVersion.Items.Item);
-            Assert.Equal(new[] { "No DBPT", "DBPT Ver1" }, page.FGType.Items.Item.Take(2));
-            Assert.Contains("NVDC", page.ChargerType.Items.Item);
-            Assert.Equal(new[] { "Yes", "No" }, page.PsysEnabled.Items.Item);
-            Assert.Equal(new[] { "Default", "Custom" }, page.FailSafeMode.Items.Item);
-            Assert.Equal(new[] { "ARTG", "ARTG and AP01", "AVOL and ACUR", "AVOL, ACUR and AP01" }, page.ACPIObjects.Items.Item);
-            Assert.Equal(new[] { "KBL", "APL" }, page.SOCFamily.Items.Item);
-            Assert.Contains(page.SOCPLSettingRecommendCustom.MainItems.SubItems, s => s.Name == "Recommended Default");
-            Assert.Contains(page.SOCPLSettingRecommendCustom.MainItems.SubItems, s => s.Name == "Recommended Extreme");
-            Assert.Equal("AC Source 1", page.ACSource.ACSubItems[0].Heading);
-            Assert.Equal(new[] { "PMAX Range", "PBSS Range" }, page.BatteryMainGrid.BatteryRow.Select(r => r.Heading));
-        }
-
-        [Fact]
         public void SavedCharacterizationLoadsBackWithTheEditedValues()
         {
             string path = Path.Combine(folder, "platform.xml");

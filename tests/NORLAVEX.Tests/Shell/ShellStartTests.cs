@@ -1,8 +1,8 @@
 using System;
-using System.IO;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.Linq;
 using System.Reflection;
-using System.Xml.Linq;
 using Intel.NORLAVEX;
 using Intel.NORLAVEX.Framework;
 using Microsoft.Practices.Prism.Modularity;
@@ -12,15 +12,10 @@ namespace NORLAVEX.Tests.Shell
 {
     /// <summary>
     /// The parts of the program's start that run without WPF: the module catalog the bootstrapper
-    /// initializes in order, the menus AppModule loads, the licence the About dialog shows.
+    /// initializes in order and the menu regions the modules fill.
     /// </summary>
     public class ShellStartTests
     {
-        private static string ExeDirectory
-        {
-            get { return Path.GetDirectoryName(new Uri(typeof(AppModule).Assembly.CodeBase).LocalPath); }
-        }
-
         /// <summary>
         /// AppModule opens the workspace, so the modules that register the item types of its
         /// projects come first; each module is loaded from the file its entry names.
@@ -43,48 +38,30 @@ namespace NORLAVEX.Tests.Shell
         }
 
         /// <summary>
-        /// Every key of AppMenus.xaml is a MenuRegions name (AppModule parses it as one) and every
-        /// command its items bind is a command of AppModule, their DataContext.
+        /// Each menu region lists the groups the modules add in priority order, follows changes
+        /// to a group and drops a removed group.
         /// </summary>
         [Fact]
-        public void AppMenusBindAppModuleCommandsInMenuRegions()
+        public void MenuRegionsListGroupsByPriorityAndFollowThem()
         {
-            var root = Path.GetFullPath(Path.Combine(ExeDirectory, "..", "..", "..", "..", ".."));
-            var menus = XDocument.Load(Path.Combine(root, "004_IntelNORLAVEX", "src", "AppMenus.xaml"));
-            XNamespace x = "http://schemas.microsoft.com/winfx/2006/xaml";
+            var menus = new Menus();
+            var resets = 0;
+            menus.FILE.CollectionChanged += (sender, e) => resets += e.Action == NotifyCollectionChangedAction.Reset ? 1 : 0;
+            var low = new ObservableCollection<string> { "Exit" };
 
-            var collections = menus.Root.Elements().ToList();
-            Assert.NotEmpty(collections);
-            foreach (var collection in collections)
-            {
-                Enum.Parse(typeof(MenuRegions), (string)collection.Attribute(x + "Key"));
-            }
+            menus.Add(MenuRegions.FILE, low, 2000);
+            menus.Add(MenuRegions.FILE, new[] { "New", "Open" }, 0);
+            low.Add("Recent");
 
-            var commands = menus.Descendants().Where(e => e.Name.LocalName == "MenuItem" && e.Attribute("Command") != null)
-                                .Select(e => e.Attribute("Command").Value.Replace("{Binding", "").Trim('}', ' ')).ToList();
-            Assert.Contains("OpenWorkspaceCommand", commands);
-            foreach (var path in commands)
-            {
-                Type owner = typeof(AppModule);
-                foreach (var name in path.Split('.'))
-                {
-                    var property = owner.GetProperty(name);
-                    Assert.True(property != null, path + " is not a property path of AppModule");
-                    owner = property.PropertyType;
-                }
-                Assert.True(typeof(System.Windows.Input.ICommand).IsAssignableFrom(owner), path + " is not a command");
-            }
-        }
+            Assert.Equal(new[] { "New", "Open", "Exit", "Recent" }, menus.FILE.Cast<string>());
+            Assert.Equal(3, resets);
+            Assert.Empty(menus.TOOLS);
 
-        /// <summary>
-        /// About > License loads license.rtf from beside the program.
-        /// </summary>
-        [Fact]
-        public void LicenceStandsBesideTheProgram()
-        {
-            var licence = Path.Combine(ExeDirectory, "license.rtf");
+            menus.Remove(MenuRegions.FILE, low);
+            low.Add("Ignored");
 
-            Assert.StartsWith(@"{\rtf1", File.ReadAllText(licence));
+            Assert.Equal(new[] { "New", "Open" }, menus.FILE.Cast<string>());
+            Assert.Equal(4, resets);
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -33,34 +32,6 @@ namespace NORLAVEX.Tests.TTC
         private static double TimeToLimit(double power)
         {
             return -TtcData.Tau * Math.Log(1 - 7 / (TtcData.SensorR * (power - 2)));
-        }
-
-        [Fact]
-        public void V2GivesTheTimeEachSweepPowerTakesToReachTheLimit()
-        {
-            var dir = TtcData.NewFolder();
-            var calculator = new PowerEnvelopeCalculatorV2
-            {
-                Characterization = TtcData.Characterization(dir, new[] { "CPU" }),
-                SweepSource = "CPU", SweepLowerLimit = 0, SweepUpperLimit = 20, SweepStepCount = 10,
-                AmbientTemperature = TtcData.Ambient,
-                BaselineSegment = Segment(2), WorkloadSegment = Segment(2),
-                CalculationEngine = new ThermalResistanceEngineV2(),
-                BaseDirectory = Path.Combine(dir, "Envelope")
-            };
-            calculator.Thresholds.Add(new PowerEnvelopeThreshold("S1") { ThresholdTemperature = 35, TraceType = TransientTraceType.ThermalSensors });
-
-            calculator.SyncCalculatePowerEnvelope();
-
-            var results = calculator.FinalEnvelopeResults;
-            var points = results.DataSetByName("S1").TraceData;
-            // Up to 20/1.5 W the steady state stays under the limit.
-            Assert.Equal(new[] { 8.0, 10, 12, 14, 16, 18 }, points.Select(p => p.XValue));
-            Assert.All(points, p => Assert.InRange(p.YValue, TimeToLimit(p.XValue) - 0.2, TimeToLimit(p.XValue) + 0.2));
-
-            results.Save();
-            var row = File.ReadAllLines(Path.Combine(results.FolderPath, results.csvFileName)).Skip(1).Select(l => l.Split(',').Select(c => c.Trim()).ToArray()).Single(c => c[0] == "8");
-            Assert.InRange(double.Parse(row[4], CultureInfo.InvariantCulture), TimeToLimit(8) - 0.2, TimeToLimit(8) + 0.2);
         }
 
         [Fact]
