@@ -4859,10 +4859,10 @@ namespace Intel.NORLAVEX.PowerBoss.ViewModel
             // The preview uses the charge row with the largest Column1 value. It is null when
             // there are no charge rows.
             ChargeItems chargeModel = _chargingRow.OrderByDescending(obj => obj.Column1.ToInt()).FirstOrDefault();
-            // If no "PMAX Range" row exists, the maximum falls back to 0. The same applies to
-            // "PBSS Range" below.
-            double pMaxmAX = BatteryMainGrid.Where(row => row.Heading.Contains("PMAX Range")).Select(row => new { max = row.Column1.ToDouble(), min = row.Column2.ToDouble(), stepsize = row.Column3.ToInt() }).FirstOrDefault()?.max ?? 0;
-            double pbssMax = BatteryMainGrid.Where(row => row.Heading.Contains("PBSS Range")).Select(row => new { max = row.Column1.ToDouble(), min = row.Column2.ToDouble(), stepsize = row.Column3.ToInt() }).FirstOrDefault()?.max ?? 0;
+            // The rows are matched on "PMAX" and "PBSS", so both the VER01 "... Range" and the VER02
+            // "Smallest value in ..." headings are found; without such a row the value falls back to 0.
+            double pMaxmAX = BatteryMainGrid.Where(row => row.Heading.Contains("PMAX")).Select(row => new { max = row.Column1.ToDouble(), min = row.Column2.ToDouble(), stepsize = row.Column3.ToInt() }).FirstOrDefault()?.max ?? 0;
+            double pbssMax = BatteryMainGrid.Where(row => row.Heading.Contains("PBSS")).Select(row => new { max = row.Column1.ToDouble(), min = row.Column2.ToDouble(), stepsize = row.Column3.ToInt() }).FirstOrDefault()?.max ?? 0;
             if (SelectedPowerBossVersion == PowerBossVersion.VER01)
             {
                 // The order is fixed: SOC target, AC only, battery only, then AC plus battery.
@@ -4913,7 +4913,7 @@ namespace Intel.NORLAVEX.PowerBoss.ViewModel
                 // Convert.ToInt32 on a double rounds to the nearest integer, with halves going to
                 // the even one. So 12.5 becomes 12 and 13.5 becomes 14 before the Version02
                 // preview sees them.
-                GenerateTopPreviewTableForVerion2(ref list, ACsource, chargeModel, Convert.ToInt32(pMaxmAX), Convert.ToInt32(BatteryMainGrid.Where(row => row.Heading.Contains("PMAX Range")).Select(row => new { max = row.Column1.ToDouble(), min = row.Column2.ToDouble(), stepsize = row.Column3.ToInt() }).FirstOrDefault()?.min ?? 0), Convert.ToInt32(pbssMax), Convert.ToInt32(BatteryMainGrid.Where(row => row.Heading.Contains("PBSS Range")).Select(row => new { max = row.Column1.ToDouble(), min = row.Column2.ToDouble(), stepsize = row.Column3.ToInt() }).FirstOrDefault()?.min ?? 0));
+                GenerateTopPreviewTableForVerion2(ref list, ACsource, chargeModel, Convert.ToInt32(pMaxmAX), Convert.ToInt32(BatteryMainGrid.Where(row => row.Heading.Contains("PMAX")).Select(row => new { max = row.Column1.ToDouble(), min = row.Column2.ToDouble(), stepsize = row.Column3.ToInt() }).FirstOrDefault()?.min ?? 0), Convert.ToInt32(pbssMax), Convert.ToInt32(BatteryMainGrid.Where(row => row.Heading.Contains("PBSS")).Select(row => new { max = row.Column1.ToDouble(), min = row.Column2.ToDouble(), stepsize = row.Column3.ToInt() }).FirstOrDefault()?.min ?? 0));
                 MainGrid.Row = list;
                 psysEnableChanged?.Invoke(MainGrid);
             }
@@ -5163,7 +5163,7 @@ namespace Intel.NORLAVEX.PowerBoss.ViewModel
                     // duplicate limit sets collapse to the most recent one. The key uses the PL
                     // columns here and the Psys columns in the other branch.
                     var t = _gridACSource.GroupBy(s => new { s.PLCol1, s.PLCol2, s.PLCol3, s.PLCol4, s.BatteryOnlyCondition1 }).Select(obj => obj.LastOrDefault())
-                        .Where(r => ((r.PLCol1 > 0 && r.PLCol2 > 0 && r.PLCol3 > 0) || (r.PsysPLCol1 > 0 && r.PsysPLCol2 > 0 && r.PsysPLCol3 > 0)) && r.PLCol4 > 0).OrderByDescending(arg => arg.BatteryOnlyCondition1);
+                        .Where(r => ((r.PLCol1 > 0 && r.PLCol2 > 0 && r.PLCol3 > 0) || (r.PsysPLCol1 > 0 && r.PsysPLCol2 > 0 && r.PsysPLCol3 > 0)) && r.PLCol4 > 0).OrderByDescending(arg => arg.BatteryOnlyCondition1.ToInt());
                     ControlGridOutTableSource = new ObservableCollection<GenerateConditionModel>(t.Select(
                         (model, index) => new GenerateConditionModel
                         {
@@ -5190,7 +5190,7 @@ namespace Intel.NORLAVEX.PowerBoss.ViewModel
                 else
                 {
                     var t = _gridACSource.GroupBy(s => new { s.PsysPLCol1, s.PsysPLCol2, s.PsysPLCol3, s.PLCol4, s.BatteryOnlyCondition1 }).Select(obj => obj.LastOrDefault())
-                        .Where(r => ((r.PLCol1 > 0 && r.PLCol2 > 0 && r.PLCol3 > 0) || (r.PsysPLCol1 > 0 && r.PsysPLCol2 > 0 && r.PsysPLCol3 > 0)) && r.PLCol4 > 0).OrderByDescending(arg => arg.BatteryOnlyCondition1);
+                        .Where(r => ((r.PLCol1 > 0 && r.PLCol2 > 0 && r.PLCol3 > 0) || (r.PsysPLCol1 > 0 && r.PsysPLCol2 > 0 && r.PsysPLCol3 > 0)) && r.PLCol4 > 0).OrderByDescending(arg => arg.BatteryOnlyCondition1.ToInt());
                     ControlGridOutTableSource = new ObservableCollection<GenerateConditionModel>(t.Select(
                         (model, index) => new GenerateConditionModel
                         {
