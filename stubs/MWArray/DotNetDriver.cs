@@ -120,7 +120,7 @@ namespace MathWorks.MATLAB.NET.Utility
 
             // Start from time constants spread evenly on a log scale over the measured span.
             var guess = Vector<double>.Build.Dense(terms, i => Math.Log(Clamp(span / 50 * Math.Pow(25, terms == 1 ? 0.5 : (double)i / (terms - 1)), minTau, maxTau)));
-            var simplex = new NelderMeadSimplex(1e-14, 20000);
+            var simplex = new NelderMeadSimplex(1e-9, 20000);
             for (int pass = 0; pass < 3; pass++)
                 guess = simplex.FindMinimum(ObjectiveFunction.Value(objective), guess).MinimizingPoint;
 

@@ -37,7 +37,7 @@ namespace NORLAVEX.Tests.CurveFit
 
         /// <summary>
         /// One measurement file per source: the heating curves of every trace while only that
-        /// source is on, plus a trace the user leaves out.
+        /// source is on, plus a trace the user leaves out, written to 0.001 K as a logger would.
         /// </summary>
         private static string WriteMeasurement(string dir, string source)
         {
@@ -46,7 +46,7 @@ namespace NORLAVEX.Tests.CurveFit
             {
                 var values = new[] { t, Ambient + Rise(Truth[source]["TS1"], Power[source], t), Ambient + Rise(Truth[source]["F.1.2"], Power[source], t),
                     Ambient + Rise(Truth[source]["B.3.4"], Power[source], t), 30.0 };
-                csv.Append(string.Join(",", values.Select(v => v.ToString("R", CultureInfo.InvariantCulture)))).Append("\r\n");
+                csv.Append(string.Join(",", values.Select(v => v.ToString("F3", CultureInfo.InvariantCulture)))).Append("\r\n");
             }
             string path = Path.Combine(dir, source + ".csv");
             File.WriteAllText(path, csv.ToString());
@@ -81,6 +81,7 @@ namespace NORLAVEX.Tests.CurveFit
             config.ResultsDirectory = curveFit.WorkingDirectory;
             curveFit.WriteKnobsToWorkingDirectory();
             curveFit.FilterInputDataSets();
+
             var engine = new CurveFitEngine();
             new CurveFitterDriver.CurveFitterDriver().DotNetDriver(new MWCharArray(runDir), new MWObjectArray(engine));
             Assert.Equal(1.0, engine.Progress);
@@ -109,13 +110,13 @@ namespace NORLAVEX.Tests.CurveFit
                     var tau = platform.GetConstantPath(trace.Value, TransientConstantsType.TimeConstants, trace.Key).GetNode(source);
                     for (int i = 0; i < 3; i++)
                     {
-                        Assert.Equal(Truth[source][trace.Key][i], r[i], 3);
-                        Assert.Equal(Taus[i], tau[i], 1);
+                        Assert.Equal(Truth[source][trace.Key][i], r[i], 0.001);
+                        Assert.Equal(Taus[i], tau[i], 0.1);
                     }
                     var row = new PowerProfileRow { AmbientTemperature = Ambient };
                     row.AddSourceValue(source, Power[source]);
                     foreach (double t in new[] { 10.0, 200, 1500 })
-                        Assert.Equal(Ambient + Rise(Truth[source][trace.Key], Power[source], t), stepEngine.CalculateStepResponse(platform, trace.Value, trace.Key, row, t), 3);
+                        Assert.Equal(Ambient + Rise(Truth[source][trace.Key], Power[source], t), stepEngine.CalculateStepResponse(platform, trace.Value, trace.Key, row, t), 0.001);
                 }
             Directory.Delete(dir, true);
         }
