@@ -50,7 +50,7 @@ namespace Intel.NORLAVEX.TTC.CurveFitWizard.CurveFitModel
         }
 
         /// <summary>
-        /// Valid once results were read.
+        /// Valid once results were read, each with a term count the characterization holds.
         /// </summary>
         public override bool IsValid()
         {
@@ -62,6 +62,7 @@ namespace Intel.NORLAVEX.TTC.CurveFitWizard.CurveFitModel
             try
             {
                 Results = ReadResults(Path.Combine(BusinessObject.ResultsDirectory.DirectoryName, ResultsFileName));
+                Results.ForEach(result => GetModelType(result.Resistances.Length));
                 Diagnostics = string.Format("{0} heating curves were fitted. Click 'Finish' to add the results to the platform characterization.", Results.Count);
             }
             catch (Exception ex)

@@ -82,6 +82,17 @@ namespace NORLAVEX.Tests.CurveFit
             curveFit.WriteKnobsToWorkingDirectory();
             curveFit.FilterInputDataSets();
 
+            // A term count the characterization cannot hold is refused when the results are read.
+            config.Settings = config.Settings.Replace("num_exp_terms = 3", "num_exp_terms = 2");
+            curveFit.WriteKnobsToWorkingDirectory();
+            new CurveFitterDriver.CurveFitterDriver().DotNetDriver(new MWCharArray(runDir), new MWObjectArray(new CurveFitEngine()));
+            var refused = new CompletedStepViewModel(config);
+            refused.LoadResults();
+            Assert.False(refused.IsValid());
+            Assert.Contains("2 terms", refused.Diagnostics);
+            config.Settings = null;
+            curveFit.WriteKnobsToWorkingDirectory();
+
             var engine = new CurveFitEngine();
             new CurveFitterDriver.CurveFitterDriver().DotNetDriver(new MWCharArray(runDir), new MWObjectArray(engine));
             Assert.Equal(1.0, engine.Progress);
