@@ -25,7 +25,8 @@ namespace Intel.NORLAVEX.TTC.Engines
             // We need to extract the numerator and denominator (of "k(s)" function above) from
             // Output constants
             var temperature = residues.Clone() as double[, ,];
-            // Residue over pole per term; terms with a zero pole keep the raw residue.
+            // Residue over pole per term, the thermal resistance since RCCircuit enters every input
+            // negated; terms with a zero pole keep the raw residue.
             for(int i=0;i<temperature.GetLength(0);i++)
                 for(int j=0;j<temperature.GetLength(1);j++)
                     for (int k = 0; k < temperature.GetLength(2); k++)

@@ -52,7 +52,9 @@ namespace Intel.NORLAVEX.TTC.Models.RCNetwork
         /// Builds dx/dt = A x + B u, y = C x. States are the capacitive nodes only. Inputs are
         /// ordered voltage sources first, then current sources. Node IDs are assumed to place every
         /// voltage-source node before the capacitive nodes, so state index = node ID -
-        /// VoltSources.Length.
+        /// VoltSources.Length. Every input enters negated (a fixed temperature with -1/R, a power with
+        /// -1), so for either kind C·A⁻¹·B is the steady gain and RCNetworkModelConverter.Convert
+        /// takes residue / pole as the thermal resistance.
         /// </summary>
         public void ToStateSpace(out Matrix<double> A, out Matrix<double> B, out Matrix<double> C)
         {
@@ -183,8 +185,8 @@ namespace Intel.NORLAVEX.TTC.Models.RCNetwork
                     //P3 Adjust index
                     node2 -= numInputNodes;
 
-                    //Proper usage of the input vector
-                    B[node2, input1] = cond;
+                    //Proper usage of the input vector, negated like the power inputs
+                    B[node2, input1] = -cond;
 
                     // Conduction to a fixed input still leaves the node, so it counts toward the
                     // diagonal term.
@@ -196,7 +198,7 @@ namespace Intel.NORLAVEX.TTC.Models.RCNetwork
             for (int i = 0; i < numStates; i++)
             {
                 // Each diagonal becomes minus the total conductance attached to the node, making
-                // every row of [A | B_voltage] sum to zero.
+                // every row of [A | -B_voltage] sum to zero.
                 A[i, i] -= G[i];
             }
 
