@@ -356,6 +356,8 @@ namespace Intel.NORLAVEX.TTC.ViewModels
                     ucs.Name = source.Name;
                 foreach (var cs in Sources.Where(x => x.EditableDependentSource.ContributingSources != null).SelectMany(x => x.EditableDependentSource.ContributingSources).Where(x => x.SourceName == oldName))
                     cs.SourceName = source.Name;
+                foreach (var member in Sources.SelectMany(x => x.GroupSources).Where(x => x.Name == oldName))
+                    member.Name = source.Name;
             }
             OnEdited("Sources");
         }

@@ -8,7 +8,6 @@ namespace Intel.NORLAVEX.TTC.ViewModels
     using System.Linq;
     using System.Windows.Input;
 
-    using Intel.NORLAVEX.Common;
     using Intel.NORLAVEX.Common.Commands;
     using Intel.NORLAVEX.Common.Models;
     using Intel.NORLAVEX.Common.Utilities;
@@ -21,7 +20,7 @@ namespace Intel.NORLAVEX.TTC.ViewModels
     /// <summary>
     /// Editor of a power profile definition: a sequence of segments, each a use case of the
     /// characterization held for a duration (or repeated as a duty cycle) with the values of its
-    /// sources. It saves the definition and exports the runnable profile.
+    /// sources. It saves the definition.
     /// </summary>
     public class PowerProfileEditorViewModel : ViewModelBase
     {
@@ -42,7 +41,6 @@ namespace Intel.NORLAVEX.TTC.ViewModels
             AddSegmentCommand = new DelegateCommand(DoAddSegment, param => _Characterization != null);
             RemoveSegmentCommand = new DelegateCommand(DoRemoveSegment, param => (param as PowerProfileSegment ?? SelectedSegment) != null);
             SaveCommand = new DelegateCommand(param => Save(), param => HasChanges);
-            ExportCommand = new DelegateCommand(DoExport, param => _Characterization != null && Segments.Count > 0);
             PropertyChanged += OnOwnPropertyChanged;
         }
 
@@ -128,11 +126,6 @@ namespace Intel.NORLAVEX.TTC.ViewModels
         public ICommand AddSegmentCommand { get; protected set; }
         public ICommand RemoveSegmentCommand { get; protected set; }
         public ICommand SaveCommand { get; protected set; }
-        /// <summary>
-        /// Writes the runnable profile (CSV) to the path given as parameter, or beside the
-        /// definition.
-        /// </summary>
-        public ICommand ExportCommand { get; protected set; }
 
         #endregion
 
@@ -165,7 +158,7 @@ namespace Intel.NORLAVEX.TTC.ViewModels
                 ObservableObject.EnableTracking(Segments, this);
             else
                 EnableTracking();
-            HasChanges = false;
+            ClearHasChanges();
         }
 
         /// <summary>
@@ -254,20 +247,6 @@ namespace Intel.NORLAVEX.TTC.ViewModels
             Segments.Remove(segment);
             SelectedSegment = Segments.FirstOrDefault();
             HasChanges = true;
-        }
-
-        private void DoExport(object param)
-        {
-            var path = param as string ?? Path.ChangeExtension(Filepath, "." + ConfigSettings.PowerProfileFileExtension);
-            _Definition.PowerProfileSegments = Segments.Cast<IPowerProfileSegment>().ToList();
-            try
-            {
-                _Definition.ExportToCsv(path, _Characterization);
-            }
-            catch (Exception ex)
-            {
-                ShowError("Error exporting power profile", ex.Message, ex);
-            }
         }
 
         #endregion

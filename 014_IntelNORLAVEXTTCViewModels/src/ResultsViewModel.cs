@@ -370,6 +370,9 @@ namespace Intel.NORLAVEX.TTC.ViewModels
             }
 
             AddingOrRemovingCalculatedResults = false;
+            // A new instance, so that the trace panel bound to it re-reads the results' lists.
+            SelectableTraceLists = new Dictionary<ICalculatedResults, Dictionary<TransientTraceType, ObservableCollection<TransientTraceItem>>>(SelectableTraceLists);
+            NotifyPropertyChanged("SelectableTraceLists");
         }
 
         /// <summary>
@@ -447,6 +450,9 @@ namespace Intel.NORLAVEX.TTC.ViewModels
             ResetAxes();
 
             AddingOrRemovingCalculatedResults = false;
+            // A new instance, so that the trace panel bound to it re-reads the results' lists.
+            SelectableTraceLists = new Dictionary<ICalculatedResults, Dictionary<TransientTraceType, ObservableCollection<TransientTraceItem>>>(SelectableTraceLists);
+            NotifyPropertyChanged("SelectableTraceLists");
         }
 
         /// <summary>

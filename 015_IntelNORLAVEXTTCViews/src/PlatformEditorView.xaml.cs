@@ -101,6 +101,7 @@ namespace Intel.NORLAVEX.TTC.Views
             // new Sources collection, the "Sources" branch of the property-change handler attaches
             // to that one.
             PlatformEditorViewModel.Sources.CollectionChanged += UpdateGroupSources;
+            UpdateGroupSources();
         }
         public bool IsReadOnly
         {
@@ -347,6 +348,16 @@ namespace Intel.NORLAVEX.TTC.Views
                 // which sources are offered and the list is rebuilt.
                 UpdateGroupSources();
             }
+        }
+
+        /// <summary>
+        /// Edits of the use-case name and duty cycle, the dependent-source weights and power and
+        /// the option name and value go to objects that raise no change the view model tracks;
+        /// their bindings notify here instead.
+        /// </summary>
+        private void OnBindingSourceUpdated(object sender, DataTransferEventArgs e)
+        {
+            PlatformEditorViewModel.HasChanges = true;
         }
 
         /// <summary>

@@ -1164,7 +1164,8 @@ public class TTCModule : IModule
                     // prompt to save.
                     bool hasChanges = m.HasChanges;
                     m.SelectedCharacterization = proj.Characterization.CharacterizationFile;
-                    m.HasChanges = hasChanges;
+                    if (!hasChanges)
+                        m.ClearHasChanges();
                 }
                 else if (page.GetType() == typeof(Intel.NORLAVEX.TTC.Views.ThermalManagement.ThermalPolicyEditorView))
                 {

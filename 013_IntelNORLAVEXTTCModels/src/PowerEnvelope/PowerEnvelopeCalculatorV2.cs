@@ -158,6 +158,7 @@ namespace Intel.NORLAVEX.TTC.Models.PowerEnvelope
                         throw new UserCancelledException();
 
                     PowerEnvelopeDataSet cvx_hull = CalculateConvexHull(regionalResults, threshold.ThresholdName);
+                    cvx_hull.TransientType = threshold.TraceType;
                     results.AddDataSet(cvx_hull);
                 }
                 else
@@ -179,6 +180,8 @@ namespace Intel.NORLAVEX.TTC.Models.PowerEnvelope
             // The worst-case trace is added only when it holds at least one point.
             if (worstCase != null && worstCase.TimeToResultsType == TimeToResultsType.ResultsExist)
             {
+                // Over all limits, so it takes none of the limits' CSV columns.
+                worstCase.TransientType = TransientTraceType.Total;
                 results.AddDataSet(worstCase);
             }
 

@@ -114,6 +114,7 @@ namespace Intel.NORLAVEX.TTC.ViewModels.ThermalManagement
                 if (!value)
                 {
                     foreach (var zone in Zones) zone.HasChanges = false;
+                    foreach (var state in ThrottleDevices.SelectMany(x => x.ThrottleStates)) state.HasChanges = false;
                     foreach (var device in ThrottleDevices) device.HasChanges = false;
                     foreach (var sensor in Sensors) sensor.HasChanges = false;
                 }

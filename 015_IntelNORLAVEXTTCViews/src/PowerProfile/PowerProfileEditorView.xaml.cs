@@ -18,8 +18,6 @@ namespace Intel.NORLAVEX.TTC.Views.PowerProfile
         {
             SetViewModel(viewModel);
             InitializeComponent();
-            // Export needs segments; the button asks again whenever the definition changes.
-            viewModel.PropertyChanged += (sender, e) => viewModel.ExportCommand.CanExecute(null);
         }
 
         public PowerProfileEditorViewModel PowerProfileEditorViewModel

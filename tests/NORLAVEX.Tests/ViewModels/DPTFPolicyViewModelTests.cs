@@ -13,7 +13,8 @@ namespace NORLAVEX.Tests.ViewModels
     {
         /// <summary>
         /// A device throttling CPU is placed at the top priority of the relationship for sensor
-        /// S1, limited to 50 °C; the saved policy reads back the same, and S1 is no longer offered.
+        /// S1, limited to 50 °C, then renamed; the saved policy is valid and reads back the same,
+        /// and S1 is no longer offered.
         /// </summary>
         [Fact]
         public void PolicyBuiltInTheEditorIsSavedAndReloaded()
@@ -30,12 +31,14 @@ namespace NORLAVEX.Tests.ViewModels
             var relationship = vm.ThermalRelationships.Single();
             relationship.Threshold = 50;
             relationship.AddDevice(relationship.AvailableDevices.Single());
+            device.Name = "Fan";
             Assert.True(vm.HasChanges);
 
             vm.SaveCommand.Execute(null);
             Assert.False(vm.HasChanges);
 
             var saved = (DPTFThermalPolicy)new ConfigFile { Location = path }.GetThermalManagementPolicy();
+            saved.Validate();
             var reloaded = new DPTFPolicyViewModel(saved).ThermalRelationships.Single();
             Assert.Equal("S1", reloaded.SensorName);
             Assert.Equal(50, reloaded.Threshold);

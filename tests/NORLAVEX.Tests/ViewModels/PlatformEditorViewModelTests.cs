@@ -12,8 +12,9 @@ namespace NORLAVEX.Tests.ViewModels
     public class PlatformEditorViewModelTests
     {
         /// <summary>
-        /// A dependent source weighted on CPU, a use case and an information element are added and
-        /// the CPU renamed; the saved file reads back with all of them, the rename included.
+        /// A dependent source weighted on CPU, a group of CPU, a use case and an information element
+        /// are added; the saved file reads back with all of them. Reopened, the CPU is renamed: the
+        /// group packed for saving keeps it under its new name.
         /// </summary>
         [Fact]
         public void CharacterizationEditedAndSaved()
@@ -29,6 +30,11 @@ namespace NORLAVEX.Tests.ViewModels
             vm.OnSourceNoLongerThermal();
             var weight = vm.SelectedSourceDependencyList.Cast<ContributingSource>().Single();
             weight.Coef = 0.25;
+            vm.AddSourceCommand.Execute(null);
+            vm.SelectedSource.Name = "Package";
+            vm.SelectedSourceType = EditableSourceType.Group;
+            vm.OnSourceNoLongerThermal();
+            vm.OnGroupSourceChecked(vm.Sources.Single(x => x.Name == "CPU"));
 
             vm.AddUseCaseCommand.Execute(null);
             vm.SelectedUseCase.Name = "Browse";
@@ -52,6 +58,12 @@ namespace NORLAVEX.Tests.ViewModels
             Assert.Equal("Browse", useCase.Name);
             Assert.Equal(4, useCase.UseCaseSources.Single(x => x.Name == "CPU").Value);
             Assert.Equal("95", saved.GetInformationElements()["Soc Tj Max"]);
+            Assert.Equal(new[] { "CPU" }, saved.GroupSources.Single().ThermalSources.Select(x => x.Name));
+
+            var reopened = new PlatformEditorViewModel(new ConfigFile { Location = path });
+            reopened.Sources.Single(x => x.Name == "CPU").Name = "SoC";
+            reopened.PackCharacterization();
+            Assert.Equal(new[] { "SoC" }, reopened.Characterization.GroupSources.Single().ThermalSources.Select(x => x.Name));
         }
 
         /// <summary>

@@ -1,7 +1,10 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Intel.NORLAVEX.TTC.Engines;
+using Intel.NORLAVEX.TTC.Models;
+using Intel.NORLAVEX.TTC.Models.Characterization;
 using Intel.NORLAVEX.TTC.Models.PowerEnvelope;
 using Intel.NORLAVEX.TTC.ViewModels.PowerEnvelope;
 using NORLAVEX.Tests.TTC;
@@ -15,15 +18,23 @@ namespace NORLAVEX.Tests.ViewModels
         /// Idle (1 W) as baseline, Work swept over 0-20 W in 10 steps, S1 limited to 41 °C: the
         /// sensor sustains (41 - 25) / 1.5 W, so the envelope starts at 12 W, where the step
         /// response of the 11 W rise reaches the 14.5 °C left above the baseline at
-        /// -50 ln(1 - 14.5 / 16.5) s. The results are saved in the folder's Results, the
-        /// settings in Settings.xml, and the results page charts and exports them.
+        /// -50 ln(1 - 14.5 / 16.5) s. A front skin point F1 with S1's constants, limited to
+        /// 39.5 °C, is reached sooner, at -50 ln(1 - 13 / 16.5) s for 12 W. The results are saved
+        /// in the folder's Results, the settings in Settings.xml, and the results page charts and
+        /// exports them, each time in its own column.
         /// </summary>
         [Fact]
         public void EnvelopeIsCalculatedSavedChartedAndExported()
         {
             var dir = TtcData.NewFolder();
             var settingsPath = Path.Combine(dir, "Settings.xml");
-            var vm = new PowerEnvelopeSetupViewModel(VmData.Characterization(dir), new PowerEnvelopeSettings())
+            var file = VmData.Characterization(dir);
+            var characterization = (TransientCharacterization)file.GetCharacterization();
+            characterization.FrontSkinPoints.Add(new TemperaturePoint { Name = "F1", XValue = 0, YValue = 0 });
+            foreach (var constants in characterization.TransientConstantList.Where(x => x.Name == "ThermalSensors").ToList())
+                characterization.TransientConstantList.Add(new TransientConstants { Name = "FrontSkinPoints", Type = constants.Type, Paths = constants.Paths.Select(x => new TransientConstantPath { Location = "F1", Nodes = x.Nodes }).ToList() });
+            characterization.SaveModelInstance(file, false);
+            var vm = new PowerEnvelopeSetupViewModel(file, new PowerEnvelopeSettings())
             {
                 FileName = settingsPath,
                 NoAsyncServiceCalls = true,
@@ -37,6 +48,8 @@ namespace NORLAVEX.Tests.ViewModels
             Assert.Contains("S1", vm.AvailableSensors);
             vm.AddThreshold.Execute("S1");
             vm.Thresholds.Single().Threshold = 41;
+            vm.AddThreshold.Execute(PowerEnvelopeSetupViewModel.FRONT_SKIN_THRESHOLD);
+            vm.Thresholds.Last().Threshold = 39.5;
             var ready = 0;
             vm.PowerEnvelopeResultsReady += (s, e) => ready++;
 
@@ -63,6 +76,10 @@ namespace NORLAVEX.Tests.ViewModels
             var csv = Path.Combine(dir, "envelope.csv");
             results.ExportCSVCommand.Execute(csv);
             Assert.Equal(saved.CreateCsvPowerEnvelopeResults(), File.ReadAllText(csv));
+            var lines = File.ReadAllLines(csv).Select(l => l.Split(',').Select(c => c.Trim()).ToList()).ToList();
+            var row = lines.Skip(1).Single(c => Math.Round(double.Parse(c[0], CultureInfo.InvariantCulture), 6) == 12);
+            Assert.Equal(-50 * Math.Log(1 - 13 / 16.5), double.Parse(row[lines[0].IndexOf("FrontSkinPoints")], CultureInfo.InvariantCulture), 3);
+            Assert.Equal(-50 * Math.Log(1 - 14.5 / 16.5), double.Parse(row[lines[0].IndexOf("SoC_Time")], CultureInfo.InvariantCulture), 3);
         }
     }
 }

@@ -13,8 +13,9 @@ namespace NORLAVEX.Tests.ViewModels
     {
         /// <summary>
         /// A sensor, a device with one throttle state and a zone whose state holds both are built
-        /// through the editors; renaming the device and its state reaches the zone, and the saved
-        /// policy reads back with the zone state as edited.
+        /// through the editors; renaming the device and its state reaches the zone, the saved
+        /// policy reads back with the zone state as edited, and a later edit of the state's max
+        /// power is flagged.
         /// </summary>
         [Fact]
         public void PolicyBuiltInTheEditorIsSavedAndReloaded()
@@ -28,6 +29,7 @@ namespace NORLAVEX.Tests.ViewModels
             var device = vm.ThrottleDevices.Single();
             var zone = vm.Zones.Single();
             device.AddThrottleStateCommand.Execute(null);
+            device.AddSourceToDevice("CPU");
             zone.AddSensorToStates(sensor.SensorName);
             zone.AddDeviceToStates(device.CDeviceName);
             zone.AddThermalState.Execute(null);
@@ -45,6 +47,8 @@ namespace NORLAVEX.Tests.ViewModels
             vm.SaveAsCommand.Execute(path);
             Assert.False(vm.HasChanges);
             Assert.Equal("Policy", vm.Title);
+            device.ThrottleStates.Single().AffectedSources.Single().MaxPower = 3;
+            Assert.True(vm.HasChanges);
 
             var reloaded = new ThermalPolicyEditorViewModel(new ConfigFile { Location = path }.GetThermalManagementPolicy() as ThermalManagementPolicy) { FileName = path };
             var reloadedState = reloaded.Zones.Single().ZoneStatesViewModels.Single();

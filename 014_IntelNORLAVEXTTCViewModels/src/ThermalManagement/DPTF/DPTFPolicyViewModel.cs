@@ -240,10 +240,16 @@ namespace Intel.NORLAVEX.TTC.ViewModels.ThermalManagement.DPTF
             HasChanges = true;
         }
 
+        /// <summary>
+        /// A renamed device is renamed in the relationships that list it.
+        /// </summary>
         private void OnChildPropertyChanged(object sender, PropertyChangedEventArgs args)
         {
             if (args.PropertyName == "HasChanges")
                 OnChangesChanged();
+            if (args.PropertyName == "Name")
+                foreach (var relationship in ThermalRelationships.Where(x => x.DevicesByPriority.Any(d => d.Devices.Contains(sender as DPTFDeviceViewModel))))
+                    relationship.UpdateModel();
         }
 
         private void OnChangesChanged()
