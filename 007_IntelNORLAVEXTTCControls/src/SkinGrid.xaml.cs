@@ -1,24 +1,21 @@
 using System;
-using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
-using Intel.NORLAVEX.TTC.Interfaces.Characterization;
 
 namespace Intel.NORLAVEX.TTC.Controls
 {
     /// <summary>
     ///     The skin-point grid of one side of a platform: the platform outline over its layout
     ///     image, the measuring grid (WidthCount x HeightCount cells of XInterval x YInterval mm from
-    ///     XOffset, YOffset) and the skin points at their X, Y positions in mm.
+    ///     XOffset, YOffset).
     /// </summary>
     public partial class SkinGrid
     {
         #region Properties
 
-        public static readonly DependencyProperty SkinPointsProperty = Register("SkinPoints", typeof (IEnumerable<ITemperaturePoint>), null);
         public static readonly DependencyProperty LayoutImageUriProperty = Register("LayoutImageUri", typeof (Uri), null);
         public static readonly DependencyProperty PlatformWidthProperty = Register("PlatformWidth", typeof (double), 50.0);
         public static readonly DependencyProperty PlatformHeightProperty = Register("PlatformHeight", typeof (double), 100.0);
@@ -28,15 +25,6 @@ namespace Intel.NORLAVEX.TTC.Controls
         public static readonly DependencyProperty YIntervalProperty = Register("YInterval", typeof (double), 0.0);
         public static readonly DependencyProperty WidthCountProperty = Register("WidthCount", typeof (int), 0);
         public static readonly DependencyProperty HeightCountProperty = Register("HeightCount", typeof (int), 0);
-
-        /// <summary>
-        ///     The skin points to mark; points without both coordinates are not drawn
-        /// </summary>
-        public IEnumerable<ITemperaturePoint> SkinPoints
-        {
-            get { return (IEnumerable<ITemperaturePoint>) GetValue(SkinPointsProperty); }
-            set { SetValue(SkinPointsProperty, value); }
-        }
 
         public Uri LayoutImageUri
         {
@@ -134,26 +122,6 @@ namespace Intel.NORLAVEX.TTC.Controls
             {
                 double y = YOffset + j*YInterval;
                 _canvas.Children.Add(new Line {X1 = XOffset, X2 = XOffset + WidthCount*XInterval, Y1 = y, Y2 = y, Stroke = Brushes.Gray, StrokeThickness = 0.2});
-            }
-
-            if (SkinPoints == null)
-            {
-                return;
-            }
-            foreach (ITemperaturePoint point in SkinPoints)
-            {
-                if (point.XValue == null || point.YValue == null)
-                {
-                    continue;
-                }
-                var dot = new Ellipse {Width = 2, Height = 2, Fill = Brushes.Red, ToolTip = point.Name};
-                Canvas.SetLeft(dot, point.XValue.Value - 1);
-                Canvas.SetTop(dot, point.YValue.Value - 1);
-                _canvas.Children.Add(dot);
-                var label = new TextBlock {Text = point.Name, FontSize = 2};
-                Canvas.SetLeft(label, point.XValue.Value + 1.5);
-                Canvas.SetTop(label, point.YValue.Value - 1.5);
-                _canvas.Children.Add(label);
             }
         }
     }

@@ -297,8 +297,11 @@ namespace Intel.NORLAVEX.TTC.Engines
                 {
                     var resistanceNode = GetNode(thermalResistances, source, traceType, TransientConstantsType.ThermalResistances);
                     var capacityNode = GetNode(thermalCapacities, source, traceType, TransientConstantsType.TimeConstants);
+                    // A term whose time constant is 0 (an unused term of an imported circuit) adds nothing.
                     for (var i = 0; i < capacityNode.Count; i++)
                     {
+                        if (capacityNode[i] == 0.0)
+                            continue;
                         // Each entry is the time constant of its RC term, and resistance and
                         // time-constant nodes must have the same count. With power
                         // 10, R 0.5, tau 20 and t 20: e is about 0.368, the rise is 10*0.5*0.632 =

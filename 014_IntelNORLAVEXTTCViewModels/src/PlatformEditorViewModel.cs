@@ -343,7 +343,7 @@ namespace Intel.NORLAVEX.TTC.ViewModels
         }
 
         /// <summary>
-        /// A renamed source keeps its use-case values, group memberships and weights.
+        /// A renamed source keeps its use-case values, group memberships, weights and thermal constants.
         /// </summary>
         private void OnSourcePropertyChanged(object sender, PropertyChangedEventArgs e)
         {
@@ -358,6 +358,13 @@ namespace Intel.NORLAVEX.TTC.ViewModels
                     cs.SourceName = source.Name;
                 foreach (var member in Sources.SelectMany(x => x.GroupSources).Where(x => x.Name == oldName))
                     member.Name = source.Name;
+                foreach (var path in _Characterization.TransientConstantList.Where(x => x.Paths != null).SelectMany(x => x.Paths))
+                {
+                    if (path.Location == oldName)
+                        path.Location = source.Name;
+                    foreach (var node in (path.Nodes ?? new List<TransientConstantNode>()).Where(x => x.Source == oldName))
+                        node.Source = source.Name;
+                }
             }
             OnEdited("Sources");
         }

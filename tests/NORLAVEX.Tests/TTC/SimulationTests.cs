@@ -5,6 +5,7 @@ using System.Linq;
 using Intel.NORLAVEX.TTC.Engines;
 using Intel.NORLAVEX.TTC.Enums;
 using Intel.NORLAVEX.TTC.Interfaces.Engine;
+using Intel.NORLAVEX.TTC.Models.PowerProfile;
 using Intel.NORLAVEX.TTC.Models.Results;
 using Xunit;
 
@@ -48,6 +49,24 @@ namespace NORLAVEX.Tests.TTC
             loaded.Load(Path.Combine(dir, results.FileName));
             Assert.Equal(sensor.Select(p => p.YValue), loaded.GetTraceSeries(TransientTraceType.ThermalSensors, "S1").Select(p => p.YValue), new ToleranceComparer(1e-9));
             Assert.Equal(10, loaded.GetTraceSeries(TransientTraceType.Sources, "CPU").Last().YValue);
+        }
+
+        /// <summary>
+        /// An imported circuit's unused terms have time constant and resistance 0: they add nothing,
+        /// so 10 W into 2 K/W with tau 30 s from 25 °C reaches 35 °C at 30 ln 2 s.
+        /// </summary>
+        [Fact]
+        public void StepResponseSkipsTermsWithoutTimeConstant()
+        {
+            var characterization = TtcData.Characterization(TtcData.NewFolder(), new[] { "CPU" });
+            var tau = characterization.GetConstantPath(TransientTraceType.ThermalSources, TransientConstantsType.TimeConstants, "CPU").GetNode("CPU");
+            var resistance = characterization.GetConstantPath(TransientTraceType.ThermalSources, TransientConstantsType.ThermalResistances, "CPU").GetNode("CPU");
+            tau.Type = resistance.Type = NumericalModelType.ThirdOrder;
+            tau[0] = 30;
+            var row = new PowerProfileRow { AmbientTemperature = TtcData.Ambient };
+            row.AddSourceValue("CPU", 10);
+
+            Assert.Equal(30 * Math.Log(2), new ThermalResistanceEngineV3().CalculateInvStepResponse(characterization, TransientTraceType.ThermalSources, "CPU", row, 35), 0.01);
         }
 
         [Fact]

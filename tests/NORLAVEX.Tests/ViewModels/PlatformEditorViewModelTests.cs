@@ -14,7 +14,8 @@ namespace NORLAVEX.Tests.ViewModels
         /// <summary>
         /// A dependent source weighted on CPU, a group of CPU, a use case and an information element
         /// are added; the saved file reads back with all of them. Reopened, the CPU is renamed: the
-        /// group packed for saving keeps it under its new name.
+        /// group packed for saving keeps it under its new name, and saved and reopened, its constants are
+        /// found under that name with their values.
         /// </summary>
         [Fact]
         public void CharacterizationEditedAndSaved()
@@ -64,6 +65,10 @@ namespace NORLAVEX.Tests.ViewModels
             reopened.Sources.Single(x => x.Name == "CPU").Name = "SoC";
             reopened.PackCharacterization();
             Assert.Equal(new[] { "SoC" }, reopened.Characterization.GroupSources.Single().ThermalSources.Select(x => x.Name));
+            reopened.SaveCharacterization(path);
+            var renamed = (TransientCharacterization)TransientCharacterization.LoadModelInstance(new ConfigFile { Location = path });
+            Assert.Equal(TtcData.SourceR, renamed.GetConstantPath(TransientTraceType.ThermalSources, TransientConstantsType.ThermalResistances, "SoC").GetNode("SoC")[0]);
+            Assert.Equal(TtcData.SensorR, renamed.GetConstantPath(TransientTraceType.ThermalSensors, TransientConstantsType.ThermalResistances, "S1").GetNode("SoC")[0]);
         }
 
         /// <summary>
