@@ -358,11 +358,11 @@ namespace Intel.NORLAVEX.TTC.ViewModels
                     cs.SourceName = source.Name;
                 foreach (var member in Sources.SelectMany(x => x.GroupSources).Where(x => x.Name == oldName))
                     member.Name = source.Name;
-                foreach (var path in _Characterization.TransientConstantList.Where(x => x.Paths != null).SelectMany(x => x.Paths))
+                foreach (var path in _Characterization.TransientConstantList.SelectMany(x => x.Paths))
                 {
                     if (path.Location == oldName)
                         path.Location = source.Name;
-                    foreach (var node in (path.Nodes ?? new List<TransientConstantNode>()).Where(x => x.Source == oldName))
+                    foreach (var node in path.Nodes.Where(x => x.Source == oldName))
                         node.Source = source.Name;
                 }
             }
