@@ -99,8 +99,12 @@ namespace Intel.NORLAVEX.Common.PlotUtils
 
             foreach (var series in OxyModel.Series)
             {
-                // Series are paired by Title, and the first match wins. If two OxyPlot series
-                // share a Title, the second Add below throws because the key already exists.
+                // Series are paired by Title, and the first match wins. Only the first OxyPlot
+                // series with a given Title is recorded, and series without a Title are left out.
+                if (series.Title == null || PositionsAtScreenPoint.ContainsKey(series.Title))
+                {
+                    continue;
+                }
                 var OriginalSeries = Model.Series.FirstOrDefault(x => x.Title == series.Title);
                 if (OriginalSeries != null)
                 {
