@@ -59,7 +59,10 @@ namespace Intel.NORLAVEX.Common.PlotUtils
         {
             Chart.Model = (OxyPlot.PlotModel)Adapter.CreatePlotModel(Model);
             // Any later Invalidate on the model redraws this chart.
-            Model.Invalidated += InvalidatePlot;
+            if (Model != null)
+            {
+                Model.Invalidated += InvalidatePlot;
+            }
             Chart.InvalidatePlot(true);
         }
 
