@@ -221,7 +221,9 @@ namespace Intel.NORLAVEX.Common.Utilities {
                 CacheKeys.Remove(args.CacheItem.Key);
             }
 
-            if (args.CacheItem.Value is ICachableItem) {
+            // An explicit Remove is notified by the caller that removed it.
+            if (args.RemovedReason != CacheEntryRemovedReason.Removed &&
+                args.CacheItem.Value is ICachableItem) {
                 (args.CacheItem.Value as ICachableItem).RemovedFromCache();
             }
         }
