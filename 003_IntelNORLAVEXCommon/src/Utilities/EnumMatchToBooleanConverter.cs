@@ -61,10 +61,9 @@ namespace Intel.NORLAVEX.Common.Utilities
 
             if (valuate)
             {
-                // Enum.Parse(Type, string) is case-sensitive, so the parameter must match the
-                // member name's case here, although Convert ignores case. targetType must be the
+                // Enum.Parse ignores case here, as Convert does. targetType must be the
                 // enum type itself.
-                return Enum.Parse(targetType, targetValue);
+                return Enum.Parse(targetType, targetValue, true);
             }
 
             // Unchecking produces null rather than an enum value.
