@@ -32,7 +32,7 @@ namespace Intel.NORLAVEX.Common.ValidationRules
         public override ValidationResult Validate(object value, CultureInfo cultureInfo)
         {
             // Just return true if we dont have a valid regex
-            if ((_regex == null) || _regex.IsMatch(value.ToString()))
+            if ((_regex == null) || _regex.IsMatch((value ?? String.Empty).ToString()))
                 return new ValidationResult(true, null);
 
             return new ValidationResult(false, Message);        
