@@ -333,6 +333,7 @@ namespace Intel.NORLAVEX.Common.ViewModels
         {
             // Placeholder value until a wait message is actually shown.
             var waitMessageGuid = Guid.NewGuid();
+            Exception callException = null;
 
             // Runs on the calling thread: exceptions reach the caller, no wait message is shown,
             // and ServiceException is not touched.
@@ -352,9 +353,8 @@ namespace Intel.NORLAVEX.Common.ViewModels
                 }
                 catch (Exception ex)
                 {
-                    // Stored on the instance rather than per call, and reported from the completed
-                    // handler.
-                    ServiceException = ex;
+                    // Stored per call, and reported from the completed handler.
+                    callException = ex;
                 }
             };
             // BackgroundWorker raises this on the thread that called RunWorkerAsync when that
@@ -364,11 +364,12 @@ namespace Intel.NORLAVEX.Common.ViewModels
                 if (waitMessage != null)
                     HideWaitMessage(waitMessageGuid);
 
-                if (ServiceException != null)
+                if (callException != null)
                 {
+                    ServiceException = callException;
                     // errorFunction can replace the exception, or return null to suppress the
                     // error display.
-                    var ex2 = errorFunction != null ? errorFunction(ServiceException) : ServiceException;
+                    var ex2 = errorFunction != null ? errorFunction(callException) : callException;
                     if (ex2 != null)
                         ShowError(errorMessage ?? MainResources.ValueErrorText, ex2.Message, ex2);
                     return;
@@ -482,7 +483,7 @@ namespace Intel.NORLAVEX.Common.ViewModels
                         // errorMessage is used as a format string, with {0} taking the one-item or
                         // many-items text. This formatted message goes only into ServiceException;
                         // the box shows the first exception's message.
-                        var message = string.Format(errorMessage, exceptions.Count == 1 ? MainResources.ValueOneItemText : MainResources.ValueMultipleItemsText);
+                        var message = string.Format(errorMessage ?? MainResources.ValueErrorText, exceptions.Count == 1 ? MainResources.ValueOneItemText : MainResources.ValueMultipleItemsText);
                         ServiceException = new Exception(message, ex);
                     }
 
