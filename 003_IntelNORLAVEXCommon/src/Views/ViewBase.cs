@@ -171,7 +171,7 @@ namespace Intel.NORLAVEX.Common.Views
         /// </summary>
         public virtual void RemovedFromCache()
         {
-            UnloadViewModel();
+            UnloadViewModel(true);
         }
 
         /// <summary>
@@ -362,19 +362,19 @@ namespace Intel.NORLAVEX.Common.Views
                         {
                             myProperty.SetValue(this, bagProperty.Value, null);
                         }
-                        if (myProperty.PropertyType.IsEquivalentTo(typeof(string)))
+                        else if (myProperty.PropertyType.IsEquivalentTo(typeof(string)))
                         {
                             myProperty.SetValue(this, bagProperty.Value, null);
                         }
 
-                        if (myProperty.PropertyType.IsEquivalentTo(typeof(bool)))
+                        else if (myProperty.PropertyType.IsEquivalentTo(typeof(bool)))
                         {
                             // Boolean.Parse ignores case and throws FormatException on any text
                             // other than true or false.
                             myProperty.SetValue(this, Boolean.Parse((string)bagProperty.Value), null);
                         }
 
-                        if (myProperty.PropertyType.IsEquivalentTo(typeof(long?)))
+                        else if (myProperty.PropertyType.IsEquivalentTo(typeof(long?)))
                         {
                             myProperty.SetValue(this, long.Parse((string)bagProperty.Value), null);
                         }
