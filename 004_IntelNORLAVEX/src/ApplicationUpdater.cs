@@ -55,7 +55,7 @@ namespace Intel.NORLAVEX
 
                         Version version = new Version(candidate_version);
 
-                        if (version > selected)
+                        if (version > selected && version != AppSettings.Instance.SkipUpdateVersion)
                         {
                             selected = version;
                             path = candidate;
