@@ -218,8 +218,9 @@ namespace Intel.NORLAVEX
         // Possible alternative is to add commands to IPageContainer that we can implement
         private void OnSaveAll()
         {
-            // Any exception stops the remaining saves and is swallowed, so pages after a failing
-            // one stay unsaved.
+            // An exception from one page does not stop the remaining saves; failures are shown to
+            // the user once all pages have been tried.
+            var errors = new List<string>();
             try
             {
                 foreach (var item in Items)
@@ -230,14 +231,26 @@ namespace Intel.NORLAVEX
                         var savable = tab.Content as Common.Interfaces.ISavableElement;
                         if (savable != null)
                         {
-                            // Not command based, so we can't check if not dirty.
-                            savable.SaveCommand.Execute(null);
+                            try
+                            {
+                                // Not command based, so we can't check if not dirty.
+                                savable.SaveCommand.Execute(null);
+                            }
+                            catch (System.Exception ex)
+                            {
+                                errors.Add(ex.Message);
+                            }
                         }
                     }
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                errors.Add(ex.Message);
+            }
+            if (errors.Count > 0)
+            {
+                MessageBox.Show(string.Join(Environment.NewLine, errors), "Save All", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
         private void OnCollectionChanged(System.Collections.Specialized.NotifyCollectionChangedAction action, System.Collections.IList items)
