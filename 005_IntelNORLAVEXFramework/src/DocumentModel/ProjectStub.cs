@@ -34,10 +34,16 @@ namespace Intel.NORLAVEX.Framework.DocumentModel
 
         public override bool Remove(bool force)
         {
+            bool removed = base.Remove(force);
+            if (!removed)
+            {
+                return removed;
+            }
+
             try
             {
-                // Removing the stub deletes the whole directory containing OriginalPath, and
-                // errors are ignored before the stub itself is removed.
+                // Once the stub is removed, the whole directory containing OriginalPath is
+                // deleted, and errors are ignored.
                 string path = Path.GetDirectoryName(OriginalPath);
                 if (Directory.Exists(path))
                 {
@@ -49,7 +55,7 @@ namespace Intel.NORLAVEX.Framework.DocumentModel
                 
             }
 
-            return base.Remove(force);
+            return removed;
         }
     }
 }
