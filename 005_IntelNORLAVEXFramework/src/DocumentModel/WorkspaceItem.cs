@@ -283,9 +283,12 @@ namespace Intel.NORLAVEX.Framework.DocumentModel
         
         protected virtual IWorkspaceItem CreateInstance()
         {
-            // Activator needs a public parameterless constructor on the concrete type, otherwise
-            // it throws.
-            return Activator.CreateInstance(this.GetType()) as IWorkspaceItem;
+            // Types without a public parameterless constructor are created with this item's
+            // ItemType instead.
+            Type t = this.GetType();
+            if (t.GetConstructor(Type.EmptyTypes) == null)
+                return Activator.CreateInstance(t, mItemType) as IWorkspaceItem;
+            return Activator.CreateInstance(t) as IWorkspaceItem;
         }
         
         private ItemType mItemType;
