@@ -23,7 +23,10 @@ namespace Intel.NORLAVEX.Framework
         {
             get
             {
-                return _Tasks;
+                lock (((System.Collections.ICollection)_Tasks).SyncRoot)
+                {
+                    return new List<ITask>(_Tasks);
+                }
             }
         }
 
