@@ -202,13 +202,15 @@ namespace Intel.NORLAVEX.Framework
             var item = GetItem(view);
             if (item != null)
             {
-                // These unhook the item even if other editors are still attached to it, so those
-                // editors stop following renames and closes.
-                item.Renamed -= OnItemRenamed;
-                item.Unloaded -= OnItemClosed;
-
                 // Remove editor from the item map
                 this.mWorkspaceItemProperty.Remove(view);
+
+                // Unhook the item only when no other editor is still attached to it.
+                if (!this.mWorkspaceItemProperty.Values.Any((x) => x.Item == item))
+                {
+                    item.Renamed -= OnItemRenamed;
+                    item.Unloaded -= OnItemClosed;
+                }
 
                 IPageContainerProperties.ClearPageColorTag(view);
             }
