@@ -138,6 +138,12 @@ namespace Intel.NORLAVEX.PTherm.Model
         // up. The resampled time axis is not used.
         if (model.Filter != FilterType.NONE)
         {
+          if (model.SamplingTime <= 0)
+          {
+            Console.WriteLine("Incorrect sampling time for RC filter: " + model.SamplingTime);
+            return null;
+          }
+
           List<double> dummy_time;
           Resample(data.GetColumn(i_time), data.GetColumn(i_amb), model.SamplingTime, out dummy_time, out t_amb);
         }
