@@ -49,7 +49,7 @@ namespace PThermEngine
 
     /// <summary>
     /// The MATLAB-style "key = value % comment" lines Engine.WriteConfig writes: quoted strings, [a, b] vectors of
-    /// 1-based column numbers ("[]" for none), numbers in the writer's culture, and true/false.
+    /// 1-based column numbers ("[]" for none), numbers with a dot decimal point, and true/false.
     /// </summary>
     public class EngineConfig
     {
@@ -109,7 +109,7 @@ namespace PThermEngine
         {
             string value = Raw(key);
             if (value == null || value == "[]") return null;
-            return double.Parse(value, NumberStyles.Float, CultureInfo.CurrentCulture);
+            return double.Parse(value, NumberStyles.Float, CultureInfo.InvariantCulture);
         }
 
         public bool Flag(string key)

@@ -3,6 +3,7 @@ using Intel.NORLAVEX.Common.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 
@@ -181,12 +182,12 @@ namespace Intel.NORLAVEX.PTherm.Model
 
       sw.WriteLine("% Advanced settings");
       // same trace sensors are sampled in the same clock cycle
-      sw.WriteLine("skin_sensor_sampling_period_sec = {0} % actual skin sensor sampling at run time: this parameter is needed only for RC filter", (config.SkinSensorPeriod==0) ? "[]" : config.SkinSensorPeriod.ToString());
-      sw.WriteLine("amb_sensor_sampling_period_sec  = {0} % actual amb sensor sampling at run time: this parameter is needed only for RC filter", (config.AmbSensorPeriod==0) ? "[]" : config.AmbSensorPeriod.ToString());
+      sw.WriteLine("skin_sensor_sampling_period_sec = {0} % actual skin sensor sampling at run time: this parameter is needed only for RC filter", (config.SkinSensorPeriod==0) ? "[]" : Convert.ToString(config.SkinSensorPeriod, CultureInfo.InvariantCulture));
+      sw.WriteLine("amb_sensor_sampling_period_sec  = {0} % actual amb sensor sampling at run time: this parameter is needed only for RC filter", (config.AmbSensorPeriod==0) ? "[]" : Convert.ToString(config.AmbSensorPeriod, CultureInfo.InvariantCulture));
       // percent of temp vs time samples used for steady-state computations (collected at the end of traces to capture steady-state)
-      sw.WriteLine("trace_percent_ss = {0} % percent of temp vs time samples used for steady-state computations (collected at the end of traces to capture steady-state)", (config.SteadyPeriod==0.0) ? "[]" : config.SteadyPeriod.ToString());
+      sw.WriteLine("trace_percent_ss = {0} % percent of temp vs time samples used for steady-state computations (collected at the end of traces to capture steady-state)", (config.SteadyPeriod==0.0) ? "[]" : Convert.ToString(config.SteadyPeriod, CultureInfo.InvariantCulture));
       // set the reference ambient for skin estimators with single sensor only
-      sw.WriteLine("amb_ref = {0}  % set the reference ambient for skin estimators with single sensor only", config.ReferenceAmbient);
+      sw.WriteLine("amb_ref = {0}  % set the reference ambient for skin estimators with single sensor only", Convert.ToString(config.ReferenceAmbient, CultureInfo.InvariantCulture));
       // Boolean settings are written as the literals true and false.
       sw.WriteLine("dynamic_estimation = {0}", config.DynamicEstimation?"true":"false");
       sw.WriteLine("% low-pass filter to align sensors transient response, options:");
@@ -316,7 +317,7 @@ namespace Intel.NORLAVEX.PTherm.Model
         else if (ss.StartsWith("-E-"))
         {
           // Substring(4) drops the "-E-" prefix and the character after it.
-          Errors.Add(ss.Substring(4));
+          Errors.Add(ss.Substring(Math.Min(4, ss.Length)));
         }
       }
     }
