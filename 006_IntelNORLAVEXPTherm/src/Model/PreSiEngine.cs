@@ -402,8 +402,8 @@ namespace Intel.NORLAVEX.PTherm.Model
         private void OnEngineCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // Success requires both no cancellation and no exception. A run cancelled between
-            // stages returns null Results without an error.
-            OnFinished(!e.Cancelled && e.Error == null, e.Result as Results);
+            // stages returns null Results without an error, so the Canceled flag is checked too.
+            OnFinished(!Canceled && !e.Cancelled && e.Error == null, e.Result as Results);
         }
         #endregion
 
