@@ -20,6 +20,7 @@ namespace Intel.NORLAVEX.PTherm
     using System.Collections.Generic;
     using System.ComponentModel.Composition;
     using System.Linq;
+    using System.Runtime.CompilerServices;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Data;
@@ -60,6 +61,8 @@ namespace Intel.NORLAVEX.PTherm
         public ICommand OpenPThermSettingsCommand { get; protected set; }
 
         public ICommand OpenPThermResultsCommand { get; protected set; }
+
+        private readonly ConditionalWeakTable<SettingsView, IThermalProject> settingsProjects = new ConditionalWeakTable<SettingsView, IThermalProject>();
 
         public PThermModule()
         {
@@ -194,20 +197,24 @@ namespace Intel.NORLAVEX.PTherm
 
 
         /// <summary>
-        /// When a characterization item changes, every open settings page is given that item's
-        /// project platform. Each page gets the same platform, whichever project the page belongs
-        /// to.
+        /// When a characterization item changes, every open settings page of that item's project
+        /// is given that project's platform. Pages of other projects are left as they are.
         /// </summary>
         private void OnWorkspaceItemModified(IWorkspaceItem item, WorkspaceItemEventArgs e)
         {
             if (item.ItemType == ICharacterizationItemType.ITEM_TYPE)
             {
                 IThermalProject project = item.Owner<IThermalProject>(false);
+                if (project == null)
+                {
+                    return;
+                }
 
                 foreach (FrameworkElement element in PageContainer.Pages)
                 {
                     SettingsView settings = element as SettingsView;
-                    if (settings != null)
+                    IThermalProject owner;
+                    if (settings != null && settingsProjects.TryGetValue(settings, out owner) && object.ReferenceEquals(owner, project))
                     {
                         settings.Model.Platform = project.Platform;
                     }
@@ -236,6 +243,7 @@ namespace Intel.NORLAVEX.PTherm
             using (WaitCursor wait = new WaitCursor())
             {
                 SettingsView page = new SettingsView(model) { TaskMgr = this.TaskMgr };
+                settingsProjects.Add(page, project);
                 // Each finished run saves its results under the estimation folder that this page
                 // was opened for.
                 model.ResultsReady += (Results r) => OnPThermResultsReady(r, hotspot_folder);
