@@ -793,7 +793,9 @@ namespace Intel.NORLAVEX.PTherm
 
             preSiConfig.Platform = Platform;
 
-            preSiConfig.DataDirectory = InputDir;   //set temporary simulation data folder
+            preSiConfig.DataDirectory = string.IsNullOrEmpty(FileName)
+                ? Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())
+                : InputDir;   //set temporary simulation data folder
                                                     // clean output dir if exist
             if (Directory.Exists(preSiConfig.DataDirectory))
             {
