@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.Linq;
 using System.Windows;
 using Intel.NORLAVEX.Common.Extensions;
@@ -23,7 +24,7 @@ namespace Intel.NORLAVEX.TTC.Controls
         /// </summary>
         public static readonly DependencyProperty TemperaturePointsProperty = DependencyProperty.Register(
             "TemperaturePoints", typeof (ObservableCollection<ITemperaturePoint>), typeof (TemperaturePlot),
-            new PropertyMetadata(null, (o, args) => ((TemperaturePlot) o).Redraw()));
+            new PropertyMetadata(null, (o, args) => ((TemperaturePlot) o).OnTemperaturePointsChanged(args)));
 
         /// <summary>
         ///     The temperature points to be plotted
@@ -282,6 +283,34 @@ namespace Intel.NORLAVEX.TTC.Controls
             Redraw();
         }
 
+        /// <summary>
+        ///     Moves the collection-change subscription to the new collection and redraws
+        /// </summary>
+        private void OnTemperaturePointsChanged(DependencyPropertyChangedEventArgs args)
+        {
+            var oldPoints = args.OldValue as ObservableCollection<ITemperaturePoint>;
+            if (oldPoints != null)
+            {
+                oldPoints.CollectionChanged -= OnTemperaturePointsCollectionChanged;
+            }
+
+            var newPoints = args.NewValue as ObservableCollection<ITemperaturePoint>;
+            if (newPoints != null)
+            {
+                newPoints.CollectionChanged += OnTemperaturePointsCollectionChanged;
+            }
+
+            Redraw();
+        }
+
+        /// <summary>
+        ///     Redraws when points are added to or removed from the collection
+        /// </summary>
+        private void OnTemperaturePointsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            Redraw();
+        }
+
         #endregion
 
         #region Drawing
@@ -292,8 +321,8 @@ namespace Intel.NORLAVEX.TTC.Controls
         private void Redraw()
         {
             // Property callbacks can fire before the visual tree is loaded. The Loaded handler in
-            // the constructor covers that first draw. Only replacing the collection triggers a
-            // redraw; adding or removing items in the same ObservableCollection does not.
+            // the constructor covers that first draw. Replacing the collection or adding or
+            // removing items in the same ObservableCollection triggers a redraw.
             if (!IsLoaded || TemperaturePoints == null)
             {
                 return;
