@@ -70,7 +70,7 @@ namespace Intel.NORLAVEX.TTC.CurveFitWizard.CurveFitModel
                         var strSql = $"select * from [{wsName}];";
 
                         var adapter = new OleDbDataAdapter(strSql, connection);
-                        adapter.Fill(dsExcel);
+                        adapter.Fill(dsExcel, wsName);
                     }
                 }
             }
