@@ -247,13 +247,14 @@ namespace Intel.NORLAVEX.TTC.CurveFitWizard.CurveFitModel
                     foreach (System.Data.DataRow row in table.Rows.OfType<System.Data.DataRow>())
                     {
                         sb.Clear();
-                        // Only string cells are written, so a DBNull cell is skipped rather than
-                        // written as an empty field.
-                        foreach (string cell in row.ItemArray.OfType<string>())
+                        // Every cell keeps its field, so a DBNull cell is written as an empty
+                        // field.
+                        object[] cells = row.ItemArray;
+                        for (int i = 0; i < cells.Length; i++)
                         {
-                            if (sb.Length > 0)
+                            if (i > 0)
                                 sb.Append('\t');
-                            sb.Append(cell);
+                            sb.Append(cells[i] as string);
                         }
                         sb.Append("\r\n");
                         file.Write(sb.ToString());
