@@ -55,6 +55,9 @@ namespace Intel.NORLAVEX.TTC.Engines
             var steadyStateTemperature = temperatureRise + row.AmbientTemperature;
             var deltaTemperature = 0.0;
             int poweredSourceCount = 0;
+            // With nothing powered every path pulls the temperature toward the steady state, which
+            // is then ambient, so it cools.
+            bool anyPowered = timeConstants.GetNodes().Any(node => GetSourceValue(row, node.Source, locationType, TransientConstantsType.TimeConstants) > 0);
 
             timeConstants.GetNodes().Apply(node =>
                 {
@@ -62,7 +65,7 @@ namespace Intel.NORLAVEX.TTC.Engines
                     var sourceValue = GetSourceValue(row, node.Source, locationType, TransientConstantsType.TimeConstants);
 
                     //* Determine whether the power source is consuming power currently...
-                    if (sourceValue > 0)
+                    if (sourceValue > 0 || !anyPowered)
                     {
                         // Only powered sources count toward the divisor, so an idle source neither
                         // pulls the temperature nor dilutes the average.
@@ -84,8 +87,6 @@ namespace Intel.NORLAVEX.TTC.Engines
                     }
                 });
 
-            // With nothing powered the temperature holds at the last value, with no cooling toward
-            // ambient.
             if (poweredSourceCount != 0)
             {
                 // Averaging keeps the result between the last temperature and the steady state.
