@@ -166,7 +166,9 @@ namespace Intel.NORLAVEX.TTC.Models.DocumentModel
                 ThermalProject thermal_proj = dest_item as ThermalProject;
                 // The copy links to the same characterization file as the source rather than
                 // duplicating it.
-                thermal_proj.AddChild(new CharacterizationItem() { CharacterizationFile = Characterization.CharacterizationFile });
+                var char_item = new CharacterizationItem() { CharacterizationFile = Characterization.CharacterizationFile };
+                thermal_proj.AddChild(char_item);
+                thermal_proj.Characterization = char_item;
             }
             return true;
         }
