@@ -282,7 +282,7 @@ namespace Intel.NORLAVEX.TTC.Models.PlatformEditor
                         ucs.Value = null;
                         ucs.LowerLimit = min;
                         ucs.UpperLimit = max;
-                        ucs.Options.Clear();
+                        ucs.Options?.Clear();
                     }
                 }
             }
@@ -324,7 +324,7 @@ namespace Intel.NORLAVEX.TTC.Models.PlatformEditor
                 // options.
                 ucs.UpperLimit = ucs.LowerLimit = null;
                 ucs.Value = 0.0;
-                ucs.Options.Clear();
+                ucs.Options?.Clear();
             }
         }
     }
