@@ -706,11 +706,11 @@ namespace Intel.NORLAVEX.TTC.Models.PowerEnvelope
                 var thresholdsToBeBreached = FindPassedThresholdsAtSweepStep(sweepCount);
 
                 // When nothing is breached, no transient run happens, and the sustainable level
-                // advances to the next step's power.
+                // advances to this step's power.
                 if (thresholdsToBeBreached.Count == 0)
                 {
                     // Existing run
-                    PendingEnvelopeResults.MaxSustainablePowerLevel = SkinLimitedOperationLevel;
+                    PendingEnvelopeResults.MaxSustainablePowerLevel = CurrentSweepPowerLevel;
 
                     SetSustainedTraces(sweepCount);  //use Maximum for projected temps at each power level
                 }
@@ -968,7 +968,11 @@ namespace Intel.NORLAVEX.TTC.Models.PowerEnvelope
                 // The completion is skipped whenever ServiceException is set, including errors
                 // that serviceCallFunction caught itself.
                 if (ServiceException != null)
+                {
+                    if (errorFunction != null)
+                        errorFunction(ServiceException);
                     return;
+                }
 
                 completionAction((TResult) e.Result);
             };
