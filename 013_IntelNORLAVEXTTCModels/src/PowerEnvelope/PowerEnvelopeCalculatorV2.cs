@@ -102,6 +102,11 @@ namespace Intel.NORLAVEX.TTC.Models.PowerEnvelope
                     Running = false;
                     CancelPending = false;
                 }
+                catch (Exception)
+                {
+                    Running = false;
+                    throw;
+                }
 
             };
 
@@ -118,7 +123,7 @@ namespace Intel.NORLAVEX.TTC.Models.PowerEnvelope
             double? base_sweep_src_val = base_row.GetSourceValue(SweepSource);
             // Returning here leaves FinalEnvelopeResults unchanged, although the results directory
             // has already been created.
-            if ( !base_sweep_src_val.HasValue)
+            if (delta_pwr_row == null || !base_sweep_src_val.HasValue)
                 return;
 
             foreach (var threshold in Thresholds)
