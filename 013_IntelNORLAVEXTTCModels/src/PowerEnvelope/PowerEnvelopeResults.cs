@@ -101,7 +101,8 @@ namespace Intel.NORLAVEX.TTC.Models.PowerEnvelope
 
             // Refreshed here so the saved path matches the current characterization even if it was
             // changed after assignment.
-            CharacterizationFilePath = this.Characterization != null ? this.Characterization.Filename : "";
+            if (this.Characterization != null)
+                CharacterizationFilePath = this.Characterization.Filename;
 
             FileUtilities.EnsureDirectoryExists(FolderPath);
 
@@ -270,9 +271,9 @@ namespace Intel.NORLAVEX.TTC.Models.PowerEnvelope
             //Set the source string to the sweep source string 
             for (i = 0; i < EnvelopeParameters.Count; i++)
             {
-                // Throws if any parameter has a null UserParameter. With several "Sweep" entries
+                // Parameters with a null UserParameter are skipped. With several "Sweep" entries
                 // the last one wins.
-                if (EnvelopeParameters[i].UserParameter.ToString() == "Sweep")
+                if (EnvelopeParameters[i].UserParameter != null && EnvelopeParameters[i].UserParameter.ToString() == "Sweep")
                 {
                     sourceString = EnvelopeParameters[i].Name.ToString();
                 }
@@ -428,14 +429,14 @@ namespace Intel.NORLAVEX.TTC.Models.PowerEnvelope
                             csvPowerEnvelopeLines[l].MEM = EnvelopeParameters[p].RawValueParameter.ToDouble();
                         }
 
-                        // These names are compared without spaces, unlike the sweep source switch
-                        // above, so a source named with spaces is matched only there.
-                        if (EnvelopeParameters[p].Name.ToString() == "modemPADCDC" && EnvelopeParameters[p].Name.ToString() != sourceString)
+                        // These names are compared with spaces, as in the sweep source switch
+                        // above.
+                        if (EnvelopeParameters[p].Name.ToString() == "modem PA DCDC" && EnvelopeParameters[p].Name.ToString() != sourceString)
                         {
                             csvPowerEnvelopeLines[l].modemPADCDC = EnvelopeParameters[p].RawValueParameter.ToDouble();
                         }
 
-                        if (EnvelopeParameters[p].Name.ToString() == "modemBBPMU" && EnvelopeParameters[p].Name.ToString() != sourceString)
+                        if (EnvelopeParameters[p].Name.ToString() == "modemBB PMU" && EnvelopeParameters[p].Name.ToString() != sourceString)
                         {
                             csvPowerEnvelopeLines[l].modemBBPMU = EnvelopeParameters[p].RawValueParameter.ToDouble();
                         }
@@ -465,12 +466,12 @@ namespace Intel.NORLAVEX.TTC.Models.PowerEnvelope
                             csvPowerEnvelopeLines[l].PMIC = EnvelopeParameters[p].RawValueParameter.ToDouble();
                         }
 
-                        if (EnvelopeParameters[p].Name.ToString() == "TNGCPU" && EnvelopeParameters[p].Name.ToString() != sourceString)
+                        if (EnvelopeParameters[p].Name.ToString() == "TNG CPU" && EnvelopeParameters[p].Name.ToString() != sourceString)
                         {
                             csvPowerEnvelopeLines[l].TNGCPU = EnvelopeParameters[p].RawValueParameter.ToDouble();
                         }
 
-                        if (EnvelopeParameters[p].Name.ToString() == "TNGGPU" && EnvelopeParameters[p].Name.ToString() != sourceString)
+                        if (EnvelopeParameters[p].Name.ToString() == "TNG GPU" && EnvelopeParameters[p].Name.ToString() != sourceString)
                         {
                             csvPowerEnvelopeLines[l].TNGGPU = EnvelopeParameters[p].RawValueParameter.ToDouble();
                         }
