@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
@@ -32,6 +33,7 @@ namespace Intel.NORLAVEX.TTC.Models.PowerProfile
         private double _ambient = 25.0;
         private string _comment = "";
         private List<IPowerProfileSource> _powerProfileSources;
+        private static readonly XmlSerializer SourceSerializer = new XmlSerializer(typeof(PowerProfileSource), new XmlRootAttribute("Source"));
 
 
 
@@ -328,9 +330,10 @@ namespace Intel.NORLAVEX.TTC.Models.PowerProfile
             XElement ambientElement = PPSElement.Element("Ambient");
             if (ambientElement != null)
             {
-                // Parsed with the current culture, the same as in WriteXml, so a file saved under
-                // one decimal separator may not load under another.
-                this.Ambient = double.Parse(ambientElement.Value);
+                // Parsed with the invariant culture, the same as in WriteXml; values saved earlier
+                // under the current culture are still read with that culture.
+                double ambient;
+                this.Ambient = double.TryParse(ambientElement.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out ambient) ? ambient : double.Parse(ambientElement.Value);
             }
 
             XElement commentElement = PPSElement.Element("Comment");
@@ -346,10 +349,9 @@ namespace Intel.NORLAVEX.TTC.Models.PowerProfile
             if (sourcesElement != null)
             {
                 var sources = new List<IPowerProfileSource>();
-                var serializer = new XmlSerializer(typeof(PowerProfileSource), new XmlRootAttribute("Source"));
                 foreach (XElement sourceElement in sourcesElement.Elements("Source"))
                 {
-                    sources.Add(serializer.Deserialize(sourceElement.CreateReader()) as PowerProfileSource);
+                    sources.Add(SourceSerializer.Deserialize(sourceElement.CreateReader()) as PowerProfileSource);
                 }
                 this.PowerProfileSources = sources;
             }
@@ -366,7 +368,7 @@ namespace Intel.NORLAVEX.TTC.Models.PowerProfile
             writer.WriteElementString("HighDuration", (this.HighDuration != null) ? this.HighDuration.Value.ToString() : "");
             writer.WriteElementString("LowDuration", (this.LowDuration != null) ? this.LowDuration.Value.ToString() : "");
             writer.WriteElementString("SelectedUseCaseName", this.SelectedUseCaseName);
-            writer.WriteElementString("Ambient", this.Ambient.ToString());
+            writer.WriteElementString("Ambient", this.Ambient.ToString(CultureInfo.InvariantCulture));
             writer.WriteElementString("Comment", this.Comment);
 
             // Sources is always written, even empty, so a reload replaces the list.
@@ -374,10 +376,9 @@ namespace Intel.NORLAVEX.TTC.Models.PowerProfile
 
             if (this.PowerProfileSources != null)
             {
-                var serializer = new XmlSerializer(typeof(PowerProfileSource), new XmlRootAttribute("Source"));
                 foreach (var source in this.PowerProfileSources)
                 {
-                    serializer.Serialize(writer, source);
+                    SourceSerializer.Serialize(writer, source);
                 }
             }
             writer.WriteEndElement();
