@@ -169,7 +169,7 @@ namespace Intel.NORLAVEX.TTC.Models.ThermalManagement.DPTF
                 // An inactive zone is checked on every row. An active zone is checked only once a
                 // sample period has passed since its last poll. The 1e-10 absorbs floating error,
                 // so a row exactly one period later still counts as due.
-                if (!state.IsActive || !(new_row.Time < state.LastPollTime + zone.Sensor.SamplePeriod + 1e-10))
+                if (!state.IsActive || !(new_row.Time < state.LastPollTime + zone.Sensor.SamplePeriod - 1e-10))
                 {
                     // call this function at least once per sampling period to make
                     // sure throttling/dethrottling is not skipped
