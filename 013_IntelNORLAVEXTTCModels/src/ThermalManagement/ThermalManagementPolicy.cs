@@ -316,9 +316,12 @@ namespace Intel.NORLAVEX.TTC.Models.ThermalManagement
             }
             catch (Exception e)
             {
-                // Only the inner exception is kept as the cause. A failure that has no inner
-                // exception, such as a file read error, loses its original exception here.
-                throw new Exception(string.Format("Error loading '{0}' Thermal Management Policy: XML is incorrect.", config.Name), e.InnerException);
+                // For XML errors the inner exception, when there is one, is kept as the cause. Any
+                // other failure, such as a file read error, is passed on as the cause itself.
+                if (e is XmlException || e.InnerException is XmlException || e is InvalidOperationException)
+                    throw new Exception(string.Format("Error loading '{0}' Thermal Management Policy: XML is incorrect.", config.Name), e.InnerException ?? e);
+                else
+                    throw new Exception(string.Format("Error loading '{0}' Thermal Management Policy", config.Name), e);
             }
         }
 
