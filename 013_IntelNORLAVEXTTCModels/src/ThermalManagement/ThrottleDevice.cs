@@ -24,6 +24,9 @@ namespace Intel.NORLAVEX.TTC.Models.ThermalManagement
 
         public ObservableCollection<IThrottleState> ThrottleStates { get; set; }
 
+        private static readonly XmlSerializer ThrottleStateSerializer =
+            new XmlSerializer(typeof(ThrottleState), new XmlRootAttribute("ThrottleState"));
+
         public List<IThermalAction> GetThermalActions()
         {
             return ThrottleStates != null
@@ -76,14 +79,12 @@ namespace Intel.NORLAVEX.TTC.Models.ThermalManagement
             var throttleStateElements = root.Element("ThrottleStates");
             if (throttleStateElements != null)
             {
-                var serializer = new XmlSerializer(typeof(ThrottleState), new XmlRootAttribute("ThrottleState"));
-
                 // The state list is replaced only when a ThrottleStates element is present; if it
                 // is absent, the existing states are kept.
                 ThrottleStates = new ObservableCollection<IThrottleState>();
                 foreach (var x in throttleStateElements.Elements("ThrottleState"))
                 {
-                    ThrottleStates.Add(serializer.Deserialize(x.CreateReader()) as IThrottleState);
+                    ThrottleStates.Add(ThrottleStateSerializer.Deserialize(x.CreateReader()) as IThrottleState);
                 }
             }
         }
@@ -104,12 +105,11 @@ namespace Intel.NORLAVEX.TTC.Models.ThermalManagement
                 // ThrottleState.
                 var ns = new XmlSerializerNamespaces();
                 ns.Add("", "");
-                var ser = new XmlSerializer(typeof(ThrottleState), new XmlRootAttribute("ThrottleState"));
                 foreach (var x in ThrottleStates)
                 {
                     // The cast throws if the collection holds any IThrottleState that is not a
                     // ThrottleState.
-                    ser.Serialize(writer, (ThrottleState)x, ns);
+                    ThrottleStateSerializer.Serialize(writer, (ThrottleState)x, ns);
                 }
             }
             writer.WriteEndElement();
