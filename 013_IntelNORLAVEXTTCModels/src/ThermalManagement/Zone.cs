@@ -3,6 +3,7 @@ using System.Xml.Serialization;
 using System.Xml.Schema;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Intel.NORLAVEX.TTC.Interfaces.ThermalManagement;
 using System.Xml.Linq;
@@ -21,6 +22,7 @@ namespace Intel.NORLAVEX.TTC.Models.ThermalManagement
         /// </summary>
         private const double DEFAULT_THRESHOLD = 40; //40C is the lowest common value that should not cause the zone to enter
         private const double DEFAULT_DEBOUNCE_INTERVAL = 2.0;
+        private static readonly XmlSerializer ZoneStateSerializer = new XmlSerializer(typeof(ZoneState), new XmlRootAttribute("ZoneState"));
 
         public int ZoneID { get; set; }
         public string ZoneName { get; set; }
@@ -110,8 +112,10 @@ namespace Intel.NORLAVEX.TTC.Models.ThermalManagement
             if (sensorLogicElem != null) { SensorLogic = int.Parse(sensorLogicElem.Value); }
 
             var debounceElem = elem.Element("DebounceInterval");
-            // Both this parse and the ToString in WriteXml use the current culture.
-            if (debounceElem != null) { DebounceInterval = double.Parse(debounceElem.Value); }
+            // Read with the invariant culture, as WriteXml writes it; values saved earlier under the
+            // current culture are still read with that culture.
+            double debounce;
+            if (debounceElem != null) { DebounceInterval = double.TryParse(debounceElem.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out debounce) ? debounce : double.Parse(debounceElem.Value); }
 
             var shutdownElem = elem.Element("CriticalShutdown");
             if (shutdownElem != null) { CriticalShutdown = int.Parse(shutdownElem.Value); }
@@ -124,10 +128,9 @@ namespace Intel.NORLAVEX.TTC.Models.ThermalManagement
             {
                 // The root name matches the element WriteXml emits, so each ZoneState child
                 // deserializes on its own.
-                var serializer = new XmlSerializer(typeof(ZoneState), new XmlRootAttribute("ZoneState"));
                 foreach (var zoneElem in zoneStatesElem.Elements("ZoneState"))
                 {
-                    var zoneState = (ZoneState)serializer.Deserialize(zoneElem.CreateReader());
+                    var zoneState = (ZoneState)ZoneStateSerializer.Deserialize(zoneElem.CreateReader());
                     this.ZoneStates.Add(zoneState);
                 }
             }
@@ -147,15 +150,14 @@ namespace Intel.NORLAVEX.TTC.Models.ThermalManagement
             writer.WriteElementString("ZoneName", this.ZoneName);
             writer.WriteElementString("SupportsUEvent", this.SupportsUEvent.ToString());
             writer.WriteElementString("SensorLogic", this.SensorLogic.ToString());
-            writer.WriteElementString("DebounceInterval", this.DebounceInterval.ToString());
+            writer.WriteElementString("DebounceInterval", this.DebounceInterval.ToString(CultureInfo.InvariantCulture));
             writer.WriteElementString("CriticalShutdown", this.CriticalShutdown.ToString());
 
             writer.WriteStartElement("ZoneStates");
-            var serializer = new XmlSerializer(typeof(ZoneState), new XmlRootAttribute("ZoneState"));
             // Any IZoneState that is not a ZoneState makes this cast throw.
             foreach (ZoneState zoneState in this.ZoneStates)
             {
-                serializer.Serialize(writer, zoneState, ns);
+                ZoneStateSerializer.Serialize(writer, zoneState, ns);
             }
             writer.WriteEndElement(); //end ZoneStates
         }
