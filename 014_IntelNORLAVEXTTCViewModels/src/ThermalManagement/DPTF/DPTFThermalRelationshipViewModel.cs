@@ -198,7 +198,10 @@ namespace Intel.NORLAVEX.TTC.ViewModels.ThermalManagement.DPTF
                     _PolicyDevices = value;
                     // Removing a device from this list also removes it from its priority level and
                     // from the model (see OnPolicyDevicesChanged).
-                    this.PolicyDevices.CollectionChanged += new NotifyCollectionChangedEventHandler(OnPolicyDevicesChanged);
+                    if (_PolicyDevices != null)
+                    {
+                        this.PolicyDevices.CollectionChanged += new NotifyCollectionChangedEventHandler(OnPolicyDevicesChanged);
+                    }
                 }
             }
         }
@@ -432,7 +435,7 @@ namespace Intel.NORLAVEX.TTC.ViewModels.ThermalManagement.DPTF
             // The first level that contains the device is the one it is removed from.
             DevicesByPriorityViewModel dbpvm = DevicesByPriority.FirstOrDefault(x => (x.Devices.Contains(device_vm)));
 
-            if (device_vm == null)
+            if (device_vm == null || dbpvm == null)
             {
                 return;
             }
