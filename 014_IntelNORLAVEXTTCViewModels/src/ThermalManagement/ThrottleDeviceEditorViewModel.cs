@@ -290,9 +290,16 @@ namespace Intel.NORLAVEX.TTC.ViewModels.ThermalManagement
 
         public void RemoveThrottleState(ThrottleState state)
         {
-            // Works on the model list. Refreshing its default collection view makes controls bound
-            // to Model.ThrottleStates re-read it.
+            // Works on the model list and the matching view-model. Refreshing its default collection
+            // view makes controls bound to Model.ThrottleStates re-read it.
             Model.ThrottleStates.Remove(state);
+            var stateVm = ThrottleStates.FirstOrDefault(x => x.ThrottleState == state);
+            if (stateVm != null)
+            {
+                stateVm.PropertyChanged -= OnThrottleStatePropertyChanged;
+                stateVm.NameChanged -= StateNameChanged;
+                ThrottleStates.Remove(stateVm);
+            }
             if(ThrottleStateRemoved != null)
             {
                 ThrottleStateRemoved(CDeviceName, state.ThrottleStateName);
