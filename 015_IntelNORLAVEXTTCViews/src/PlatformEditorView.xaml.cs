@@ -637,7 +637,7 @@ namespace Intel.NORLAVEX.TTC.Views
                     IEnumerable<RegistryKey> productKeys = skNames.Select((String skName) => { return matlabKey.OpenSubKey(skName); });
 
                     if (productKeys.Where((RegistryKey productKey) => { return productKey != null; })
-                                   .Select((RegistryKey productKey) => { return Registry.GetValue(productKey.Name, MATLAB_ROOT_KV_KEY, null); })
+                                   .Select((RegistryKey productKey) => { return productKey.GetValue(MATLAB_ROOT_KV_KEY, null); })
                                    .Any((Object value) => { return value != null && !value.ToString().Equals(""); }))
                     {
                         matchFound = true;
