@@ -72,9 +72,15 @@ namespace Intel.NORLAVEX.TTC.Views.PowerEnvelope
             Chart.Model = this._PlotModel;
             InitPlotModel();
 
-            // This is subscribed on every data-context change. The _chartLoadedDone flag limits
-            // the series hookup to the first Loaded event.
+            // The handler is re-subscribed on every data-context change. The _chartLoadedDone flag
+            // limits the series hookup to the first Loaded event for each view model.
+            _chartLoadedDone = false;
+            Chart.Loaded -= OnChartLoaded;
             Chart.Loaded += OnChartLoaded;
+            if (Chart.IsLoaded)
+            {
+                OnChartLoaded(Chart, null);
+            }
 
             PowerEnvelopeResultsViewModel.PropertyChanged += (s, args) => 
             {
@@ -161,6 +167,10 @@ namespace Intel.NORLAVEX.TTC.Views.PowerEnvelope
 
         private void AddNoResultsAnnotations()
         {
+            if (PowerEnvelopeResultsViewModel == null)
+            {
+                return;
+            }
             // This removes every annotation on the model, region lines included, so repeated calls
             // replace the text instead of stacking copies.
             _PlotModel.Annotations.Clear();
