@@ -240,7 +240,9 @@ namespace Intel.NORLAVEX.PowerBoss.DocumentModel
                 if (copy != null)
                 {
                     // the item that was copied...  copy the library item for the characterization to the new file
-                    copy.AddChild(new PowerBossCharacterizationItem { CharacterizationFile = Characterization.CharacterizationFile });
+                    var cha_item = new PowerBossCharacterizationItem { CharacterizationFile = Characterization.CharacterizationFile };
+                    copy.Characterization = cha_item;
+                    copy.AddChild(cha_item);
 
                 }
             }
