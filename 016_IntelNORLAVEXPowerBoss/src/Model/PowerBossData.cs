@@ -19,8 +19,8 @@ namespace Intel.NORLAVEX.PowerBoss.Model
         private List<string> socSKU = new List<string>();
         /// <summary>
         /// The selected-value fields start as empty strings, not null, because their setters call
-        /// Equals on the current value. Any of them set to null would make the next assignment
-        /// throw.
+        /// Equals on the current value. Any of them other than the SKU selection and power
+        /// fail-safe values set to null would make the next assignment throw.
         /// </summary>
         string failSafeModeSelected = string.Empty;
         string socFamilySelected = string.Empty;
@@ -361,7 +361,7 @@ namespace Intel.NORLAVEX.PowerBoss.Model
         {
             set
             {
-                if (!socSKUSelected.Equals(value))
+                if (socSKUSelected != value)
                 {
                     socSKUSelected = value;
                     NotifyPropertyChanged("SOCSKUSelected");
@@ -485,8 +485,8 @@ namespace Intel.NORLAVEX.PowerBoss.Model
             }
             set
             {
-                // Uses string inequality instead of Equals, so this is the only selection setter
-                // that accepts a null current value.
+                // Uses string inequality instead of Equals, so this and the SKU selection setter
+                // are the only selection setters that accept a null current value.
                 if (powerFailSafe != value)
                 {
                     powerFailSafe = value;
