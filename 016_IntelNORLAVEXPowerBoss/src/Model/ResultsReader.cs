@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using System.IO;
+using System.Globalization;
 
 namespace Intel.NORLAVEX.PowerBoss.Model {
     /// <summary>
@@ -36,7 +37,11 @@ namespace Intel.NORLAVEX.PowerBoss.Model {
         public Results Clone() {
             // Shallow copy. The clone shares the skin model, error and training dictionaries with
             // this instance, so setters on either one affect both.
-            return (Results)MemberwiseClone();
+            Results clone = (Results)MemberwiseClone();
+            clone.SaveCommand = new Microsoft.Practices.Prism.Commands.DelegateCommand(
+                clone.Save,
+                () => { return true; });
+            return clone;
         }
 
         public string[] Hotspots {
@@ -291,15 +296,15 @@ namespace Intel.NORLAVEX.PowerBoss.Model {
 
             foreach (XmlNode child in node.ChildNodes) {
                 if (child.Name == "ambient_ref") {
-                    model.AmbientRef = Convert.ToDouble(child.Attributes["value"].InnerText);
+                    model.AmbientRef = Convert.ToDouble(child.Attributes["value"].InnerText, CultureInfo.InvariantCulture);
                 } else if (child.Name == "linear") {
                     foreach (XmlNode coeff in child) {
                         if (coeff.Name == "coeff") {
                             string name = coeff.Attributes["name"].InnerText;
-                            double value = Convert.ToDouble(coeff.Attributes["value"].InnerText);
+                            double value = Convert.ToDouble(coeff.Attributes["value"].InnerText, CultureInfo.InvariantCulture);
                             model.SetCoeff(name, value);
                         } else if (coeff.Name == "intercept") {
-                            model.Intercept = Convert.ToDouble(coeff.Attributes["value"].InnerText);
+                            model.Intercept = Convert.ToDouble(coeff.Attributes["value"].InnerText, CultureInfo.InvariantCulture);
                         }
                     }
                 } else if (child.Name == "filter") {
@@ -324,10 +329,10 @@ namespace Intel.NORLAVEX.PowerBoss.Model {
 
             foreach (XmlNode child in node.ChildNodes) {
                 if (child.Name == "sampling_time") {
-                    model.SamplingTime = Convert.ToDouble(child.Attributes["value"].InnerText);
+                    model.SamplingTime = Convert.ToDouble(child.Attributes["value"].InnerText, CultureInfo.InvariantCulture);
                 } else if (child.Name == "coeff") {
                     string name = child.Attributes["name"].InnerText;
-                    double value = Convert.ToDouble(child.Attributes["value"].InnerText);
+                    double value = Convert.ToDouble(child.Attributes["value"].InnerText, CultureInfo.InvariantCulture);
                     model.SetLPF(name, value);
                 } else if (child.Name == "sma") {
                     string name = child.Attributes["name"].InnerText;
@@ -347,11 +352,11 @@ namespace Intel.NORLAVEX.PowerBoss.Model {
 
             foreach (XmlNode child in node.ChildNodes) {
                 if (child.Name == "mean") {
-                    evaluation.Mean = Convert.ToDouble(child.Attributes["value"].InnerText);
+                    evaluation.Mean = Convert.ToDouble(child.Attributes["value"].InnerText, CultureInfo.InvariantCulture);
                 } else if (child.Name == "max") {
-                    evaluation.Max = Convert.ToDouble(child.Attributes["value"].InnerText);
+                    evaluation.Max = Convert.ToDouble(child.Attributes["value"].InnerText, CultureInfo.InvariantCulture);
                 } else if (child.Name == "stddev") {
-                    evaluation.StdDev = Convert.ToDouble(child.Attributes["value"].InnerText);
+                    evaluation.StdDev = Convert.ToDouble(child.Attributes["value"].InnerText, CultureInfo.InvariantCulture);
                 }
             }
 
@@ -387,9 +392,9 @@ namespace Intel.NORLAVEX.PowerBoss.Model {
                 Results.Evaluation evaluation = new Results.Evaluation();
                 // Here the statistics are attributes of the dataset, not child elements as in
                 // eval_error. A missing one throws instead of leaving the default.
-                evaluation.Mean = Convert.ToDouble(child.Attributes["mean"].InnerText);
-                evaluation.StdDev = Convert.ToDouble(child.Attributes["stddev"].InnerText);
-                evaluation.Max = Convert.ToDouble(child.Attributes["max"].InnerText);
+                evaluation.Mean = Convert.ToDouble(child.Attributes["mean"].InnerText, CultureInfo.InvariantCulture);
+                evaluation.StdDev = Convert.ToDouble(child.Attributes["stddev"].InnerText, CultureInfo.InvariantCulture);
+                evaluation.Max = Convert.ToDouble(child.Attributes["max"].InnerText, CultureInfo.InvariantCulture);
 
                 set[name] = evaluation;
             }
