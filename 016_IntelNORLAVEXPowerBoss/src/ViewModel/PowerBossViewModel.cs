@@ -247,9 +247,9 @@ namespace Intel.NORLAVEX.PowerBoss.ViewModel
         #region ViewModel
 
         /// <summary>Initializes a new instance of the PowerBossViewModel Class</summary>
-        public PowerBossViewModel(ConfigFile selectedCharacterization, bool isNew) : this(selectedCharacterization.Source.FullPath, isNew)
+        public PowerBossViewModel(ConfigFile selectedCharacterization, bool isNew) : this(selectedCharacterization != null ? selectedCharacterization.Source.FullPath : "", isNew)
         {
-            // The chained constructor has already read selectedCharacterization.Source.FullPath,
+            // The chained constructor receives an empty path when no characterization is given,
             // so this block only guards the assignments below.
             if (selectedCharacterization != null)
             {
