@@ -54,6 +54,8 @@ namespace NORLAVEX.Tests.TTC
 
             Assert.True(done.Wait(TimeSpan.FromMinutes(1)), Convert.ToString(calculator.ServiceException));
             var saved = PowerEnvelopeResults.Load(Path.Combine(dir, "Envelope", "PowerEnvelopeResults.xml"));
+            // 6 W is the last step below the limit (6.67 W); 8 W breaches it.
+            Assert.Equal(6, saved.MaxSustainablePowerLevel);
             var points = saved.DataSetByName("Time to S1 limit").TraceData;
             Assert.Equal(new[] { 8.0, 10, 12, 14, 16, 18, 20 }, points.Select(p => p.XValue));
             // The run steps one second at a time, so the limit is seen at the next whole second.
