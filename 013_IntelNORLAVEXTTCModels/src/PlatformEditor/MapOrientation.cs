@@ -1,7 +1,5 @@
 namespace Intel.NORLAVEX.TTC.Models.PlatformEditor
 {
-    public delegate void TypeChangedHandler(object sender, EditableSourceTypeChangedEventArgs args);
-
     /// <summary>
     /// Portrait is the first member and therefore the default value.
     /// </summary>
