@@ -30,8 +30,18 @@ namespace NORLAVEX.Tests.PTherm
             WriteTraces(dir);
             var config = DataConfig(dir);
 
+            // Under a comma-decimal culture the results file, written with dots, still reads as is.
             bool ok;
-            var results = Run(config, out ok);
+            Results results;
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                results = Run(config, out ok);
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentCulture = null;
+            }
 
             Assert.True(ok);
             var skin = results.SkinModel("Skin");
