@@ -90,6 +90,14 @@ namespace NORLAVEX.Tests.ViewModels
             Assert.Equal(1, into.UseCases[0].UseCaseSources.Single().Value);
             var range = into.UseCases[1].UseCaseSources.Single();
             Assert.Equal(new double?[] { 0, 20 }, new[] { range.LowerLimit, range.UpperLimit });
+
+            // Switched to a single value in the editor, a source has no options; a pasted range
+            // still takes.
+            var text = from.CopyUseCaseValues();
+            from.SelectedUseCase = from.UseCases[1];
+            from.UseCaseValues.Single().EditMode = PowerProfileSourceEditMode.PresetValue;
+            from.PasteUseCaseValues(text);
+            Assert.Equal(20, from.UseCases[1].UseCaseSources.Single().UpperLimit);
         }
     }
 }
