@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Intel.NORLAVEX.Common.Models;
 using Intel.NORLAVEX.TTC.Interfaces.PowerProfile;
 using Intel.NORLAVEX.TTC.Models;
@@ -46,6 +48,20 @@ namespace NORLAVEX.Tests.TTC
             Assert.Equal(profile.Times, csv.Times);
             Assert.Equal(30, csv.GetRow(4).AmbientTemperature);
             Assert.Equal(8, csv.GetRow(4).GetSourceValue("CPU"));
+
+            // Saved under a comma-decimal culture, the ambient loads the same under another.
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            loaded.PowerProfileSegments[0].Ambient = 30.5;
+            try
+            {
+                loaded.Save(path);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+            Assert.Equal(30.5, PowerProfileDefinition.Load(path, characterization).PowerProfileSegments[0].Ambient);
         }
     }
 }
