@@ -1,6 +1,6 @@
+using Intel.NORLAVEX.Common.Extensions;
 using Microsoft.Practices.Prism.Commands;
 using System;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -107,7 +107,7 @@ namespace Intel.NORLAVEX.PTherm.Model {
         foreach(XmlNode child in node.ChildNodes) {
         if (child.Name == "ambient_ref")
         {
-          model.AmbientRef = Convert.ToDouble(child.Attributes["value"].InnerText, CultureInfo.InvariantCulture);
+          model.AmbientRef = child.Attributes["value"].InnerText.ToDouble();
         }
         else if(child.Name == "linear") {
             // Coefficient and filter entries may appear in any order; GetSensor merges them by
@@ -115,10 +115,10 @@ namespace Intel.NORLAVEX.PTherm.Model {
             foreach(XmlNode term in child) {
           if(term.Name == "coeff") {
               string name = term.Attributes["name"].InnerText;
-              double val = Convert.ToDouble(term.Attributes["value"].InnerText, CultureInfo.InvariantCulture);
+              double val = term.Attributes["value"].InnerText.ToDouble();
               model.SetCoeff(name, val);
           } else if(term.Name == "intercept")
-            model.Intercept = Convert.ToDouble(term.Attributes["value"].InnerText, CultureInfo.InvariantCulture);
+            model.Intercept = term.Attributes["value"].InnerText.ToDouble();
         }
         }	else if(child.Name == "filter" 
             && !ReadFilter(child, model))
@@ -136,10 +136,10 @@ namespace Intel.NORLAVEX.PTherm.Model {
         model.Filter = FilterType.SMA;
       foreach (XmlNode child in node.ChildNodes) {
         if (child.Name == "sampling_time")
-          model.SamplingTime = Convert.ToDouble(child.Attributes["value"].InnerText, CultureInfo.InvariantCulture);
+          model.SamplingTime = child.Attributes["value"].InnerText.ToDouble();
         else if (child.Name == "coeff") {
           string name = child.Attributes["name"].InnerText;
-          double val = Convert.ToDouble(child.Attributes["value"].InnerText, CultureInfo.InvariantCulture);
+          double val = child.Attributes["value"].InnerText.ToDouble();
           model.SetLPF(name, val);
         }
         else if (child.Name == "sma") {
@@ -157,11 +157,11 @@ namespace Intel.NORLAVEX.PTherm.Model {
       Results.Evaluation ev = new Results.Evaluation();
       foreach (XmlNode child in node.ChildNodes) {
         if (child.Name == "mean")
-          ev.Mean = Convert.ToDouble(child.Attributes["value"].InnerText, CultureInfo.InvariantCulture);
+          ev.Mean = child.Attributes["value"].InnerText.ToDouble();
         else if (child.Name == "max")
-          ev.Max = Convert.ToDouble(child.Attributes["value"].InnerText, CultureInfo.InvariantCulture);
+          ev.Max = child.Attributes["value"].InnerText.ToDouble();
         else if (child.Name == "stddev")
-          ev.StdDev = Convert.ToDouble(child.Attributes["value"].InnerText, CultureInfo.InvariantCulture);
+          ev.StdDev = child.Attributes["value"].InnerText.ToDouble();
       }
       // The type is checked only after the values are parsed, so a bad type still fails the whole
       // file.
@@ -187,9 +187,9 @@ namespace Intel.NORLAVEX.PTherm.Model {
           continue;
         string datasetName = child.Attributes["name"].InnerText;
           Results.Evaluation ev = new Results.Evaluation();
-          ev.Mean = Convert.ToDouble(child.Attributes["mean"].InnerText, CultureInfo.InvariantCulture);
-          ev.StdDev = Convert.ToDouble(child.Attributes["stddev"].InnerText, CultureInfo.InvariantCulture);
-          ev.Max = Convert.ToDouble(child.Attributes["max"].InnerText, CultureInfo.InvariantCulture);
+          ev.Mean = child.Attributes["mean"].InnerText.ToDouble();
+          ev.StdDev = child.Attributes["stddev"].InnerText.ToDouble();
+          ev.Max = child.Attributes["max"].InnerText.ToDouble();
           // A repeated dataset name keeps the last values.
           set[datasetName] = ev;
       }

@@ -1,9 +1,9 @@
+using Intel.NORLAVEX.Common.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using System.IO;
-using System.Globalization;
 
 namespace Intel.NORLAVEX.PowerBoss.Model {
     /// <summary>
@@ -296,15 +296,15 @@ namespace Intel.NORLAVEX.PowerBoss.Model {
 
             foreach (XmlNode child in node.ChildNodes) {
                 if (child.Name == "ambient_ref") {
-                    model.AmbientRef = Convert.ToDouble(child.Attributes["value"].InnerText, CultureInfo.InvariantCulture);
+                    model.AmbientRef = child.Attributes["value"].InnerText.ToDouble();
                 } else if (child.Name == "linear") {
                     foreach (XmlNode coeff in child) {
                         if (coeff.Name == "coeff") {
                             string name = coeff.Attributes["name"].InnerText;
-                            double value = Convert.ToDouble(coeff.Attributes["value"].InnerText, CultureInfo.InvariantCulture);
+                            double value = coeff.Attributes["value"].InnerText.ToDouble();
                             model.SetCoeff(name, value);
                         } else if (coeff.Name == "intercept") {
-                            model.Intercept = Convert.ToDouble(coeff.Attributes["value"].InnerText, CultureInfo.InvariantCulture);
+                            model.Intercept = coeff.Attributes["value"].InnerText.ToDouble();
                         }
                     }
                 } else if (child.Name == "filter") {
@@ -329,10 +329,10 @@ namespace Intel.NORLAVEX.PowerBoss.Model {
 
             foreach (XmlNode child in node.ChildNodes) {
                 if (child.Name == "sampling_time") {
-                    model.SamplingTime = Convert.ToDouble(child.Attributes["value"].InnerText, CultureInfo.InvariantCulture);
+                    model.SamplingTime = child.Attributes["value"].InnerText.ToDouble();
                 } else if (child.Name == "coeff") {
                     string name = child.Attributes["name"].InnerText;
-                    double value = Convert.ToDouble(child.Attributes["value"].InnerText, CultureInfo.InvariantCulture);
+                    double value = child.Attributes["value"].InnerText.ToDouble();
                     model.SetLPF(name, value);
                 } else if (child.Name == "sma") {
                     string name = child.Attributes["name"].InnerText;
@@ -352,11 +352,11 @@ namespace Intel.NORLAVEX.PowerBoss.Model {
 
             foreach (XmlNode child in node.ChildNodes) {
                 if (child.Name == "mean") {
-                    evaluation.Mean = Convert.ToDouble(child.Attributes["value"].InnerText, CultureInfo.InvariantCulture);
+                    evaluation.Mean = child.Attributes["value"].InnerText.ToDouble();
                 } else if (child.Name == "max") {
-                    evaluation.Max = Convert.ToDouble(child.Attributes["value"].InnerText, CultureInfo.InvariantCulture);
+                    evaluation.Max = child.Attributes["value"].InnerText.ToDouble();
                 } else if (child.Name == "stddev") {
-                    evaluation.StdDev = Convert.ToDouble(child.Attributes["value"].InnerText, CultureInfo.InvariantCulture);
+                    evaluation.StdDev = child.Attributes["value"].InnerText.ToDouble();
                 }
             }
 
@@ -392,9 +392,9 @@ namespace Intel.NORLAVEX.PowerBoss.Model {
                 Results.Evaluation evaluation = new Results.Evaluation();
                 // Here the statistics are attributes of the dataset, not child elements as in
                 // eval_error. A missing one throws instead of leaving the default.
-                evaluation.Mean = Convert.ToDouble(child.Attributes["mean"].InnerText, CultureInfo.InvariantCulture);
-                evaluation.StdDev = Convert.ToDouble(child.Attributes["stddev"].InnerText, CultureInfo.InvariantCulture);
-                evaluation.Max = Convert.ToDouble(child.Attributes["max"].InnerText, CultureInfo.InvariantCulture);
+                evaluation.Mean = child.Attributes["mean"].InnerText.ToDouble();
+                evaluation.StdDev = child.Attributes["stddev"].InnerText.ToDouble();
+                evaluation.Max = child.Attributes["max"].InnerText.ToDouble();
 
                 set[name] = evaluation;
             }
