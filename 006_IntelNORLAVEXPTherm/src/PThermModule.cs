@@ -20,7 +20,6 @@ namespace Intel.NORLAVEX.PTherm
     using System.Collections.Generic;
     using System.ComponentModel.Composition;
     using System.Linq;
-    using System.Runtime.CompilerServices;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Data;
@@ -61,8 +60,6 @@ namespace Intel.NORLAVEX.PTherm
         public ICommand OpenPThermSettingsCommand { get; protected set; }
 
         public ICommand OpenPThermResultsCommand { get; protected set; }
-
-        private readonly ConditionalWeakTable<SettingsView, IThermalProject> settingsProjects = new ConditionalWeakTable<SettingsView, IThermalProject>();
 
         public PThermModule()
         {
@@ -212,9 +209,10 @@ namespace Intel.NORLAVEX.PTherm
 
                 foreach (FrameworkElement element in PageContainer.Pages)
                 {
+                    // Each settings page is attached to its estimation folder in the editors map.
                     SettingsView settings = element as SettingsView;
-                    IThermalProject owner;
-                    if (settings != null && settingsProjects.TryGetValue(settings, out owner) && object.ReferenceEquals(owner, project))
+                    IWorkspaceItem folder = settings != null ? Editors.GetItem(settings) : null;
+                    if (folder != null && folder.Owner<IThermalProject>(false) == project)
                     {
                         settings.Model.Platform = project.Platform;
                     }
@@ -243,7 +241,6 @@ namespace Intel.NORLAVEX.PTherm
             using (WaitCursor wait = new WaitCursor())
             {
                 SettingsView page = new SettingsView(model) { TaskMgr = this.TaskMgr };
-                settingsProjects.Add(page, project);
                 // Each finished run saves its results under the estimation folder that this page
                 // was opened for.
                 model.ResultsReady += (Results r) => OnPThermResultsReady(r, hotspot_folder);
