@@ -1030,7 +1030,7 @@ namespace Intel.NORLAVEX.TTC.ViewModels
         {
             try
             {
-                var characterization = characterizationFile.GetCharacterization(reload: true);
+                var characterization = characterizationFile?.GetCharacterization(reload: true);
                 if (characterization != null)
                 {
                     characterization.Validate(characterizationFile.Name, usingThermalManagement, false);
@@ -1073,7 +1073,7 @@ namespace Intel.NORLAVEX.TTC.ViewModels
         {
             try
             {
-                var policy = policyFile.GetThermalManagementPolicy(true);
+                var policy = policyFile?.GetThermalManagementPolicy(true);
                 if (policy != null)
                 {
                     if (usingThermalManagement)

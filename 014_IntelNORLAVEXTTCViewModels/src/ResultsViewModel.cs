@@ -640,17 +640,19 @@ namespace Intel.NORLAVEX.TTC.ViewModels
         {
             // Prefs hold one platform. Saving from another platform's main results replaces the
             // stored one after confirmation, and declining saves nothing. With no platform
-            // recorded yet, there is no prompt.
+            // recorded yet, there is no prompt. Results with no characterization file count as
+            // platform ''.
+            string platform = MainCalculatedResults.CharacterizationFileUsed != null ? MainCalculatedResults.CharacterizationFileUsed.Name : string.Empty;
             if (!TracePrefs.PlatformCharacterizationFilename.Equals("") &&
-                MainCalculatedResults.CharacterizationFileUsed.Name != TracePrefs.PlatformCharacterizationFilename)
+                platform != TracePrefs.PlatformCharacterizationFilename)
             {
                 string warning = string.Format("Main results in window are from platform '{0}'. "
                                                 + "Saving trace prefs will remove previously saved prefs for platform '{1}'. "
                                                 + "Save trace selections anyway?",
-                                                MainCalculatedResults.CharacterizationFileUsed.Name, TracePrefs.PlatformCharacterizationFilename);
+                                                platform, TracePrefs.PlatformCharacterizationFilename);
                 if (MessageBoxService.ShowMessageWithConfirmation("Platform change", warning, MessageBoxButton.YesNo))
                 {
-                    TracePrefs.PlatformCharacterizationFilename = MainCalculatedResults.CharacterizationFileUsed.Name;
+                    TracePrefs.PlatformCharacterizationFilename = platform;
                 }
                 else
                 {
@@ -739,7 +741,7 @@ namespace Intel.NORLAVEX.TTC.ViewModels
         }
 
         /// <summary>
-        /// copies all the selected tarances from results into the trace selection prefs object
+        /// copies all the selected tarances from the main results into the trace selection prefs object
         /// </summary>
         private void CopySelectedTracesToPrefs()
         {
@@ -750,6 +752,9 @@ namespace Intel.NORLAVEX.TTC.ViewModels
 
             CalculatedResultsList.Apply(results =>
                 {
+                    // Prefs are for the main results' platform only.
+                    if (results != MainCalculatedResults) return;
+
                     foreach (TransientTraceType type in SelectableTraceLists[results].Keys)
                     {
                         if (type != TransientTraceType.ThresholdEvents)
@@ -822,6 +827,10 @@ namespace Intel.NORLAVEX.TTC.ViewModels
 
             ChartedThermalEventSeries = new Dictionary<ICalculatedResults, TransientTraceItem>();
             ChartedAmbientSeries = new Dictionary<ICalculatedResults, TransientTraceItem>();
+            // The threshold series belonged to the old collection, and its points to the traces
+            // that are now deselected.
+            ThresholdPointSeries = null;
+            ThresholdPoints.Clear();
         }
 
         /// <summary>
@@ -1353,16 +1362,18 @@ namespace Intel.NORLAVEX.TTC.ViewModels
             if (targetSeries == null) return;
 
             // The threshold point is dropped at once, while the series itself is removed in the
-            // delayed action.
+            // delayed action. The threshold list is captured now, since removing the results drops
+            // their lists before the action runs.
             UnchartThresholdTrace(traceItem);
+            var thresholdList = SelectableTraceLists[traceItem.CalculatedResults][TransientTraceType.ThresholdEvents];
 
             InvokeDelayedAction(() =>
             {
                 ChartedSeriesCollection.Remove(targetSeries);
 
-                if (SelectableTraceLists[traceItem.CalculatedResults][TransientTraceType.ThresholdEvents].Contains(traceItem))
+                if (thresholdList.Contains(traceItem))
                 {
-                    SelectableTraceLists[traceItem.CalculatedResults][TransientTraceType.ThresholdEvents].Remove(traceItem);
+                    thresholdList.Remove(traceItem);
                 }
 
                 SetYAxisMaximumAndMinimums();

@@ -594,7 +594,8 @@ namespace Intel.NORLAVEX.Common.Models
         public void SetFieldDataError(string fieldName, string error, bool raiseNotification)
         {
             // While this flag is set, the notifications raised below do not set HasChanges, so
-            // refreshing an error is not counted as an edit.
+            // refreshing an error is not counted as an edit. A nested call restores the outer value.
+            var wasNotifying = _notifyingValidationError;
             _notifyingValidationError = true;
             if (string.IsNullOrEmpty(error))
             {
@@ -612,7 +613,7 @@ namespace Intel.NORLAVEX.Common.Models
             // *** Force refresh
             if (raiseNotification)
                 NotifyPropertyChanged(fieldName);
-            _notifyingValidationError = false;
+            _notifyingValidationError = wasNotifying;
         }
 
         /// <summary>

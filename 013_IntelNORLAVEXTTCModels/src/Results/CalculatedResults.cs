@@ -491,9 +491,12 @@ namespace Intel.NORLAVEX.TTC.Models.Results
                     if (_data[type][trace].Any(pt => double.IsNaN(pt.XValue) || double.IsInfinity(pt.XValue) || double.IsNaN(pt.YValue) || double.IsInfinity(pt.YValue)))
                     {
                         isInvalidData = true;
-                        // Only the point lists are removed; the name stays in the matching name
-                        // list, so a later save still writes the name but no values for it.
+                        // The name goes too, so a later save writes no header for the dropped
+                        // series.
                         _data[type].Remove(trace);
+                        (type == TransientTraceType.ThermalSensors ? ThermalSensorsNames : type == TransientTraceType.ThermalSources ? ThermalSourceNames :
+                            type == TransientTraceType.FrontSkinPoints ? FrontSkinPointNames : type == TransientTraceType.BackSkinPoints ? BackSkinPointNames :
+                            type == TransientTraceType.Sources ? SourceNames : new List<string>()).Remove(trace);
                         invalidTraces.Add(trace);
                     }
                 }
@@ -571,7 +574,7 @@ namespace Intel.NORLAVEX.TTC.Models.Results
 
         private void SetName()
         {
-            string nameDirectory = FolderPath;
+            string nameDirectory = FolderPath ?? string.Empty;
             // Leading characters are removed until at most three backslashes remain, so Name keeps
             // roughly the last levels of the folder; for example "C:\a\b\c\d" becomes "\b\c\d"
             // before the file name is added.
@@ -583,7 +586,7 @@ namespace Intel.NORLAVEX.TTC.Models.Results
                 nameSlashes = nameDirectory.Count(item => item == '\\');
             }
 
-            // Throws if FolderPath is null, because Count runs on the string above.
+            // With no folder set, Name is the file name alone.
             Name = Path.Combine(nameDirectory, Path.GetFileNameWithoutExtension(FileName) ?? FileName);
         }
 

@@ -84,6 +84,11 @@ namespace NORLAVEX.Tests.Common
             Assert.False(string.IsNullOrEmpty(item.Error));
             Assert.Equal(new[] { "Count", "Name" }, new SortedSet<string>(item.DataErrors.Keys));
 
+            // Refreshing the shown errors is not an edit.
+            item.ClearHasChanges();
+            item.ValidateAll(true);
+            Assert.False(item.HasChanges);
+
             item.Count = 2;
             item.Name = "b";
 

@@ -52,6 +52,30 @@ namespace NORLAVEX.Tests.TTC
         }
 
         /// <summary>
+        /// A series holding NaN is dropped with its name: results without a folder still copy,
+        /// and once saved the remaining sensor reads back under its own name.
+        /// </summary>
+        [Fact]
+        public void InvalidSeriesIsDroppedFromTheSavedResults()
+        {
+            var dir = TtcData.NewFolder();
+            var results = new CalculatedResults { CompletedAt = new DateTime(2026, 1, 2, 3, 4, 5) };
+            results.SetTraceValue(TransientTraceType.Sources, 0, 10, "CPU");
+            results.SetTraceValue(TransientTraceType.ThermalSensors, 0, double.NaN, "S1");
+            results.SetTraceValue(TransientTraceType.ThermalSensors, 0, 30, "S2");
+
+            Assert.Throws<InvalidDataException>(() => results.CheckForInvalidData());
+            Assert.Equal(new[] { "S2" }, results.Copy().ThermalSensorsNames);
+
+            results.FolderPath = dir;
+            results.Save();
+            var loaded = new CalculatedResults();
+            loaded.Load(Path.Combine(dir, results.FileName));
+            Assert.Equal(new[] { "S2" }, loaded.ThermalSensorsNames);
+            Assert.Equal(30, loaded.GetTraceSeries(TransientTraceType.ThermalSensors, "S2").Single().YValue);
+        }
+
+        /// <summary>
         /// An imported circuit's unused terms have time constant and resistance 0: they add nothing,
         /// so 10 W into 2 K/W with tau 30 s from 25 °C reaches 35 °C at 30 ln 2 s.
         /// </summary>
